@@ -1,0 +1,9 @@
+using System;
+
+namespace BranoTec
+{
+    /// <summary>
+    /// Handler for a click on the minimize-to-tray button.
+    /// </summary>
+    public delegate void MinTrayBtnClickedEventHandler(object sender, EventArgs e);
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using KDC.DomainModel;
+using KDC.DomainModel.Common;
+using KDC.Persistence.Facade.Cloud.Common;
+using RepTable;
+using Sql;
+using Utils;
+using Utils.Dialog;
+
+namespace Reports
+{
+	/// <summary>
+	/// Lists active clients on the filter day whose ICD-10 codes include one the user picks,
+	/// showing the first matching code.
+	/// </summary>
+	public class ClientsByICD : PrintReport
+	{
+		private DateTime dt_;
+
+		private int currentClient;
+
+		private List<string> texts_ = new List<string>();
+
+		private List<List<string>> clients_ = new List<List<string>>();
+
+		private string styleTitle = "fontFamily:Arial;fontSize:12;fontStyle:bold;align:center";
+
+		private string style = "fontFamily:Arial;fontSize:10";
+
+		private string styleSmall = "fontFamily:Arial;fontSize:8;align:center";
+
+		private string styleBold = "fontFamily:Arial;fontSize:9;fontStyle:bold";
+
+		private string styleData = "fontFamily:Arial;fontSize:10;fontStyle:bold";
+
+		private string styleCheck = "fontFamily:Arial;fontSize:9;fontStyle:bold;align:right";
+
+		private Pen pen = new Pen(Brushes.Black, 0.01f);
+
+		private float rowHeight = 0.2f;
+
+		private float sepWidth = 0.3f;
+
+		public ClientsByICD()
+			: base("Clients by ICD9")
+		{
+		}
+
+		public override bool PreloadData(System.Data.IDbConnection conn)
+		{
+			clients_.Clear();
+			texts_.Clear();
+			dt_ = Filter.Day.Date;
+			List<string> list = new List<string>();
+			List<string> list2 = new List<string>();
+			// The list offered to the user is built from an empty array, so the dialog starts with
+			// no entries.
+			AskItemList askItemList = new AskItemList(list.ToArray());
+			if (askItemList.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			{
+				// If the dialog is cancelled, no codes are chosen and the report comes out empty,
+				// yet PreloadData still returns true.
+				texts_ = new List<string>();
+				object[] values = askItemList.Values;
+				foreach (string text in values)
+				{
+					// Each chosen item must contain " - ": the code is the text before it, as in
+					// "X - description" giving "X". Without it, Substring throws.
+					list2.Add(text.Substring(0, text.IndexOf(" - ")).Trim());
+					texts_.Add(text);
+				}
+			}
+			Client.List_t list_t = new Client.List_t();
+			Client.List_t list_t2 = Client.ActiveClients(dt_);
+			foreach (Client item in list_t2)
+			{
+				// Only the ICD record in force on the filter day is checked; with
+				// returnCurrentIfNull false, a client lacking one is skipped.
+				ClientICD clientICD = item.ICDOnDate(dt_, returnCurrentIfNull: false);
+				if (!(clientICD is null))
+				{
+					List<ClientICD10> list3 = ClientICDFacade.Codes10(clientICD, removeEmpty: true);
+					foreach (ClientICD10 item2 in list3)
+					{
+						// A client appears only once, with the first of their codes found in the
+						// chosen set.
+						if (list2.Contains(item2.Code) && !list_t.Contains(item))
+						{
+							list_t.Add(item);
+							List<string> list4 = new List<string>();
+							list4.Add(item.FullName);
+							list4.Add(item2.Code);
+							clients_.Add(list4);
+							// Stops after the first match; together with the Contains check, this
+							// prevents duplicate rows.
+							break;
+						}
+					}
+				}
+			}
+			return true;
+		}
+
+		public override void PrintPage(PrintPageEventArgs e)
+		{
+			float y = page.Top;
+			Table table = new Table();
+			table.Location = new PointF(page.Left, y + 0.1f);
+			table.Width = page.Width;
+			table.margin = 0f;
+			RectangleF newRect = default(RectangleF);
+			table.AddObjectRow(0, table.Rows.Count, new object[] { "ICD9 REPORT ", styleTitle, " on " + DTime.ToMMddyyyy(dt_), styleBold }, e.Graphics);
+			// Each chosen item is printed in full under the title, on every page.
+			foreach (string text in texts_)
+			{
+				table.AddObjectRow(0, table.Rows.Count, new object[] { text, styleBold }, e.Graphics);
+			}
+			table.Print(e.Graphics, ref newRect);
+			y = newRect.Bottom;
+			float availableHeight = page.Height - y;
+			if (currentPage_ == 1)
+			{
+				currentClient = 0;
+			}
+			float num = 0.2f;
+			// Because the chosen items are repeated in the heading, a long selection leaves fewer
+			// rows on each page.
+			int num2 = (int)((availableHeight - num) / num / 2f);
+			if (num2 > clients_.Count - currentClient)
+			{
+				num2 = clients_.Count - currentClient;
+			}
+			Table table2 = table.AddTable(0, 2, num2);
+			table2.Width = table.Width;
+			table2.Add(0, 0, "", styleBold);
+			table2.Add(1, 0, "Client's Name", styleBold);
+			table2.Add(2, 0, "Code", styleBold);
+			table2.Rows[0].Height = 2f * num;
+			for (int i = 0; i < table2.Columns.Count; i++)
+			{
+				table2.GetCell(i, 0).outerBorderWidth = 0.01f;
+				// There are only columns 0 to 2, so this test never excludes one; every column is
+				// sized to its widest cell.
+				if (i != 3)
+				{
+					table2.Columns[i].AdjustWidthByCell(0, e.Graphics);
+				}
+			}
+			for (int j = 0; j < num2; j++)
+			{
+				List<string> list = clients_[currentClient + j];
+				table2.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
+				string text2 = list[0];
+				if (text2.Length > 26)
+				{
+					text2 = text2.Replace(", ", "\n");
+				}
+				table2.Add(1, j + 1, text2, styleTitle + ";align:center");
+				table2.Add(2, j + 1, list[1], styleBold + ";align:center");
+				table2.Rows[j + 1].Height = num * 2f;
+				for (int k = 0; k < table2.Columns.Count; k++)
+				{
+					table2.GetCell(k, j + 1).outerBorderWidth = 0.01f;
+					if (k != 3)
+					{
+						table2.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
+					}
+				}
+			}
+			table.Print(e.Graphics, ref newRect);
+			if (clients_.Count - currentClient > num2)
+			{
+				currentClient += num2;
+				e.HasMorePages = true;
+			}
+		}
+	}
+}

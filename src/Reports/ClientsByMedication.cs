@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using KDC.DomainModel;
+using KDC.DomainModel.Cloud.Common;
+using KDC.Persistence.Facade.Common.Services;
+using RepTable;
+using Sql;
+using Utils;
+using Utils.Dialog;
+
+namespace Reports
+{
+	/// <summary>
+	/// Lets the user pick medication name-and-dose entries, then lists the active clients whose
+	/// medication list on the filter day includes them.
+	/// </summary>
+	public class ClientsByMedication : PrintReport
+	{
+		private DateTime dt_;
+
+		private int currentClient;
+
+		private List<string> texts_ = new List<string>();
+
+		private List<List<string>> clients_ = new List<List<string>>();
+
+		private Dictionary<string, Client.List_t> filtered = new Dictionary<string, Client.List_t>();
+
+		private string styleTitle = "fontFamily:Arial;fontSize:12;fontStyle:bold;align:center";
+
+		private string style = "fontFamily:Arial;fontSize:10";
+
+		private string styleSmall = "fontFamily:Arial;fontSize:8;align:center";
+
+		private string styleBold = "fontFamily:Arial;fontSize:9;fontStyle:bold";
+
+		private string styleData = "fontFamily:Arial;fontSize:10;fontStyle:bold";
+
+		private string styleCheck = "fontFamily:Arial;fontSize:9;fontStyle:bold;align:right";
+
+		private Pen pen = new Pen(Brushes.Black, 0.01f);
+
+		private float rowHeight = 0.2f;
+
+		private float sepWidth = 0.3f;
+
+		public ClientsByMedication()
+			: base("Clients by Medication")
+		{
+		}
+
+		public override bool PreloadData(System.Data.IDbConnection conn)
+		{
+			clients_.Clear();
+			texts_.Clear();
+			filtered.Clear();
+			dt_ = Filter.Day.Date;
+			Client.List_t list_t = Client.ActiveClients(dt_);
+			foreach (Client item in list_t)
+			{
+				// Uses the latest medication list dated on or before the filter day; LastOrDefault
+				// relies on Medications being in date order.
+				ClientMedication clientMedication = item.Medications.LastOrDefault((ClientMedication d) => d.Date <= dt_);
+				if (clientMedication is null)
+				{
+					// When no list is that old, falls back to the earliest one after the filter
+					// day, so new clients are still included.
+					clientMedication = item.Medications.FirstOrDefault((ClientMedication d) => d.Date > dt_);
+				}
+				if (clientMedication == null)
+				{
+					continue;
+				}
+				foreach (ClientMedicationLine line in clientMedication.Lines)
+				{
+					// Keys are lowercase "name dose" with outer spaces trimmed; entries that are
+					// blank in both name and dose are skipped.
+					string text = (line.Name.Trim().ToLower() + " " + line.Dose.Trim().ToLower()).Trim();
+					if (text.Length != 0)
+					{
+						if (!filtered.ContainsKey(text))
+						{
+							filtered[text] = new Client.List_t();
+						}
+						filtered[text].Add(item);
+					}
+				}
+			}
+			List<string> list = filtered.Keys.ToList();
+			// Sorted so the choice list is alphabetical; the dictionary order would otherwise
+			// depend on the order of insertion.
+			list.Sort();
+			AskItemList askItemList = new AskItemList(list.ToArray());
+			if (askItemList.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			{
+				Client.List_t list_t2 = new Client.List_t();
+				object[] values = askItemList.Values;
+				// A chosen value must be one of the dictionary keys offered, or the lookup throws.
+				foreach (string text2 in values)
+				{
+					texts_.Add(text2);
+					foreach (Client item2 in filtered[text2])
+					{
+						// A client matching several chosen medications is listed once, under the
+						// first one chosen that matches.
+						if (!list_t2.Contains(item2))
+						{
+							list_t2.Add(item2);
+							List<string> list3 = new List<string>();
+							list3.Add(item2.FullName);
+							list3.Add(text2);
+							clients_.Add(list3);
+						}
+					}
+				}
+				return true;
+			}
+			// Cancelling returns false, unlike the ICD report, which goes on with an empty
+			// selection.
+			return false;
+		}
+
+		public override void PrintPage(PrintPageEventArgs e)
+		{
+			float y = page.Top;
+			Table table = new Table();
+			table.Location = new PointF(page.Left, y + 0.1f);
+			table.Width = page.Width;
+			table.margin = 0f;
+			RectangleF newRect = default(RectangleF);
+			table.AddObjectRow(0, table.Rows.Count, new object[] { "SEARCH CLIENTS BY MEDICATION ", styleTitle, " on " + DTime.ToMMddyyyy(dt_), styleBold }, e.Graphics);
+			// All chosen medications are joined on one heading line; a long selection may wrap and
+			// take up rows.
+			table.AddObjectRow(0, table.Rows.Count, new object[] { string.Join(", ", texts_.ToArray()), styleBold }, e.Graphics);
+			table.Print(e.Graphics, ref newRect);
+			y = newRect.Bottom;
+			float availableHeight = page.Height - y;
+			if (currentPage_ == 1)
+			{
+				currentClient = 0;
+			}
+			float num = 0.2f;
+			int num2 = (int)((availableHeight - num) / num / 2f);
+			if (num2 > clients_.Count - currentClient)
+			{
+				num2 = clients_.Count - currentClient;
+			}
+			Table table2 = table.AddTable(0, 2, num2);
+			table2.Width = table.Width;
+			table2.Add(0, 0, "", styleBold);
+			table2.Add(1, 0, "Client's Name", styleBold);
+			table2.Add(2, 0, "Medication", styleBold);
+			table2.Rows[0].Height = 2f * num;
+			for (int i = 0; i < table2.Columns.Count; i++)
+			{
+				table2.GetCell(i, 0).outerBorderWidth = 0.01f;
+				if (i != 3)
+				{
+					table2.Columns[i].AdjustWidthByCell(0, e.Graphics);
+				}
+			}
+			for (int j = 0; j < num2; j++)
+			{
+				List<string> list = clients_[currentClient + j];
+				table2.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
+				string text = list[0];
+				if (text.Length > 26)
+				{
+					text = text.Replace(", ", "\n");
+				}
+				table2.Add(1, j + 1, text, styleTitle + ";align:center");
+				table2.Add(2, j + 1, list[1], styleTitle + ";align:center");
+				table2.Rows[j + 1].Height = num * 2f;
+				for (int k = 0; k < table2.Columns.Count; k++)
+				{
+					table2.GetCell(k, j + 1).outerBorderWidth = 0.01f;
+					if (k != 3)
+					{
+						table2.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
+					}
+				}
+			}
+			table.Print(e.Graphics, ref newRect);
+			if (clients_.Count - currentClient > num2)
+			{
+				currentClient += num2;
+				e.HasMorePages = true;
+			}
+		}
+	}
+}
