@@ -1,0 +1,1 @@
+-- The program's tables (MariaDB). Later parts add the tables their files use.

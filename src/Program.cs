@@ -1,0 +1,16 @@
+using System;
+using System.Windows.Forms;
+
+/// <summary>
+/// The program's start: opens the main window.
+/// </summary>
+public static class Program
+{
+    [STAThread]
+    public static void Main()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        Application.Run(new MainWindow());
+    }
+}
