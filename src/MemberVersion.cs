@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 
-using Sql;
+using static Sql;
 
 public class MemberVersion : IdObject<MemberVersion>
 {

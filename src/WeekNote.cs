@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 
-using Sql = KDC.DBMapper.Oracle;
-using SqlMacros = KDC.DBMapper.OracleMacros;
+using static KDC.DBMapper.Oracle;
+using static KDC.DBMapper.OracleMacros;
 
 public class WeekNote : Sql.IdObject<WeekNote>
 	{

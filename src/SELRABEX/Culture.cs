@@ -2,7 +2,7 @@ namespace SELRABEX
 {
 	using System.Data;
 	using System.Linq;
-	using Sql;
+	using static Sql;
 	using Common;
 
 	/// <summary>

@@ -2,7 +2,7 @@ namespace SELRABEX
 {
 	using System.Collections.Generic;
 
-	using Sql;
+	using static Sql;
 	using Common;
 
 	/// <summary>
