@@ -84,3 +84,61 @@ CREATE TABLE IF NOT EXISTS vicnclaims (
   amount      float NULL,
   daterecord  datetime NULL
 );
+
+-- the employee form: lookup lists (LookupFacade), photos (EmpPicture), expiring credentials (Employee.ExpiredValue)
+CREATE TABLE IF NOT EXISTS lookup_values (
+  id    int unsigned auto_increment primary key,
+  type  int unsigned NOT NULL,
+  value varchar(255) NULL,
+  sort  int NULL
+);
+
+CREATE TABLE IF NOT EXISTS employee_pictures (
+  employee int unsigned primary key,
+  picture  mediumblob NULL
+);
+
+CREATE TABLE IF NOT EXISTS expired_kinds (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS expired_values (
+  id       int unsigned auto_increment primary key,
+  kind     int unsigned NOT NULL,
+  employee int unsigned NOT NULL,
+  date     date NULL,
+  note     varchar(255) NULL
+);
+
+-- the second database `personal` (db/setup.sh makes it): applications, enrolments, the employees' charts
+CREATE TABLE IF NOT EXISTS personal.employees (
+  id          int unsigned auto_increment primary key,
+  app_changed datetime NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.dep_application (
+  id         int unsigned auto_increment primary key,
+  department int unsigned NULL,
+  employee   int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.dep_enroll (
+  id         int unsigned auto_increment primary key,
+  date       date NULL,
+  employee   int unsigned NULL,
+  department int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.chart_types (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.chart_items (
+  id       int unsigned auto_increment primary key,
+  employee int unsigned NOT NULL,
+  type     int unsigned NOT NULL,
+  user     int unsigned NULL,
+  created  datetime NULL
+);

@@ -13,5 +13,7 @@ mysql -uroot <<SQL
 CREATE DATABASE IF NOT EXISTS homecare CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'homecare'@'localhost' IDENTIFIED BY 'homecare';
 GRANT ALL ON homecare.* TO 'homecare'@'localhost';
+CREATE DATABASE IF NOT EXISTS personal CHARACTER SET utf8mb4;
+GRANT ALL ON personal.* TO 'homecare'@'localhost';
 SQL
 mysql -uroot homecare < schema.sql
