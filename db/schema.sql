@@ -84,3 +84,107 @@ CREATE TABLE IF NOT EXISTS vicnclaims (
   amount      float NULL,
   daterecord  datetime NULL
 );
+
+-- Clients, employees, programs and users (Client, Employee, Billing.MedicaidProvider, CommonUserService)
+CREATE TABLE IF NOT EXISTS clients (
+  id           int unsigned auto_increment primary key,
+  LastName     varchar(255) NULL,
+  FirstName    varchar(255) NULL,
+  MidName      varchar(255) NULL,
+  Medicaid     varchar(255) NULL,
+  SSN          varchar(11) NULL,
+  DBirth       date NULL,
+  RealBirthday date NULL,
+  DReferral    date NULL,
+  DContact     date NULL,
+  Doctor       int unsigned NULL,
+  Race         varchar(255) NULL,
+  Marital      varchar(255) NULL,
+  RemoteId     int NULL,
+  CaseManager  int unsigned NULL,
+  phone1       varchar(255) NULL,
+  phone2       varchar(255) NULL
+);
+
+-- a client is active from enrolled up to the day before discharged
+CREATE TABLE IF NOT EXISTS client_enrollments (
+  id         int unsigned auto_increment primary key,
+  client     int unsigned NOT NULL,
+  enrolled   date NOT NULL,
+  discharged date NULL
+);
+
+-- the program (medicaid_providers.id) from date on, with the authorised units a week and their step
+CREATE TABLE IF NOT EXISTS client_programs (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  date    date NOT NULL,
+  program int unsigned NOT NULL,
+  units   int unsigned NULL,
+  unit    int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_addresses (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  kind    varchar(10) NOT NULL,
+  address varchar(255) NULL,
+  room    varchar(255) NULL,
+  city    varchar(255) NULL,
+  state   varchar(255) NULL,
+  zip     varchar(255) NULL,
+  county  varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS case_managers (
+  id        int unsigned auto_increment primary key,
+  name      varchar(255) NULL,
+  phone     varchar(255) NULL,
+  phone_ext varchar(255) NULL,
+  fax       varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS employees (
+  id          int unsigned auto_increment primary key,
+  personal_id int unsigned NULL,
+  LastName    varchar(255) NULL,
+  FirstName   varchar(255) NULL,
+  SSN         varchar(11) NULL,
+  application date NULL,
+  phone1      varchar(255) NULL,
+  phone2      varchar(255) NULL,
+  address     varchar(255) NULL,
+  room        varchar(255) NULL,
+  city        varchar(255) NULL,
+  state       varchar(255) NULL,
+  zip         varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS employee_enrollments (
+  id         int unsigned auto_increment primary key,
+  employee   int unsigned NOT NULL,
+  enrolled   date NOT NULL,
+  discharged date NULL
+);
+
+CREATE TABLE IF NOT EXISTS medicaid_providers (
+  id          int unsigned auto_increment primary key,
+  type        int unsigned NOT NULL DEFAULT 0,
+  name        varchar(255) NULL,
+  alias       varchar(255) NULL,
+  provider_id varchar(255) NULL,
+  city        varchar(255) NULL,
+  address     varchar(255) NULL,
+  phones      varchar(255) NULL,
+  faxes       varchar(255) NULL,
+  hidden      tinyint NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS userlist (
+  id    int unsigned auto_increment primary key,
+  name  varchar(255) NULL,
+  roles varchar(255) NULL
+);
+
+-- the user named by the setting CurrentUser
+INSERT IGNORE INTO userlist (id, name, roles) VALUES (1, 'admin', 'screening');
