@@ -246,3 +246,12 @@ CREATE TABLE IF NOT EXISTS personal.chart_items (
   user     int unsigned NULL,
   created  datetime NULL
 );
+
+-- the employee form's members of the employee row, and the employees' enrollments (personal.dep_enroll) by employee id
+ALTER TABLE employees ADD COLUMN IF NOT EXISTS sex int unsigned NULL, ADD COLUMN IF NOT EXISTS county int unsigned NULL,
+  ADD COLUMN IF NOT EXISTS cultures varchar(255) NULL, ADD COLUMN IF NOT EXISTS sv_visit tinyint NULL,
+  ADD COLUMN IF NOT EXISTS selrabex_visit tinyint NULL, ADD COLUMN IF NOT EXISTS admin_visit tinyint NULL;
+
+CREATE OR REPLACE VIEW employee_enroll AS
+  SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
+  WHERE d.department = 3;

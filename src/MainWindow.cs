@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 
 /// <summary>
@@ -15,8 +16,27 @@ public class MainWindow : Form
         ToolStripMenuItem file = new ToolStripMenuItem("&File");
         file.DropDownItems.Add("E&xit", null, (s, e) => Close());
         menu_.Items.Add(file);
+        ToolStripMenuItem employees = new ToolStripMenuItem("&Employees");
+        employees.DropDownItems.Add("&Employee...", null, (s, e) => OpenEmployee());
+        menu_.Items.Add(employees);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
+    }
+
+    // picks an employee and opens the employee form on it; prior and next go through all employees by name
+    private void OpenEmployee()
+    {
+        Employee.List_t all = new Employee.List_t();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            Employee.LoadList(SqlMacros.QueryCommand("select * from employees", conn), all);
+        all = Employee.NameOrdered(all);
+        Dialog.AskItem ask = new Dialog.AskItem(all.ToArray(), "Id", "FullName");
+        if (ask.ShowDialog(this) != DialogResult.OK || ask.Value == null)
+            return;
+        SELRABEX.UI.EmployeeForm form = new SELRABEX.UI.EmployeeForm();
+        all.ForEach(x => form.AddEmployee(x.Id));
+        form.Show(this);
+        form.LoadEmployee(((Employee)ask.Value).Id);
     }
 
     // the menu later parts add their commands to

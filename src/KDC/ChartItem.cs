@@ -27,7 +27,7 @@ namespace KDC.Persistence.Facade.Personal
         public static List<ChartItem> GetForEmployee(int personalId, IDbConnection conn)
         {
             List<ChartItem> list = new List<ChartItem>();
-            Sql.LoadList(Command("select i.*, t.name as type_name from personal.chart_items i left join personal.chart_types t on t.id = i.type " +
+            Sql.LoadList(DomainQuery.Command("select i.*, t.name as type_name from personal.chart_items i left join personal.chart_types t on t.id = i.type " +
                 "where i.employee = @p0 order by i.id", conn, personalId), list);
             return list;
         }
@@ -37,23 +37,10 @@ namespace KDC.Persistence.Facade.Personal
         {
             string err = "";
             ChartItem item = null;
-            if (Sql.ExecuteOnRow(Command("insert into personal.chart_items(employee,type,user,created) select personal_id, @p0, @p1, now() " +
+            if (Sql.ExecuteOnRow(DomainQuery.Command("insert into personal.chart_items(employee,type,user,created) select personal_id, @p0, @p1, now() " +
                 "from employees where id = @p2", conn, chartTypeId, userId, employeeId), ref err))
-                ChartItem.LoadOne(Command("select * from personal.chart_items where id = last_insert_id()", conn), ref item);
+                ChartItem.LoadOne(DomainQuery.Command("select * from personal.chart_items where id = last_insert_id()", conn), ref item);
             return item;
-        }
-
-        private static IDbCommand Command(string query, IDbConnection conn, params object[] values)
-        {
-            IDbCommand cmd = SqlMacros.QueryCommand(query, conn);
-            for (int i = 0; i < values.Length; i++)
-            {
-                IDbDataParameter p = cmd.CreateParameter();
-                p.ParameterName = "@p" + i;
-                p.Value = values[i];
-                cmd.Parameters.Add(p);
-            }
-            return cmd;
         }
     }
 }

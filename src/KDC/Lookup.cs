@@ -27,19 +27,12 @@ namespace KDC.Persistence.Facade.Cloud.Common
 
     public static class LookupFacade
     {
-        // the values of the list; filter narrows nothing yet (every caller gives null)
+        // the values of the list (every caller gives a null filter: there is nothing to narrow them by)
         public static List<LookupValue> GetValues(LookupType type, object filter)
         {
             List<LookupValue> list = new List<LookupValue>();
             using (IDbConnection conn = DBUtils.OpenConnection)
-            {
-                IDbCommand cmd = SqlMacros.QueryCommand("select * from lookup_values where type = @p0", conn);
-                IDbDataParameter p = cmd.CreateParameter();
-                p.ParameterName = "@p0";
-                p.Value = (int)type;
-                cmd.Parameters.Add(p);
-                Sql.LoadList(cmd, list);
-            }
+                Sql.LoadList(DomainQuery.Command("select * from lookup_values where type = @p0", conn, (int)type), list);
             return list;
         }
     }

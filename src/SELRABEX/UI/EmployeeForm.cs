@@ -10,10 +10,10 @@ using System.Linq;
 using KDC.Persistence.Facade.Cloud.Common;
 using KDC.DomainModel.Cloud.Common;
 using DataModel;
-using CMN = SELRABEX.Common;
+
 
 namespace SELRABEX.UI
-{
+{ using CMN = SELRABEX.Common;
 	public partial class EmployeeForm : Form
 	{
 		private readonly ToolTip tt = new ToolTip ();
