@@ -188,3 +188,14 @@ CREATE TABLE IF NOT EXISTS userlist (
 
 -- the user named by the setting CurrentUser
 INSERT IGNORE INTO userlist (id, name, roles) VALUES (1, 'admin', 'screening');
+
+-- the doctor (clients.Doctor) and location lists the report filter offers
+CREATE TABLE IF NOT EXISTS doctors (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS locations (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 /// <summary>
@@ -15,6 +16,13 @@ public class MainWindow : Form
         ToolStripMenuItem file = new ToolStripMenuItem("&File");
         file.DropDownItems.Add("E&xit", null, (s, e) => Close());
         menu_.Items.Add(file);
+        // every report of the program, run through the report dialog
+        ToolStripMenuItem reports = new ToolStripMenuItem("&Reports");
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(PrintReport)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        menu_.Items.Add(reports);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
     }

@@ -110,15 +110,27 @@ public class Sql
             return true;
         }
 
-        // inserts a record without an id, updates one that has it
+        // inserts a record without an id, updates one that has it; a record with a history type
+        // also writes its history row
         public bool DBSave(IDbConnection conn, IDbTransaction tran, ref string err)
         {
+            bool ok;
             if (RowId > 0)
-                return UpdateValues(DBTable(), RowId, conn, tran, ref err);
-            long newId = 0;
-            bool ok = InsertValues(DBTable(), conn, tran, ref newId, ref err);
-            if (ok)
-                RowId = (uint)newId;
+                ok = UpdateValues(DBTable(), RowId, conn, tran, ref err);
+            else
+            {
+                long newId = 0;
+                ok = InsertValues(DBTable(), conn, tran, ref newId, ref err);
+                if (ok)
+                    RowId = (uint)newId;
+            }
+            if (ok && GetHistoryType() > 0)
+            {
+                string text = string.Join("; ", values_.Select(kv => kv.Key + "=" + SqlMacros.SqlValue(kv.Value)));
+                var h = new SELRABEX.Entities.Persistence.HistoryRecord(RowId, GetHistoryType(), text,
+                    (uint)KDC.Persistence.Facade.Common.CommonUserService.Current.UserId, GetHistoryRefValue());
+                ok = Record.Execute(SqlMacros.QueryCommand(h.DBInsertQuery, conn, tran), ref err) > 0;
+            }
             return ok;
         }
         // sets one column and writes it alone

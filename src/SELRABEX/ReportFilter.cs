@@ -4,7 +4,7 @@ namespace SELRABEX
 	using System.Windows.Forms;
 	using System.Collections.Generic;
 
-	using Sql;
+	using static Sql;
 	using Common;
 	using DataModel;
 
@@ -185,6 +185,12 @@ namespace SELRABEX
 			programs_ = ProgramDepend.Several;
 		}
 
+		public void SetProgramsDepend(CheckedListBox programs)
+		{
+			SeveralPrograms_ = programs;
+			programs_ = ProgramDepend.Several;
+		}
+
 		public void SetProgramsDepend(ComboBox program)
 		{
 			ProgramSingle_combo = program;
@@ -269,8 +275,6 @@ namespace SELRABEX
 			get
 			{
 				List<uint> rslt = new List<uint>();
-				// SeveralPrograms_ is never assigned in this class, so this returns an empty list
-				// unless set elsewhere.
 				if (SeveralPrograms_ != null)
 				{
 					foreach (Billing.MedicaidProvider p in SeveralPrograms_.CheckedItems)

@@ -1,0 +1,122 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+
+/// <summary>
+/// Runs a report: holds the filter's controls (day, month, from/to, doctor, location, programs,
+/// clients), loads the report's data and shows its pages in a preview, or exports it.
+/// </summary>
+public class ReportDialog : Form
+{
+    public ReportDialog(PrintReport report)
+    {
+        report_ = report;
+        Text = report.Name;
+        Width = 460;
+        Height = 560;
+        SELRABEX.ReportFilter f = report.Filter;
+        DateTimePicker month = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "MMMM yyyy" };
+        f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Month, Add("Month", month));
+        f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Day, Add("Day", new DateTimePicker()));
+        f.SetTimeDepend(Add("From", new DateTimePicker { Value = DateTime.Today.AddMonths(-1) }), Add("To", new DateTimePicker()));
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        {
+            f.SetDoctorDepend(Add("Doctor", Lookup("doctors", conn)));
+            f.SetLocationDepend(Add("Location", Lookup("locations", conn)));
+        }
+        CheckedListBox programs = Add("Programs", new CheckedListBox { Height = 90, CheckOnClick = true, DisplayMember = "Name" });
+        programs.Items.AddRange(Billing.MedicaidProvider.All.ToArray());
+        f.SetProgramsDepend(programs);
+        ListBox clients = Add("Clients", new ListBox { Height = 90, DisplayMember = "FullName" });
+        f.SetClientDepend(clients);
+        Button choose = Add("", new Button { Text = "Choose clients..." });
+        choose.Click += (s, e) =>
+        {
+            var active = Client.NameOrdered(Client.ActiveClients(DateTime.Today)).ToDictionary(c => c.FullName + " #" + c.Id);
+            Utils.Dialog.AskItemList ask = new Utils.Dialog.AskItemList(active.Keys.ToArray());
+            if (ask.ShowDialog(this) == DialogResult.OK)
+            {
+                clients.Items.Clear();
+                clients.Items.AddRange(ask.Values.Select(v => (object)active[(string)v]).ToArray());
+            }
+        };
+        Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+        Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+        FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
+        buttons.Controls.AddRange(new Control[] { cancel, ok });
+        Controls.Add(layout_);
+        Controls.Add(buttons);
+        AcceptButton = ok;
+        CancelButton = cancel;
+    }
+
+    /// <summary>
+    /// Asks for the filter; on OK loads the data and shows the pages (or exports).
+    /// </summary>
+    public static void Run(IWin32Window owner, PrintReport report)
+    {
+        using (ReportDialog dlg = new ReportDialog(report))
+        {
+            if (dlg.ShowDialog(owner) != DialogResult.OK)
+                return;
+        }
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        {
+            if (!report.PreloadData(conn))
+            {
+                MessageBox.Show(owner, "The report's data could not be loaded.", report.Name);
+                return;
+            }
+        }
+        if (report.ExternalExport)
+            report.Export();
+        else
+            using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = report.Document, Width = 900, Height = 700 })
+                preview.ShowDialog(owner);
+    }
+
+    /// <summary>
+    /// Builds a Tool3 document's pages and shows them, one printed page each.
+    /// </summary>
+    public static void Run(IWin32Window owner, Common.Report.Tool3.Document doc)
+    {
+        doc.Create();
+        System.Drawing.Printing.PrintDocument pd = new System.Drawing.Printing.PrintDocument { DocumentName = doc.Name };
+        pd.DefaultPageSettings.Landscape = doc.Landscape;
+        pd.QueryPageSettings += (s, e) => e.PageSettings.Landscape = doc.Landscape;
+        int next = 0;
+        pd.BeginPrint += (s, e) => next = 0;
+        pd.PrintPage += (s, e) =>
+        {
+            if (next < doc.Pages.Count)
+                doc.Pages[next++].PrintPage(e.Graphics).Print(e.Graphics);
+            e.HasMorePages = next < doc.Pages.Count;
+        };
+        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = pd, Width = 900, Height = 700 })
+            preview.ShowDialog(owner);
+    }
+
+    private T Add<T>(string label, T control) where T : Control
+    {
+        control.Width = 260;
+        layout_.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
+        layout_.Controls.Add(control);
+        return control;
+    }
+
+    // a picker of an id/name list; the first row is chosen
+    private static ComboBox Lookup(string table, IDbConnection conn)
+    {
+        ComboBox box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name" };
+        DataModel.DictItem.List_t items = new DataModel.DictItem.List_t();
+        DataModel.DictItem.LoadList(SqlMacros.QueryCommand("select id, name from " + table + " order by name", conn, null), items);
+        box.Items.AddRange(items.ToArray());
+        if (box.Items.Count > 0)
+            box.SelectedIndex = 0;
+        return box;
+    }
+
+    private readonly PrintReport report_;
+    private readonly TableLayoutPanel layout_ = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
+}
