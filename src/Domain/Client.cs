@@ -9,7 +9,7 @@ using KDC.Persistence.Facade.Common.Services;
 /// A client of the agency. Enrolment periods (client_enrollments) and programs (client_programs)
 /// are dated rows: a client is active from the enrolment day up to the day before the discharge.
 /// </summary>
-public class Client : Sql.IdObject<Client>, ILocalClient
+public partial class Client : Sql.IdObject<Client>, ILocalClient
 {
     /// <summary>
     /// Marker of the items kept in a client's profile.

@@ -7,7 +7,7 @@ using System.Linq;
 /// An employee of the agency; active from the enrolment day up to the day before the discharge
 /// (employee_enrollments).
 /// </summary>
-public class Employee : Sql.IdObject<Employee>
+public partial class Employee : Sql.IdObject<Employee>
 {
     private static Dictionary<uint, Employee> cache_ = new Dictionary<uint, Employee>();
     private Profile profile_;
