@@ -189,6 +189,17 @@ CREATE TABLE IF NOT EXISTS userlist (
 -- the user named by the setting CurrentUser
 INSERT IGNORE INTO userlist (id, name, roles) VALUES (1, 'admin', 'screening');
 
+-- the doctor (clients.Doctor) and location lists the report filter offers
+CREATE TABLE IF NOT EXISTS doctors (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS locations (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
 -- the employee form: lookup lists (LookupFacade), photos (EmpPicture), expiring credentials (Employee.ExpiredValue)
 CREATE TABLE IF NOT EXISTS lookup_values (
   id    int unsigned auto_increment primary key,

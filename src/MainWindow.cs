@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 
 /// <summary>
@@ -19,6 +20,13 @@ public class MainWindow : Form
         ToolStripMenuItem employees = new ToolStripMenuItem("&Employees");
         employees.DropDownItems.Add("&Employee...", null, (s, e) => OpenEmployee());
         menu_.Items.Add(employees);
+        // every report of the program, run through the report dialog
+        ToolStripMenuItem reports = new ToolStripMenuItem("&Reports");
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(PrintReport)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        menu_.Items.Add(reports);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
     }
