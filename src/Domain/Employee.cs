@@ -73,6 +73,11 @@ public partial class Employee : Sql.IdObject<Employee>
     /// </summary>
     public bool UpdateMember(IDbConnection conn, IDbTransaction tran, string member, object value, ref string err)
     {
-        return DBUpdate(conn, tran, member, value, ref err);
+        // a refused update leaves the member as it was
+        object old = get(member);
+        bool ok = DBUpdate(conn, tran, member, value, ref err);
+        if (!ok)
+            set(member, old);
+        return ok;
     }
 }

@@ -72,11 +72,14 @@ public class Record
         return null;
     }
 
-    // Reads every column of the current row.
+    // Reads every column of the current row; a date or date-time column reads as a DTime.
     protected void ReadValues(IDataReader r)
     {
         for (int i = 0; i < r.FieldCount; ++i)
-            set(r.GetName(i), r.IsDBNull(i) ? null : r.GetValue(i));
+        {
+            object v = r.IsDBNull(i) ? null : r.GetValue(i);
+            set(r.GetName(i), v is DateTime ? new DTime((DateTime)v) : v);
+        }
     }
 
     // The value as a command parameter takes: a DTime as its DateTime, an enum as its number.
