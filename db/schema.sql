@@ -84,3 +84,15 @@ CREATE TABLE IF NOT EXISTS vicnclaims (
   amount      float NULL,
   daterecord  datetime NULL
 );
+
+-- lookup lists edited from the Dictionaries menu (doctors for the PCP picker, locations)
+CREATE TABLE IF NOT EXISTS doctors (
+  id    int unsigned auto_increment primary key,
+  name  varchar(255) NULL,
+  phone varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS locations (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);

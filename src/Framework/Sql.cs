@@ -222,6 +222,15 @@ public class Sql
     {
         return Record.Execute(cmd, ref err);
     }
+    // the columns of the reader that the format lists, in the reader's order
+    public static List<string> FieldList(IDataReader r, DataModel.TableFormat format)
+    {
+        List<string> list = new List<string>();
+        for (int i = 0; i < r.FieldCount; ++i)
+            if (format.HasField(r.GetName(i)))
+                list.Add(r.GetName(i));
+        return list;
+    }
     public static void copy(Dictionary<string, object> from, Dictionary<string, object> to, string[] except = null)
     {
         foreach (KeyValuePair<string, object> kv in from)

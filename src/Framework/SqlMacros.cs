@@ -46,6 +46,12 @@ public class SqlMacros
         return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
+    // a value typed into a field of an edited table: empty text is null unless the field is not-null
+    public static string SqlValue(object value, string field, DataModel.TableFormat format)
+    {
+        return value as string == "" && !format.IsNotNull(field) ? "null" : SqlValue(value);
+    }
+
     // INSERT text of the values but the excluded fields (names separated by spaces or commas)
     public static string InsertQuery(string table, Dictionary<string, object> values, string excludedFields)
     {
