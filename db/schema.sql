@@ -181,9 +181,10 @@ CREATE TABLE IF NOT EXISTS medicaid_providers (
 );
 
 CREATE TABLE IF NOT EXISTS userlist (
-  id    int unsigned auto_increment primary key,
-  name  varchar(255) NULL,
-  roles varchar(255) NULL
+  id       int unsigned auto_increment primary key,
+  name     varchar(255) NULL,
+  roles    varchar(255) NULL,
+  password varchar(255) NULL  -- Base64 of the SHA-256, set from the Users dictionary
 );
 
 -- the user named by the setting CurrentUser
@@ -191,8 +192,9 @@ INSERT IGNORE INTO userlist (id, name, roles) VALUES (1, 'admin', 'screening');
 
 -- the doctor (clients.Doctor) and location lists the report filter offers
 CREATE TABLE IF NOT EXISTS doctors (
-  id   int unsigned auto_increment primary key,
-  name varchar(255) NULL
+  id    int unsigned auto_increment primary key,
+  name  varchar(255) NULL,
+  phone varchar(255) NULL
 );
 
 CREATE TABLE IF NOT EXISTS locations (

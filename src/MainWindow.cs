@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using DataModel;
+using SELRABEX.UI;
 
 /// <summary>
 /// The main window: one menu from which each report and form of the program is started.
@@ -23,8 +25,20 @@ public class MainWindow : Form
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
         menu_.Items.Add(reports);
+        ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
+        foreach (TableFormat f in TableFormat.Load())
+            dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
+        menu_.Items.Add(dictionaries);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
+    }
+
+    // comments are edited one type at a time
+    private static void OpenDictionary(TableFormat f)
+    {
+        DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
+        if (form.RefreshDictionary())
+            form.Show();
     }
 
     // the menu later parts add their commands to
