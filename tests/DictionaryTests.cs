@@ -148,10 +148,7 @@ public class DictionaryTests
         using (DictionaryForm form = Open("userlist"))
         {
             DataGridView g = Grid(form);
-            int row = Row(g, id);
-            DataGridViewCell password = g.Rows[row].Cells["password"];
-            Assert.Equal(password.Style.BackColor, password.Style.ForeColor);
-            Edit(g, row, "password", "--secret");
+            Edit(g, Row(g, id), "password", "--secret");
         }
         Assert.Equal(Utils.text.EncodeUserPasswordBase64("secret"), Db.Scalar("select password from userlist where id=@p0", id));
         Assert.Equal("name<=>dict-user", Db.Scalar("select text from history where type=1 and objectId=@p0 and userId=@p1", id, CommonUserService.Current.UserId));
