@@ -172,8 +172,11 @@ public class DictionaryTests
             Assert.True(g.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).All(r => Convert.ToInt32(r.Cells["type"].Value) == 2));
 
             int row = g.NewRowIndex;
+            Db.Exec("delete from comments where text = 'dict new note'");
+            Edit(g, row, "text", "");
             Edit(g, row, "text", "dict new note");
             Assert.Equal(2, g.Rows[row].Cells["type"].Value);
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("select type from comments where text = 'dict new note'")));
         }
     }
 }

@@ -148,7 +148,7 @@ namespace SELRABEX.UI
             string res = "";
             try
             {
-                res = value as string;
+                res = Convert.ToString(value);
                 if (format_.ContainFieldLabel(name, "SHA256") && res.StartsWith("--"))
                 {
                     res = res.Substring(2);
