@@ -268,3 +268,35 @@ ALTER TABLE employees ADD COLUMN IF NOT EXISTS sex int unsigned NULL, ADD COLUMN
 CREATE OR REPLACE VIEW employee_enroll AS
   SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
   WHERE d.department = 3;
+
+-- notes on a client and a date: printed on the attendance reports (report_notes), the clients' feedback (client_notes)
+CREATE TABLE IF NOT EXISTS report_notes (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  text   text NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_notes (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  text   text NULL
+);
+
+-- a client's weekly service plans, in force from date to dateto (open when null), and their lines:
+-- a service code, its units a day, and the plan of seven characters, Sunday first, 'H' on a service day
+CREATE TABLE IF NOT EXISTS client_schedules (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  dateto date NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_schedule_lines (
+  id       int unsigned auto_increment primary key,
+  schedule int unsigned NOT NULL,
+  code     varchar(32) NULL,
+  len      int unsigned NULL,
+  plan     char(7) NULL
+);

@@ -6,6 +6,9 @@ namespace Common.Report.Tool3
 	/// <summary>A paged document; a report builds its pages in Create.</summary>
 	public abstract class Document
 	{
+		/// <summary>A row of a document's query (the database row, not the report element).</summary>
+		public class Item : DBObject { }
+
 		public virtual string Name
 		{
 			get { return name_; }
