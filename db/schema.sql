@@ -268,3 +268,18 @@ ALTER TABLE employees ADD COLUMN IF NOT EXISTS sex int unsigned NULL, ADD COLUMN
 CREATE OR REPLACE VIEW employee_enroll AS
   SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
   WHERE d.department = 3;
+
+CREATE TABLE IF NOT EXISTS billing__refferals (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+-- one screening per SSN (written 123-45-6789)
+CREATE TABLE IF NOT EXISTS billing__screeningforms (
+  id        int unsigned auto_increment primary key,
+  lastname  varchar(255) NULL,
+  firstname varchar(255) NULL,
+  ssn       varchar(11) NULL,
+  refferal  int unsigned NULL,
+  username  varchar(255) NULL
+);

@@ -33,6 +33,9 @@ public class MainWindow : Form
         foreach (TableFormat f in TableFormat.Load())
             dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
         menu_.Items.Add(dictionaries);
+        ToolStripMenuItem billing = new ToolStripMenuItem("&Billing");
+        billing.DropDownItems.Add("&Screening...", null, (s, e) => Screening());
+        menu_.Items.Add(billing);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
     }
@@ -59,6 +62,16 @@ public class MainWindow : Form
         DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
         if (form.RefreshDictionary())
             form.Show();
+    }
+
+    // the screening of a client chosen from the active ones; ScreeningForm refuses a user without the role
+    private void Screening()
+    {
+        Dialog.AskItem ask = new Dialog.AskItem(Client.NameOrdered(Client.ActiveClients()).ToArray(), "Id", "FullName");
+        Client c = ask.ShowDialog(this) == DialogResult.OK ? ask.Value as Client : null;
+        if (c != null && !Ref.ScreeningForm.Open(CMN.Adapt.Open, c.FirstName, c.LastName, c.SSNReport)
+            && !KDC.Persistence.Facade.Common.CommonUserService.Current.HasRole("screening"))
+            MessageBox.Show(this, "Screening needs the \"screening\" role.", Text);
     }
 
     // the menu later parts add their commands to

@@ -27,7 +27,6 @@ namespace TELBELIA.Report.Source { }
 namespace UTILS { }
 // imported before the files that fill them are in the build
 namespace Common { }
-namespace Ref { }
 namespace SELRABEX.Cloud { }
 namespace SELRABEX.Common { }
 namespace TELBELIA.Persistence.Facade.Cloud.Common { }
