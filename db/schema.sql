@@ -84,3 +84,81 @@ CREATE TABLE IF NOT EXISTS vicnclaims (
   amount      float NULL,
   daterecord  datetime NULL
 );
+
+-- visits: start keeps the time of day on 0001-01-01, step is Common.StepType.Type, len the units,
+-- status 0 None 1 Planned 2 Visited 3 Billable 4 Cancelled (5 Volonteer for PCS)
+CREATE TABLE IF NOT EXISTS rn_visits (
+  id             int unsigned auto_increment primary key,
+  client         int unsigned NULL,
+  employee       int unsigned NULL,
+  cosignemployee int unsigned NULL,
+  date           date NULL,
+  start          datetime NULL,
+  step           int unsigned NULL,
+  len            int unsigned NULL,
+  status         int unsigned NULL,
+  adm            int unsigned NULL,
+  warning        int unsigned NULL,
+  creason        int unsigned NULL,
+  letter         int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS selrabex_visits (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NULL,
+  employee    int unsigned NULL,
+  date        date NULL,
+  start       datetime NULL,
+  step        int unsigned NULL,
+  len         int unsigned NULL,
+  status      int unsigned NULL,
+  warning     int unsigned NULL,
+  billingrate float NULL,
+  code        varchar(255) NULL,
+  subType     int NULL,
+  letter      int unsigned NULL,
+  creason     int unsigned NULL
+);
+
+-- days of a client a user changed by hand: the schedule copy leaves them alone
+CREATE TABLE IF NOT EXISTS visits_custom (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NULL,
+  date   date NULL,
+  userId int unsigned NULL
+);
+
+-- office work of employees
+CREATE TABLE IF NOT EXISTS emp_visits (
+  id       int unsigned auto_increment primary key,
+  employee int unsigned NULL,
+  date     date NULL,
+  start    datetime NULL,
+  step     int unsigned NULL,
+  len      int unsigned NULL,
+  status   int unsigned NULL
+);
+
+-- documents attached to RN visits
+CREATE TABLE IF NOT EXISTS secured_docs (
+  id      int unsigned auto_increment primary key,
+  rnvisit int unsigned NOT NULL,
+  name    varchar(255) NULL
+);
+
+-- adult day health attendance by remote client id
+CREATE TABLE IF NOT EXISTS pcs_adh_info (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL
+);
+
+-- the billing unit (KDC.DomainModel.Cloud.Common.PCSUnitType) of a Medicaid number under a provider
+-- type, from date on
+CREATE TABLE IF NOT EXISTS client_billing_info (
+  id            int unsigned auto_increment primary key,
+  medicaid      varchar(255) NOT NULL,
+  provider_type int unsigned NOT NULL,
+  date          date NOT NULL,
+  unit_type     int unsigned NOT NULL
+);
