@@ -1,5 +1,9 @@
 using System;
+using System.Data;
+using System.Linq;
 using System.Windows.Forms;
+using DataModel;
+using SELRABEX.UI;
 
 /// <summary>
 /// The main window: one menu from which each report and form of the program is started.
@@ -15,8 +19,46 @@ public class MainWindow : Form
         ToolStripMenuItem file = new ToolStripMenuItem("&File");
         file.DropDownItems.Add("E&xit", null, (s, e) => Close());
         menu_.Items.Add(file);
+        ToolStripMenuItem employees = new ToolStripMenuItem("&Employees");
+        employees.DropDownItems.Add("&Employee...", null, (s, e) => OpenEmployee());
+        menu_.Items.Add(employees);
+        // every report of the program, run through the report dialog
+        ToolStripMenuItem reports = new ToolStripMenuItem("&Reports");
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(PrintReport)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
+        foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
+            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        menu_.Items.Add(reports);
+        ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
+        foreach (TableFormat f in TableFormat.Load())
+            dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
+        menu_.Items.Add(dictionaries);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
+    }
+
+    // picks an employee and opens the employee form on it; prior and next go through all employees by name
+    private void OpenEmployee()
+    {
+        Employee.List_t all = new Employee.List_t();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            Employee.LoadList(SqlMacros.QueryCommand("select * from employees", conn), all);
+        all = Employee.NameOrdered(all);
+        Dialog.AskItem ask = new Dialog.AskItem(all.ToArray(), "Id", "FullName");
+        if (ask.ShowDialog(this) != DialogResult.OK || ask.Value == null)
+            return;
+        SELRABEX.UI.EmployeeForm form = new SELRABEX.UI.EmployeeForm();
+        all.ForEach(x => form.AddEmployee(x.Id));
+        form.Show(this);
+        form.LoadEmployee(((Employee)ask.Value).Id);
+    }
+
+    // comments are edited one type at a time
+    private static void OpenDictionary(TableFormat f)
+    {
+        DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
+        if (form.RefreshDictionary())
+            form.Show();
     }
 
     // the menu later parts add their commands to
