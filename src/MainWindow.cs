@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -33,6 +34,9 @@ public class MainWindow : Form
         foreach (TableFormat f in TableFormat.Load())
             dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
         menu_.Items.Add(dictionaries);
+        ToolStripMenuItem visits = new ToolStripMenuItem("&Visits");
+        visits.DropDownItems.Add("&Missing RN visits...", null, (s, e) => PlanMissingRNVisits());
+        menu_.Items.Add(visits);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
     }
@@ -59,6 +63,31 @@ public class MainWindow : Form
         DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
         if (form.RefreshDictionary())
             form.Show();
+    }
+
+    // asks for a month and lists the RN visits the active clients miss in it, to plan them
+    private void PlanMissingRNVisits()
+    {
+        using (Utils.Dialog.AskDate ask = new Utils.Dialog.AskDate { Text = "Month" })
+        {
+            if (ask.ShowDialog(this) != DialogResult.OK)
+                return;
+            DateTime month = new DateTime(ask.Date.Value.Year, ask.Date.Value.Month, 1);
+            List<Client> clients = Client.NameOrdered(Client.ActiveClients(month, month.AddMonths(1).AddDays(-1)));
+            using (SELRABEX.RNMissingVisitsForm form = new SELRABEX.RNMissingVisitsForm(month, MissingRNVisits(month, clients), clients))
+                form.ShowDialog(this);
+        }
+    }
+
+    // the projected visit of each client that falls in the month, by client and month
+    public static Dictionary<uint, Dictionary<DateTime, RNVisit>> MissingRNVisits(DateTime month, List<Client> clients)
+    {
+        Dictionary<uint, Dictionary<DateTime, RNVisit>> missing = new Dictionary<uint, Dictionary<DateTime, RNVisit>>();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            foreach (RNVisit.RNPlanInfo info in RNVisit.RNPlanInfo.LoadPlanInfoList(conn, month, month.AddMonths(1).AddDays(-1), clients.Select(c => (int)c.Id).ToList()))
+                if (info.MissingVisit != null && info.Missing.Value.Year == month.Year && info.Missing.Value.Month == month.Month && !missing.ContainsKey(info.Visit.ClientId))
+                    missing[info.Visit.ClientId] = new Dictionary<DateTime, RNVisit> { { month, info.MissingVisit } };
+        return missing;
     }
 
     // the menu later parts add their commands to

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using CMN.DB;
 using RegDoc;
-using Sql;
+using static Sql;
 
 using TELBELIA.DomainModel.Cloud.PCS;
 using TELBELIA.Persistence;

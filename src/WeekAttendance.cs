@@ -7,14 +7,15 @@ using TELBELIA.Persistence;
 using TELBELIA.Persistence.Facade.Cloud.Common;
 using TELBELIA.Persistence.Predicates;
 using TELBELIA.DomainModel.Cloud.Common;
+using KDC.DomainModel.Cloud.Common;
 using TELBELIA.Framework;
 using TELBELIA.PersistenceDomain;
 using SELRABEX;
 using SELRABEX.Cloud;
 using SELRABEX.Common;
 
-using CMN=CMNDocument;
-using Sql = DBMapper.SQL;
+using CMNDocument;
+using static DBMapper.SQL;
 
 
 using Billing;

@@ -28,6 +28,3 @@ namespace UTILS { }
 // imported before the files that fill them are in the build
 namespace Common { }
 namespace Ref { }
-namespace SELRABEX.Cloud { }
-namespace SELRABEX.Common { }
-namespace TELBELIA.Persistence.Facade.Cloud.Common { }

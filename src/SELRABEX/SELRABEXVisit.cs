@@ -6,7 +6,7 @@ namespace SELRABEX
 	using System.Drawing;
 	using System.Linq;
 
-	using Sql;
+	using static Sql;
 	using Common;
 	using KDC.DomainModel.Cloud.Common;
 
@@ -297,7 +297,7 @@ namespace SELRABEX
 
 						var uvMedicaidPrograms = Billing.MedicaidProvider.FindByDBId(c.Program(dt));
 
-						var unitType = global::KDC.Persistence.Facade.Cloud.Common.ClientBillingInfoFacade.GetUnitType(c.Medicaid, dt, uvMedicaidPrograms?.ProviderType ?? default(global::KDC.DomainModel.Billing.MedicaidProviderType));
+						var unitType = global::KDC.Persistence.Facade.Cloud.Common.ClientBillingInfoFacade.GetUnitType(c.Medicaid, dt, uvMedicaidPrograms?.ProviderType ?? default(global::TELBELIA.DomainModel.Billing.MedicaidProviderType));
 
 						foreach (SELRABEXVisit vin in template.Generate(dt, c.Id, unitType))
 						{

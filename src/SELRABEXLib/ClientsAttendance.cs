@@ -1,4 +1,5 @@
 using System;
+using SELRABEX;
 using System.Data;
 using System.Collections.Generic;
 
