@@ -7,7 +7,7 @@ using DataModel;
 using KDC.DomainModel.Cloud.Common;
 using KDC.Persistence.Facade.Common.Services;
 using RepTable;
-using Sql;
+using static Sql;
 using Utils;
 using Common.Report.Tool3;
 using Utils.Dialog;

@@ -5,7 +5,7 @@ using System.Drawing.Printing;
 using DataModel;
 using KDC.Persistence.Facade.Common.Services;
 using RepTable;
-using Sql;
+using static Sql;
 using Utils;
 using Utils.Dialog;
 
