@@ -53,10 +53,10 @@ public class ClientReportsTests
     public void ClientsByCountyGroupsPagesByCountyAndContinuesAfterFifty()
     {
         for (uint i = 0; i < 51; i++)
-            Seed.Client(9731 + i, "Many" + i.ToString("00"), "Ann", "Camden", "Reports7 Many", phone: "555-01" + i.ToString("00"));
-        Seed.Client(9782, "Few", "Fay", "Trenton", "Reports7 Few");
-        Seed.Client(9783, "Nowhere", "Ned", "Newark", null);
-        Seed.Client(9784, "Gone", "Gus", "Trenton", "Reports7 Few", discharged: "2021-01-01");
+            Seed.Client(9800 + i, "Many" + i.ToString("00"), "Ann", "Camden", "Reports7 Many", phone: "555-01" + i.ToString("00"));
+        Seed.Client(9851, "Few", "Fay", "Trenton", "Reports7 Few");
+        Seed.Client(9852, "Nowhere", "Ned", "Newark", null);
+        Seed.Client(9853, "Gone", "Gus", "Trenton", "Reports7 Few", discharged: "2021-01-01");
         ClientsByCounty report = new ClientsByCounty();
         Load(report);
 
