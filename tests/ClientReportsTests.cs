@@ -72,7 +72,9 @@ public class ClientReportsTests
 
         Table few = pages[groups("Reports7 Few").Single()].Table;
         Assert.Equal(new[] { "Few, Fay" }, Enumerable.Range(1, few.Rows.Count - 1).Select(r => Text(few, 1, r)));
-        Assert.Contains(groups("No County").SelectMany(p => Enumerable.Range(0, pages[p].Table.Rows.Count).Select(r => Text(pages[p].Table, 1, r))), n => n == "Nowhere, Ned");
+        // the client without a county is in the group begun by the last heading before its page
+        int ned = Enumerable.Range(0, pages.Count).Single(p => Enumerable.Range(0, pages[p].Table.Rows.Count).Any(r => Text(pages[p].Table, 1, r) == "Nowhere, Ned"));
+        Assert.Equal("Clients in County: No County", Enumerable.Range(0, ned + 1).Select(p => Text(pages[p].Table, 0, 0)).Last(h => h.StartsWith("Clients in County: ")));
         Assert.Equal(pages.Count, Print(report));
     }
 
