@@ -38,6 +38,7 @@ public class MainWindow : Form
         visits.DropDownItems.Add("&Missing RN visits...", null, (s, e) => PlanMissingRNVisits());
         menu_.Items.Add(visits);
         ToolStripMenuItem billing = new ToolStripMenuItem("&Billing");
+        billing.DropDownItems.Add("&Units statistics", null, (s, e) => new SELRABEX.UnitsReportForm().Show(this));
         billing.DropDownItems.Add("&Screening...", null, (s, e) => Screening());
         menu_.Items.Add(billing);
         MainMenuStrip = menu_;
