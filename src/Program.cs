@@ -11,6 +11,8 @@ public static class Program
     {
         // the program's files (settings, layouts) lie beside it
         Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        // an error in a command is shown and the program goes on, as .NET's own error dialog lets it
+        Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
         Application.Run(new MainWindow());
