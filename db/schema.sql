@@ -211,3 +211,30 @@ CREATE TABLE IF NOT EXISTS client_contacts (
   work_phone varchar(255) NULL,
   address    varchar(255) NULL
 );
+
+-- a client's ICD records: the codes written on one date make one record
+CREATE TABLE IF NOT EXISTS client_icd_codes (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NOT NULL,
+  date        date NOT NULL,
+  code        varchar(20) NULL,
+  description varchar(255) NULL
+);
+
+-- a client's medication lists: the lines written on one date make one list
+CREATE TABLE IF NOT EXISTS client_medications (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  name   varchar(255) NULL,
+  dose   varchar(255) NULL
+);
+
+-- emergency-room visits, by the client's RemoteId
+CREATE TABLE IF NOT EXISTS client_emergency_rooms (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL,
+  hospital      varchar(255) NULL,
+  note          varchar(255) NULL
+);

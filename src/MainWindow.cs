@@ -22,6 +22,9 @@ public class MainWindow : Form
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        // the birthday list in its two sorts
+        foreach (bool byDate in new[] { true, false })
+            reports.DropDownItems.Add(new Reports.ClientsBirthdays(byDate).Name, null, (s, e) => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
         menu_.Items.Add(reports);
         MainMenuStrip = menu_;
         Controls.Add(menu_);

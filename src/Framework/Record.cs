@@ -72,11 +72,11 @@ public class Record
         return null;
     }
 
-    // Reads every column of the current row.
+    // Reads every column of the current row; dates are kept as DTime (`get("date") as DTime`).
     protected void ReadValues(IDataReader r)
     {
         for (int i = 0; i < r.FieldCount; ++i)
-            set(r.GetName(i), r.IsDBNull(i) ? null : r.GetValue(i));
+            set(r.GetName(i), r.IsDBNull(i) ? null : r.GetValue(i) is DateTime d ? new DTime(d) : r.GetValue(i));
     }
 
     // The value as a command parameter takes: a DTime as its DateTime, an enum as its number.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using Sql;
+using static Sql;
 using System.Drawing.Printing;
 using Common;
 using CMN;

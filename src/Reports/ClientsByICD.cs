@@ -7,7 +7,7 @@ using KDC.DomainModel;
 using KDC.DomainModel.Common;
 using KDC.Persistence.Facade.Cloud.Common;
 using RepTable;
-using Sql;
+using static Sql;
 using Utils;
 using Utils.Dialog;
 

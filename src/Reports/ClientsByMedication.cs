@@ -7,7 +7,7 @@ using KDC.DomainModel;
 using KDC.DomainModel.Cloud.Common;
 using KDC.Persistence.Facade.Common.Services;
 using RepTable;
-using Sql;
+using static Sql;
 using Utils;
 using Utils.Dialog;
 
