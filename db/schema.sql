@@ -181,9 +181,10 @@ CREATE TABLE IF NOT EXISTS medicaid_providers (
 );
 
 CREATE TABLE IF NOT EXISTS userlist (
-  id    int unsigned auto_increment primary key,
-  name  varchar(255) NULL,
-  roles varchar(255) NULL
+  id       int unsigned auto_increment primary key,
+  name     varchar(255) NULL,
+  roles    varchar(255) NULL,
+  password varchar(255) NULL  -- Base64 of the SHA-256, set from the Users dictionary
 );
 
 -- the user named by the setting CurrentUser
@@ -191,13 +192,159 @@ INSERT IGNORE INTO userlist (id, name, roles) VALUES (1, 'admin', 'screening');
 
 -- the doctor (clients.Doctor) and location lists the report filter offers
 CREATE TABLE IF NOT EXISTS doctors (
-  id   int unsigned auto_increment primary key,
-  name varchar(255) NULL
+  id    int unsigned auto_increment primary key,
+  name  varchar(255) NULL,
+  phone varchar(255) NULL
 );
 
 CREATE TABLE IF NOT EXISTS locations (
   id   int unsigned auto_increment primary key,
   name varchar(255) NULL
+);
+
+-- the employee form: lookup lists (LookupFacade), photos (EmpPicture), expiring credentials (Employee.ExpiredValue)
+CREATE TABLE IF NOT EXISTS lookup_values (
+  id    int unsigned auto_increment primary key,
+  type  int unsigned NOT NULL,
+  value varchar(255) NULL,
+  sort  int NULL
+);
+
+CREATE TABLE IF NOT EXISTS employee_pictures (
+  employee int unsigned primary key,
+  picture  mediumblob NULL
+);
+
+CREATE TABLE IF NOT EXISTS expired_kinds (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS expired_values (
+  id       int unsigned auto_increment primary key,
+  kind     int unsigned NOT NULL,
+  employee int unsigned NOT NULL,
+  date     date NULL,
+  note     varchar(255) NULL
+);
+
+-- the second database `personal` (db/setup.sh makes it): applications, enrolments, the employees' charts
+CREATE TABLE IF NOT EXISTS personal.employees (
+  id          int unsigned auto_increment primary key,
+  app_changed datetime NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.dep_application (
+  id         int unsigned auto_increment primary key,
+  department int unsigned NULL,
+  employee   int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.dep_enroll (
+  id         int unsigned auto_increment primary key,
+  date       date NULL,
+  employee   int unsigned NULL,
+  department int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.chart_types (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS personal.chart_items (
+  id       int unsigned auto_increment primary key,
+  employee int unsigned NOT NULL,
+  type     int unsigned NOT NULL,
+  user     int unsigned NULL,
+  created  datetime NULL
+);
+
+-- the employee form's members of the employee row, and the employees' enrollments (personal.dep_enroll) by employee id
+ALTER TABLE employees ADD COLUMN IF NOT EXISTS sex int unsigned NULL, ADD COLUMN IF NOT EXISTS county int unsigned NULL,
+  ADD COLUMN IF NOT EXISTS cultures varchar(255) NULL, ADD COLUMN IF NOT EXISTS sv_visit tinyint NULL,
+  ADD COLUMN IF NOT EXISTS selrabex_visit tinyint NULL, ADD COLUMN IF NOT EXISTS admin_visit tinyint NULL;
+
+CREATE OR REPLACE VIEW employee_enroll AS
+  SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
+  WHERE d.department = 3;
+
+-- visits: start keeps the time of day on 0001-01-01, step is Common.StepType.Type, len the units,
+-- status 0 None 1 Planned 2 Visited 3 Billable 4 Cancelled (5 Volonteer for PCS)
+CREATE TABLE IF NOT EXISTS rn_visits (
+  id             int unsigned auto_increment primary key,
+  client         int unsigned NULL,
+  employee       int unsigned NULL,
+  cosignemployee int unsigned NULL,
+  date           date NULL,
+  start          datetime NULL,
+  step           int unsigned NULL,
+  len            int unsigned NULL,
+  status         int unsigned NULL,
+  adm            int unsigned NULL,
+  warning        int unsigned NULL,
+  creason        int unsigned NULL,
+  letter         int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS selrabex_visits (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NULL,
+  employee    int unsigned NULL,
+  date        date NULL,
+  start       datetime NULL,
+  step        int unsigned NULL,
+  len         int unsigned NULL,
+  status      int unsigned NULL,
+  warning     int unsigned NULL,
+  billingrate float NULL,
+  code        varchar(255) NULL,
+  subType     int NULL,
+  letter      int unsigned NULL,
+  creason     int unsigned NULL
+);
+
+-- days of a client a user changed by hand: the schedule copy leaves them alone
+CREATE TABLE IF NOT EXISTS visits_custom (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NULL,
+  date   date NULL,
+  userId int unsigned NULL
+);
+
+-- office work of employees
+CREATE TABLE IF NOT EXISTS emp_visits (
+  id       int unsigned auto_increment primary key,
+  employee int unsigned NULL,
+  date     date NULL,
+  start    datetime NULL,
+  step     int unsigned NULL,
+  len      int unsigned NULL,
+  status   int unsigned NULL
+);
+
+-- documents attached to RN visits
+CREATE TABLE IF NOT EXISTS secured_docs (
+  id      int unsigned auto_increment primary key,
+  rnvisit int unsigned NOT NULL,
+  name    varchar(255) NULL
+);
+
+-- adult day health attendance by remote client id
+CREATE TABLE IF NOT EXISTS pcs_adh_info (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL
+);
+
+-- the billing unit (KDC.DomainModel.Cloud.Common.PCSUnitType) of a Medicaid number under a provider
+-- type, from date on
+CREATE TABLE IF NOT EXISTS client_billing_info (
+  id            int unsigned auto_increment primary key,
+  medicaid      varchar(255) NOT NULL,
+  provider_type int unsigned NOT NULL,
+  date          date NOT NULL,
+  unit_type     int unsigned NOT NULL
 );
 
 -- emergency contacts 1 and 2 of a client

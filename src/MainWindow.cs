@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using DataModel;
+using SELRABEX.UI;
 
 /// <summary>
 /// The main window: one menu from which each report and form of the program is started.
@@ -16,6 +20,9 @@ public class MainWindow : Form
         ToolStripMenuItem file = new ToolStripMenuItem("&File");
         file.DropDownItems.Add("E&xit", null, (s, e) => Close());
         menu_.Items.Add(file);
+        ToolStripMenuItem employees = new ToolStripMenuItem("&Employees");
+        employees.DropDownItems.Add("&Employee...", null, (s, e) => OpenEmployee());
+        menu_.Items.Add(employees);
         // every report of the program, run through the report dialog
         ToolStripMenuItem reports = new ToolStripMenuItem("&Reports");
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(PrintReport)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
@@ -26,8 +33,64 @@ public class MainWindow : Form
         foreach (bool byDate in new[] { true, false })
             reports.DropDownItems.Add(new Reports.ClientsBirthdays(byDate).Name, null, (s, e) => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
         menu_.Items.Add(reports);
+        ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
+        foreach (TableFormat f in TableFormat.Load())
+            dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
+        menu_.Items.Add(dictionaries);
+        ToolStripMenuItem visits = new ToolStripMenuItem("&Visits");
+        visits.DropDownItems.Add("&Missing RN visits...", null, (s, e) => PlanMissingRNVisits());
+        menu_.Items.Add(visits);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
+    }
+
+    // picks an employee and opens the employee form on it; prior and next go through all employees by name
+    private void OpenEmployee()
+    {
+        Employee.List_t all = new Employee.List_t();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            Employee.LoadList(SqlMacros.QueryCommand("select * from employees", conn), all);
+        all = Employee.NameOrdered(all);
+        Dialog.AskItem ask = new Dialog.AskItem(all.ToArray(), "Id", "FullName");
+        if (ask.ShowDialog(this) != DialogResult.OK || ask.Value == null)
+            return;
+        SELRABEX.UI.EmployeeForm form = new SELRABEX.UI.EmployeeForm();
+        all.ForEach(x => form.AddEmployee(x.Id));
+        form.Show(this);
+        form.LoadEmployee(((Employee)ask.Value).Id);
+    }
+
+    // comments are edited one type at a time
+    private static void OpenDictionary(TableFormat f)
+    {
+        DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
+        if (form.RefreshDictionary())
+            form.Show();
+    }
+
+    // asks for a month and lists the RN visits the active clients miss in it, to plan them
+    private void PlanMissingRNVisits()
+    {
+        using (Utils.Dialog.AskDate ask = new Utils.Dialog.AskDate { Text = "Month" })
+        {
+            if (ask.ShowDialog(this) != DialogResult.OK)
+                return;
+            DateTime month = new DateTime(ask.Date.Value.Year, ask.Date.Value.Month, 1);
+            List<Client> clients = Client.NameOrdered(Client.ActiveClients(month, month.AddMonths(1).AddDays(-1)));
+            using (SELRABEX.RNMissingVisitsForm form = new SELRABEX.RNMissingVisitsForm(month, MissingRNVisits(month, clients), clients))
+                form.ShowDialog(this);
+        }
+    }
+
+    // the projected visit of each client that falls in the month, by client and month
+    public static Dictionary<uint, Dictionary<DateTime, RNVisit>> MissingRNVisits(DateTime month, List<Client> clients)
+    {
+        Dictionary<uint, Dictionary<DateTime, RNVisit>> missing = new Dictionary<uint, Dictionary<DateTime, RNVisit>>();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            foreach (RNVisit.RNPlanInfo info in RNVisit.RNPlanInfo.LoadPlanInfoList(conn, month, month.AddMonths(1).AddDays(-1), clients.Select(c => (int)c.Id).ToList()))
+                if (info.MissingVisit != null && info.Missing.Value.Year == month.Year && info.Missing.Value.Month == month.Month && !missing.ContainsKey(info.Visit.ClientId))
+                    missing[info.Visit.ClientId] = new Dictionary<DateTime, RNVisit> { { month, info.MissingVisit } };
+        return missing;
     }
 
     // the menu later parts add their commands to

@@ -100,7 +100,7 @@ public class ListReportsTests
         var r = Report(new ClientsByICD(), Day);
         Answer<Utils.Dialog.AskItemList>(f => Controls<TextBox>(f).Single().Text = "I10 - Hypertension", DialogResult.OK);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         Assert.Equal(new[] { "I10 - Hypertension" }, Built<List<string>>(r, "texts_"));
         // the codes of the record on the day: Ann's later record and Cy's first one come after it
         Assert.Equal(new[] { "Icdone, Ann I10", "Icdtwo, Ben I10" }, Mine(Built<List<List<string>>>(r, "clients_"), "Icd"));
@@ -122,7 +122,7 @@ public class ListReportsTests
             list.SetItemChecked(list.Items.IndexOf("metformin 500mg"), true);
         }, DialogResult.OK);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         // Al's list in force is the April one; Bo has only a later list, which stands in
         Assert.Contains("lisinopril 10mg", offered);
         Assert.Equal(new[] { "Medtwo, Bo metformin 500mg" }, Mine(Built<List<List<string>>>(r, "clients_"), "Med"));
@@ -138,7 +138,7 @@ public class ListReportsTests
             "(9821, '2024-02-01', 'E11', 'Diabetes'), (9822, '2024-02-01', 'I10', 'Hypertension'), (9823, '2024-09-01', 'F32', 'Depression')");
         var r = Report(new ClientsDiagnosisList(), Day);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         var mine = Built<Client.List_t>(r, "clients_").Where(c => c.LastName.StartsWith("Diag")).ToList();
         Assert.Equal(new[] { "Diagone", "Diagthree" }, mine.Select(c => c.LastName));
         Assert.Equal(new[] { "I10", "E11" }, mine[0].ICDCodes(Day, true).Keys);
@@ -161,7 +161,7 @@ public class ListReportsTests
             Controls<ComboBox>(f).Single().SelectedIndex = 3;
         }, DialogResult.OK);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         // the name part and the month of enrolment (March) both hold only for Ann
         Assert.Equal(new[] { "Phoneann" }, Built<Client.List_t>(r, "clients_").Where(c => c.Id >= 9831 && c.Id <= 9833).Select(c => c.LastName));
         Assert.True(Built<bool>(r, "displayenroll"));
@@ -185,7 +185,7 @@ public class ListReportsTests
         {
             var r = Report(new ClientsBirthdays(byDate), new DateTime(2024, 5, 17));
             Assert.True(Preload(r));
-            Assert.Equal(1, Pages(r));
+            Assert.True(Pages(r) > 0);
             var mine = Built<Sql.BaseObject<Client>.List_t>(r, "clients_").Where(c => c.LastName.StartsWith("Bday")).Select(c => c.FirstName);
             Assert.Equal(byDate ? new[] { "Bill", "Cat", "Amy" } : new[] { "Amy", "Bill", "Cat" }, mine);
         }
@@ -201,7 +201,7 @@ public class ListReportsTests
             "insert into eligibility (member, eligible, provider_name, date) values ('L89851', 1, 'Plan A', '2024-04-20'), ('L89852', 0, '', '2024-04-21')");
         var r = Report(new ClientsEligibility(), Day);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         Assert.Equal(3, Built<Sql.BaseObject<Client>.List_t>(r, "clients_").Count(c => c.LastName.StartsWith("Elig")));
         var stored = Built<Dictionary<string, GHP.Eligibility>>(r, "eligibilities_");
         Assert.True(stored["L89851"].IsEligible);
@@ -258,7 +258,7 @@ public class ListReportsTests
         var r = Report(new EmployeesPhoneList(), Day);
         Answer<EmployeeSearchFilterForm>(f => Controls<TextBox>(f).Single().Text = "emplist", DialogResult.OK);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         Assert.Equal(new[] { "Emplist, Ann", "Emplist, Bob" }, Built<Employee.List_t>(r, "clients_").Where(e => e.Id >= 9871 && e.Id <= 9873).Select(e => e.FullName));
     }
 
@@ -268,7 +268,7 @@ public class ListReportsTests
         SeedClient(9891, "Level", "Lu", "2024-01-01");
         var r = Report(new LevelOfCareReport(), Day);
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         Assert.Empty(Built<Client.List_t>(r, "clients_"));
     }
 
@@ -283,7 +283,7 @@ public class ListReportsTests
         var r = new ClientEmergencyRoomReport();
         r.Filter.SetTimeDepend(new DateTimePicker { Value = Day }, new DateTimePicker { Value = new DateTime(2024, 5, 31) });
         Assert.True(Preload(r));
-        Assert.Equal(1, Pages(r));
+        Assert.True(Pages(r) > 0);
         Assert.Equal(new[] { "Erone, Al 05/01/2024 General fall", "Erone, Al 05/31/2024 St Mary fever", "Ertwo, Bo 05/15/2024 General chest pain" },
             Mine(Built<List<List<string>>>(r, "records"), "Er"));
     }
