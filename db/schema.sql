@@ -361,3 +361,43 @@ CREATE TABLE IF NOT EXISTS billing__screeningforms (
   refferal  int unsigned NULL,
   username  varchar(255) NULL
 );
+
+
+-- emergency contacts 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS client_contacts (
+  id         int unsigned auto_increment primary key,
+  client     int unsigned NOT NULL,
+  number     int NOT NULL,
+  name       varchar(255) NULL,
+  relation   varchar(255) NULL,
+  home_phone varchar(255) NULL,
+  work_phone varchar(255) NULL,
+  address    varchar(255) NULL
+);
+
+-- a client's ICD records: the codes written on one date make one record
+CREATE TABLE IF NOT EXISTS client_icd_codes (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NOT NULL,
+  date        date NOT NULL,
+  code        varchar(20) NULL,
+  description varchar(255) NULL
+);
+
+-- a client's medication lists: the lines written on one date make one list
+CREATE TABLE IF NOT EXISTS client_medications (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  name   varchar(255) NULL,
+  dose   varchar(255) NULL
+);
+
+-- emergency-room visits, by the client's RemoteId
+CREATE TABLE IF NOT EXISTS client_emergency_rooms (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL,
+  hospital      varchar(255) NULL,
+  note          varchar(255) NULL
+);
