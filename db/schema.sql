@@ -199,3 +199,15 @@ CREATE TABLE IF NOT EXISTS locations (
   id   int unsigned auto_increment primary key,
   name varchar(255) NULL
 );
+
+-- emergency contacts 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS client_contacts (
+  id         int unsigned auto_increment primary key,
+  client     int unsigned NOT NULL,
+  number     int NOT NULL,
+  name       varchar(255) NULL,
+  relation   varchar(255) NULL,
+  home_phone varchar(255) NULL,
+  work_phone varchar(255) NULL,
+  address    varchar(255) NULL
+);
