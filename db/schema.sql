@@ -257,3 +257,58 @@ CREATE TABLE IF NOT EXISTS client_emergency_rooms (
   hospital      varchar(255) NULL,
   note          varchar(255) NULL
 );
+
+-- the care plans of a client: the form version from date on; the plan's field values are the
+-- rows of client_ccp_records whose owner is the plan
+CREATE TABLE IF NOT EXISTS client_ccp (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  date    date NOT NULL,
+  version int NOT NULL DEFAULT 2
+);
+
+CREATE TABLE IF NOT EXISTS client_ccp_records (
+  id    int unsigned auto_increment primary key,
+  owner int unsigned NOT NULL,
+  code  varchar(50) NOT NULL,
+  text  text NULL
+);
+
+-- a client's insurance; parts and payors ticked with 1, directives 1 yes 2 no
+CREATE TABLE IF NOT EXISTS client_insurance (
+  id                 int unsigned auto_increment primary key,
+  client             int unsigned NOT NULL,
+  medicare           varchar(255) NULL,
+  medicare_a         tinyint NULL,
+  medicare_b         tinyint NULL,
+  medicare_c         tinyint NULL,
+  medicare_d         tinyint NULL,
+  private_pay        tinyint NULL,
+  indigent           tinyint NULL,
+  private_insurance  varchar(255) NULL,
+  advance_directives int NULL,
+  living_will        int NULL
+);
+
+CREATE TABLE IF NOT EXISTS pharmacies (
+  id        int unsigned auto_increment primary key,
+  name      varchar(255) NULL,
+  phone     varchar(255) NULL,
+  phone_ext varchar(255) NULL,
+  fax       varchar(255) NULL,
+  fax_ext   varchar(255) NULL
+);
+
+-- the preferred hospitals 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS client_hospitals (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  number int NOT NULL,
+  name   varchar(255) NULL
+);
+
+-- a client's sex (M/F) and pharmacy; a doctor's phones, UPIN and address
+ALTER TABLE clients ADD COLUMN IF NOT EXISTS Sex varchar(1) NULL, ADD COLUMN IF NOT EXISTS Pharmacy int unsigned NULL;
+ALTER TABLE doctors ADD COLUMN IF NOT EXISTS phone varchar(255) NULL, ADD COLUMN IF NOT EXISTS phone_ext varchar(255) NULL,
+  ADD COLUMN IF NOT EXISTS fax varchar(255) NULL, ADD COLUMN IF NOT EXISTS fax_ext varchar(255) NULL,
+  ADD COLUMN IF NOT EXISTS upin varchar(255) NULL, ADD COLUMN IF NOT EXISTS address varchar(255) NULL;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Sql;
+using static Sql;
 
 /// <summary>
 /// Manager for rows of the client_ccp_records table. It also holds a process-wide cache of the

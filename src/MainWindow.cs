@@ -25,6 +25,11 @@ public class MainWindow : Form
         // the birthday list in its two sorts
         foreach (bool byDate in new[] { true, false })
             reports.DropDownItems.Add(new Reports.ClientsBirthdays(byDate).Name, null, (s, e) => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
+        // the reports made for one client
+        reports.DropDownItems.Add("ClientInformation", null, (s, e) => ReportDialog.Run(this, "Client Information", (c, d) => new Reports.ClientInformation(c, d)));
+        reports.DropDownItems.Add("ClientEmergencyInformation", null, (s, e) => ReportDialog.Run(this, "Client Emergency Information", (c, d) => new Reports.ClientEmergencyInformation(c, d)));
+        reports.DropDownItems.Add("CCPReport", null, (s, e) => ReportDialog.Run(this, "Client Care Plan",
+            (c, d) => c.Profile.FirstActiveOnDate(d, typeof(Client.CCP)) is Client.CCP p ? new Reports.CCPReport(p) : null));
         menu_.Items.Add(reports);
         MainMenuStrip = menu_;
         Controls.Add(menu_);

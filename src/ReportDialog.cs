@@ -9,13 +9,15 @@ using System.Windows.Forms;
 /// </summary>
 public class ReportDialog : Form
 {
-    public ReportDialog(PrintReport report)
+    public ReportDialog(PrintReport report) : this(report.Name, report.Filter)
     {
-        report_ = report;
-        Text = report.Name;
+    }
+
+    private ReportDialog(string name, SELRABEX.ReportFilter f)
+    {
+        Text = name;
         Width = 460;
         Height = 560;
-        SELRABEX.ReportFilter f = report.Filter;
         DateTimePicker month = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "MMMM yyyy" };
         f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Month, Add("Month", month));
         f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Day, Add("Day", new DateTimePicker()));
@@ -61,6 +63,30 @@ public class ReportDialog : Form
             if (dlg.ShowDialog(owner) != DialogResult.OK)
                 return;
         }
+        Preview(owner, report);
+    }
+
+    /// <summary>
+    /// Runs a report made for one client on a day: the first client of the dialog's list and its
+    /// day; make gives null when there is nothing to print for them.
+    /// </summary>
+    public static void Run(IWin32Window owner, string name, Func<Client, DateTime, PrintReport> make)
+    {
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
+        using (ReportDialog dlg = new ReportDialog(name, f))
+        {
+            if (dlg.ShowDialog(owner) != DialogResult.OK || f.SelectedClients.Count == 0)
+                return;
+        }
+        PrintReport report = make(f.SelectedClients[0], f.Day.Date);
+        if (report == null)
+            MessageBox.Show(owner, "Nothing to print for " + f.SelectedClients[0].FullName + " on that day.", name);
+        else
+            Preview(owner, report);
+    }
+
+    private static void Preview(IWin32Window owner, PrintReport report)
+    {
         using (IDbConnection conn = DBUtils.OpenConnection)
         {
             if (!report.PreloadData(conn))
@@ -117,6 +143,5 @@ public class ReportDialog : Form
         return box;
     }
 
-    private readonly PrintReport report_;
     private readonly TableLayoutPanel layout_ = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
 }

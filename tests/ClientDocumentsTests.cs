@@ -1,14 +1,52 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using KDC.Persistence.Facade.Common.Services;
+using Reports;
 using Xunit;
 
 public class ClientDocumentsTests
 {
-    static Client SeedClient(uint id, string last, string first)
+    static readonly DateTime Day = new DateTime(2024, 5, 1);
+
+    static Client SeedClient(uint id, string last, string first, string enrolled = "2024-01-01")
     {
         Db.Exec("delete from clients where id = @p0; delete from client_enrollments where client = @p0; delete from client_programs where client = @p0;" +
-            "insert into clients (id, LastName, FirstName) values (@p0, @p1, @p2)", id, last, first);
+            "insert into clients (id, LastName, FirstName, Medicaid) values (@p0, @p1, @p2, concat('D9', @p0));" +
+            "insert into client_enrollments (client, enrolled) values (@p0, @p3)", id, last, first, enrolled);
         return Client.Get(id, true);
+    }
+
+    // prints the report to a PostScript file and reads its text back with ghostscript: the text
+    // and the PostScript of each page
+    static List<string[]> Print(PrintReport r)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "docs9-" + Guid.NewGuid());
+        Directory.CreateDirectory(dir);
+        r.Document.PrinterSettings.PrintToFile = true;
+        r.Document.PrinterSettings.PrintFileName = Path.Combine(dir, "out.ps");
+        r.Document.PrintController = new StandardPrintController();
+        r.Document.DefaultPageSettings.PrinterResolution = new PrinterResolution { Kind = PrinterResolutionKind.Custom, X = 72, Y = 72 };
+        using (var conn = DBUtils.OpenConnection)
+            Assert.True(r.PreloadData(conn));
+        r.Document.Print();
+        Process.Start(new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=" + dir + "/p%03d.txt " + dir + "/out.ps") { UseShellExecute = false }).WaitForExit();
+        string[] ps = Regex.Split(File.ReadAllText(Path.Combine(dir, "out.ps")), "%%Page: ").Skip(1).ToArray();
+        List<string[]> pages = Directory.GetFiles(dir, "p*.txt").OrderBy(f => f).Select((f, i) => new[] { Regex.Replace(File.ReadAllText(f), @"\s+", " "), ps[i] }).ToList();
+        Directory.Delete(dir, true);
+        return pages;
+    }
+
+    // the crosses of ticked boxes on a page: lines that are neither across nor down
+    static int Ticks(string ps)
+    {
+        return Regex.Matches(ps, @"([\d.]+) ([\d.]+) m ([\d.]+) ([\d.]+) l S").Cast<Match>()
+            .Count(m => m.Groups[1].Value != m.Groups[3].Value && m.Groups[2].Value != m.Groups[4].Value) / 2;
     }
 
     [Fact]
@@ -25,5 +63,39 @@ public class ClientDocumentsTests
         Assert.Equal("", NurseService.RemoteName(null));
         Assert.Equal("", NurseService.RemoteName(9903));
         Assert.Equal("Penicillin, Latex", AllergyService.Get(c));
+    }
+
+    [Fact]
+    public void InformationSheetsCarryTheClientsStoredData()
+    {
+        Client c = SeedClient(9911, "Doe", "Dora");
+        Db.Exec("delete from client_addresses where client = 9911; delete from client_insurance where client = 9911; delete from client_contacts where client = 9911;" +
+            "delete from client_hospitals where client = 9911; delete from client_icd_codes where client = 9911; delete from client_ccp where client = 9911; delete from client_ccp_records where owner = 9911;" +
+            "delete from doctors where id = 9911; delete from pharmacies where id = 9911; delete from case_managers where id = 9911;" +
+            "insert into client_addresses (client, kind, address, city, state, zip, county) values (9911, 'real', '5 Oak Rd', 'Newark', 'NJ', '07102', 'Essex');" +
+            "insert into case_managers (id, name, phone, phone_ext) values (9911, 'Carl Manager', '555-0190', '12');" +
+            "insert into doctors (id, name, upin, phone) values (9911, 'Dr Adams', 'UP9911', '555-0111');" +
+            "insert into pharmacies (id, name, phone) values (9911, 'Corner Pharmacy', '555-0122');" +
+            "update clients set Sex = 'F', Doctor = 9911, Pharmacy = 9911, CaseManager = 9911 where id = 9911;" +
+            "insert into client_insurance (client, medicare, medicare_b, private_insurance, advance_directives) values (9911, 'MC9911', 1, 'Blue Shield', 1);" +
+            "insert into client_contacts (client, number, name, relation, home_phone) values (9911, 1, 'Ella Doe', 'Daughter', '555-0133'), (9911, 2, 'Fred Doe', 'Son', '555-0144');" +
+            "insert into client_hospitals (client, number, name) values (9911, 2, 'St Mary');" +
+            "insert into client_icd_codes (client, date, code, description) values (9911, '2023-01-01', 'I10', 'old'), (9911, '2024-02-01', 'E11.9', 'Type 2 diabetes'), (9911, '2024-02-01', 'I10', 'Hypertension');" +
+            "insert into client_ccp (id, client, date, version) values (9911, 9911, '2024-03-01', 2);" +
+            "insert into client_ccp_records (owner, code, text) values (9911, 'smi', 'Uses a walker')");
+
+        string info = Print(new ClientInformation(c, Day)).Single()[0];
+        foreach (string s in new[] { "Doe", "5 Oak Rd", "Essex", "Carl Manager", "555-0190 (ext. 12)", "MC9911", "Blue Shield", "D99911" })
+            Assert.Contains(s, info);
+
+        List<string[]> pages = Print(new ClientEmergencyInformation(c, Day));
+        Assert.Equal(2, pages.Count);
+        foreach (string s in new[] { "Dr Adams", "UP9911", "Corner Pharmacy", "555-0122", "St Mary", "Ella Doe", "Daughter", "Fred Doe", "555-0144", "MC9911" })
+            Assert.Contains(s, pages[0][0]);
+        Assert.DoesNotContain("ST MARY,", pages[0][0].ToUpper());
+        // the diagnoses of the record in force on the day, and the care plan's medical information
+        foreach (string s in new[] { "E11.9TYPE 2 DIABETES", "I10HYPERTENSION", "Uses a walker" })
+            Assert.Contains(s, pages[1][0]);
+        Assert.DoesNotContain("OLD", pages[1][0]);
     }
 }

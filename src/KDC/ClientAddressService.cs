@@ -113,6 +113,18 @@ namespace KDC.Persistence.Facade.Common.Services
                 return DomainQuery.Command("select m.name from case_managers m join clients c on c.CaseManager = m.id where c.id = @p0",
                     conn, ((Client)client).Id).ExecuteScalar() as string;
         }
+
+        /// <summary>
+        /// Null when the client has no case manager.
+        /// </summary>
+        public static CaseManager GetRemote(ILocalClient client)
+        {
+            CaseManager m = null;
+            using (IDbConnection conn = DBUtils.OpenConnection)
+                CaseManager.LoadOne(DomainQuery.Command("select m.* from case_managers m join clients c on c.CaseManager = m.id where c.id = @p0",
+                    conn, ((Client)client).Id), ref m);
+            return m;
+        }
     }
 }
 

@@ -8,7 +8,7 @@ using RepTable;
 using Common;
 using Common.Report;
 using Common.Report.Tool3;
-using Client;
+using static Client;
 
 namespace Reports
 {
@@ -304,7 +304,7 @@ namespace Reports
             List<string> icd = new List<string>();
             // Diagnoses come from the client's ICD codes as of the plan date and are shown as
             // "code(description)" joined by commas.
-            foreach(KeyValuePair<string, string> st in Client.Client.Get(ccp_.Owner, false).ICDCodes(ccp_.Date.Date, false))
+            foreach(KeyValuePair<string, string> st in Client.Get(ccp_.Owner, false).ICDCodes(ccp_.Date.Date, false))
             {
                 icd.Add(st.Key + "(" + st.Value + ")");
             }
