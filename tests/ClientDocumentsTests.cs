@@ -14,11 +14,12 @@ public class ClientDocumentsTests
 {
     static readonly DateTime Day = new DateTime(2024, 5, 1);
 
-    static Client SeedClient(uint id, string last, string first, string enrolled = "2024-01-01")
+    // a client enrolled from the day given, or not enrolled
+    static Client SeedClient(uint id, string last, string first, string enrolled = null)
     {
         Db.Exec("delete from clients where id = @p0; delete from client_enrollments where client = @p0; delete from client_programs where client = @p0;" +
             "insert into clients (id, LastName, FirstName, Medicaid) values (@p0, @p1, @p2, concat('D9', @p0));" +
-            "insert into client_enrollments (client, enrolled) values (@p0, @p3)", id, last, first, enrolled);
+            "insert into client_enrollments (client, enrolled) select @p0, @p3 from dual where @p3 is not null", id, last, first, enrolled);
         return Client.Get(id, true);
     }
 
@@ -97,5 +98,88 @@ public class ClientDocumentsTests
         foreach (string s in new[] { "E11.9TYPE 2 DIABETES", "I10HYPERTENSION", "Uses a walker" })
             Assert.Contains(s, pages[1][0]);
         Assert.DoesNotContain("OLD", pages[1][0]);
+    }
+
+    [Fact]
+    public void CarePlanPrintsTheLayoutOfItsVersionWithTheStoredValues()
+    {
+        Client c = SeedClient(9921, "Plan", "Paula");
+        Db.Exec("delete from client_icd_codes where client = 9921; delete from client_ccp_records where owner in (select id from client_ccp where client = 9921);" +
+            "delete from client_ccp where client = 9921;" +
+            "insert into client_icd_codes (client, date, code, description) values (9921, '2024-01-01', 'I10', 'Hypertension');" +
+            "insert into client_ccp (id, client, date, version) values (9921, 9921, '2024-02-01', 1), (9922, 9921, '2024-04-01', 2);" +
+            "insert into client_ccp_records (owner, code, text) values (9921, 'l1', 'Plan, Paula'), (9921, 'b20_bp', '1'), (9921, 'b20_hr', '0'), " +
+            "(9921, 'b20_rr', '1'), (9921, 's18_1', 'Impaired'), (9921, 's18_1', 'Hard of hearing'), (9922, 'l1', 'Plan, P.')");
+        var plans = c.Profile.GetItems(typeof(Client.CCP)).Cast<Client.CCP>().ToList();
+        Assert.Same(plans[0], c.Profile.FirstActiveOnDate(new DateTime(2024, 3, 1), typeof(Client.CCP)));
+        Assert.Equal("1", plans[0].Record("b20_bp").Value);
+        Assert.Null(plans[0].Record("b20_w"));
+
+        List<string[]> v1 = Print(new CCPReport(plans[0]));
+        Assert.Equal(6, v1.Count);
+        Assert.Contains("Plan, Paula", v1[0][0]);
+        Assert.Contains("I10(Hypertension)", v1[0][0]);
+        Assert.Equal(2, Ticks(v1[0][1]));                    // BP and RR, not HR
+        Assert.Contains("Hard of hearing", v1[1][0]);       // the last value of a code counts
+        Assert.Contains("1. VITAL SIGNS MONITORING:", v1[2][0]);
+
+        List<string[]> v2 = Print(new CCPReport(plans[1]));
+        Assert.Contains("Plan, P.", v2[0][0]);
+        Assert.Equal(0, Ticks(v2[0][1]));
+        Assert.DoesNotContain("VITAL SIGNS", v2[2][0]);
+        Assert.Contains("1. ELIMINATION:", v2[2][0]);
+
+        CCPReport some = new CCPReport(plans[1]);
+        some.Pages.AddRange(new[] { 2, 4 });
+        List<string[]> chosen = Print(some);
+        Assert.Equal(2, chosen.Count);
+        Assert.Contains("Functional status", chosen[0][0]);
+        Assert.Contains("Client's medications", chosen[1][0]);
+    }
+
+    [Fact]
+    public void CarePlanTextsKeepOneListOfDistinctTextsPerCode()
+    {
+        Db.Exec("delete from client_ccp_records where code like 'zz9%';" +
+            "insert into client_ccp_records (owner, code, text) values (9931, 'zz9_a', 'Poor'), (9932, 'zz9_a', 'Poor'), (9932, 'zz9_a', 'Good')");
+        typeof(CCPRecordManager).GetField("items_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Assert.Equal(new[] { "Poor", "Good" }, CCPRecordManager.Items("zz9_a"));
+        CCPRecordManager.AddItem("zz9_a", "Poor");
+        CCPRecordManager.AddItem("zz9_a", "poor");
+        CCPRecordManager.AddItem("zz9_b", "");
+        Assert.Equal(new[] { "Poor", "Good", "poor" }, CCPRecordManager.Items("zz9_a"));
+        Assert.Empty(CCPRecordManager.Items("zz9_b"));
+        CCPRecordManager.AddItem("zz9_b", "Fair");
+        Assert.Equal(new[] { "Fair" }, CCPRecordManager.Items("zz9_b"));
+    }
+
+    [Fact]
+    public void ConsentPrintsOnePagePerSelectedClient()
+    {
+        ConsentTreatmentReport r = new ConsentTreatmentReport();
+        ListBox chosen = new ListBox();
+        chosen.Items.AddRange(new object[] { SeedClient(9941, "Consent", "Carl"), SeedClient(9942, "Agree", "Ada") });
+        r.Filter.SetClientDepend(chosen);
+        List<string[]> pages = Print(r);
+        Assert.Equal(2, pages.Count);
+        Assert.Contains("Consent, Carl", pages[0][0]);
+        Assert.Contains("D99941", pages[0][0]);
+        Assert.Contains("Agree, Ada", pages[1][0]);
+    }
+
+    [Fact]
+    public void PeggyLetterGoesToTheClientsActiveOnTheDay()
+    {
+        SeedClient(9951, "Letter", "Lena", "2024-01-01");
+        SeedClient(9952, "Later", "Leo", "2024-06-01");
+        SeedClient(9953, "Gone", "Gus", "2023-01-01");
+        Db.Exec("update client_enrollments set discharged = '2024-04-01' where client = 9953");
+        PeggyLetter r = new PeggyLetter();
+        r.Filter.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Day, new DateTimePicker { Value = Day });
+        string all = string.Join("\n", Print(r).Select(p => p[0]));
+        Assert.Contains("Letter, Lena", all);
+        Assert.Contains("D99951", all);
+        Assert.DoesNotContain("Later, Leo", all);
+        Assert.DoesNotContain("Gone, Gus", all);
     }
 }
