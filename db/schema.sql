@@ -346,3 +346,22 @@ CREATE TABLE IF NOT EXISTS client_billing_info (
   date          date NOT NULL,
   unit_type     int unsigned NOT NULL
 );
+
+-- nurses by their remote id (sv_visits.nurseId, rnId), and the supervising RNs 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS nurses (
+  id   int unsigned primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_nurses (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  number int NOT NULL,
+  nurse  int unsigned NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_allergies (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  allergy varchar(255) NOT NULL
+);
