@@ -365,3 +365,44 @@ CREATE TABLE IF NOT EXISTS client_allergies (
   client  int unsigned NOT NULL,
   allergy varchar(255) NOT NULL
 );
+
+-- supervisory visits (SELRABEX.SVVisit) with their check/number fields (sv_visits_d) and text fields (sv_visits_s)
+CREATE TABLE IF NOT EXISTS sv_visits (
+  id               int unsigned auto_increment primary key,
+  client           int unsigned NULL,
+  date             date NULL,
+  userrecord       int unsigned NULL,
+  daterecord       datetime NULL,
+  nurseId          int NULL,
+  rnId             int NULL,
+  publishId        varchar(255) NULL,
+  general          int unsigned NULL,
+  activityLevel    int unsigned NULL,
+  assistanceNeeded int unsigned NULL,
+  vital1           varchar(10) NULL,
+  vital2           varchar(10) NULL,
+  vital3           varchar(10) NULL,
+  vital4           varchar(10) NULL,
+  vital5           varchar(10) NULL,
+  vital6           varchar(10) NULL,
+  vital7           varchar(10) NULL,
+  comments         text NULL,
+  signature        mediumtext NULL,
+  signDate         varchar(255) NULL,
+  datePCP          date NULL,
+  dateSV           date NULL
+);
+
+CREATE TABLE IF NOT EXISTS sv_visits_d (
+  id     int unsigned auto_increment primary key,
+  visit  int unsigned NULL,
+  member varchar(50) NULL,
+  value  int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS sv_visits_s (
+  id     int unsigned auto_increment primary key,
+  visit  int unsigned NULL,
+  member varchar(50) NULL,
+  value  text NULL
+);

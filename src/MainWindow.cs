@@ -29,6 +29,7 @@ public class MainWindow : Form
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        reports.DropDownItems.Add("SVVisitReport", null, (s, e) => ReportDialog.RunSVVisit(this));
         menu_.Items.Add(reports);
         ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
         foreach (TableFormat f in TableFormat.Load())

@@ -13,6 +13,10 @@ public static class Program
         Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
+        // the supervisory visit tables (SVVisit names them only through DBTable)
+        SELRABEX.SVVisit.DBTable = "sv_visits";
+        SELRABEX.SVVisit.DField.DBTable = "sv_visits_d";
+        SELRABEX.SVVisit.SField.DBTable = "sv_visits_s";
         Application.Run(new MainWindow());
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -74,6 +75,56 @@ public class ReportDialog : Form
         else
             using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = report.Document, Width = 900, Height = 700 })
                 preview.ShowDialog(owner);
+    }
+
+    /// <summary>
+    /// Prints one supervisory visit: the visits of the clients chosen in the dialog are listed, the
+    /// one picked is printed with SVVisitReport.
+    /// </summary>
+    public static void RunSVVisit(IWin32Window owner)
+    {
+        SELRABEX.Reports.SVVisitReport ask = new SELRABEX.Reports.SVVisitReport(null, null);
+        List<SELRABEX.SVVisit> all = new List<SELRABEX.SVVisit>();
+        SELRABEX.SVVisit visit;
+        using (ReportDialog dlg = new ReportDialog(ask) { Text = "Supervisory visit" })
+        {
+            ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            visits.DropDown += (s, e) =>
+            {
+                visits.Items.Clear();
+                all.Clear();
+                using (IDbConnection conn = DBUtils.OpenConnection)
+                    foreach (Client c in ask.Filter.SelectedClients)
+                        if (SELRABEX.SVVisit.Load(conn, c) && c.Storage.ContainsKey(typeof(SELRABEX.SVVisit)))
+                            foreach (SELRABEX.SVVisit v in c.Storage[typeof(SELRABEX.SVVisit)])
+                            {
+                                all.Add(v);
+                                visits.Items.Add(c.FullName + "   " + DTime.ToMMddyyyy(v.Date, "/"));
+                            }
+            };
+            if (dlg.ShowDialog(owner) != DialogResult.OK || visits.SelectedIndex < 0)
+                return;
+            visit = all[visits.SelectedIndex];
+        }
+        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = SVVisitReport(visit).Document, Width = 900, Height = 700 })
+            preview.ShowDialog(owner);
+    }
+
+    /// <summary>
+    /// The report of a stored visit: its fields loaded, its Last Visit the date of the client's
+    /// visit before it (its own date for the client's first).
+    /// </summary>
+    public static SELRABEX.Reports.SVVisitReport SVVisitReport(SELRABEX.SVVisit visit)
+    {
+        Client client = Client.Get(visit.ClientId);
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        {
+            visit.LoadFields(conn, true);
+            SELRABEX.SVVisit.Load(conn, client);
+        }
+        if (visit.get("dateSV") == null)
+            visit.set("dateSV", new DTime(client.Storage[typeof(SELRABEX.SVVisit)].Cast<SELRABEX.SVVisit>().Select(v => v.Date).Where(d => d < visit.Date).DefaultIfEmpty(visit.Date).Max()));
+        return new SELRABEX.Reports.SVVisitReport(client, visit);
     }
 
     /// <summary>
