@@ -88,7 +88,7 @@ public class ReportDialog : Form
         SELRABEX.SVVisit visit;
         using (ReportDialog dlg = new ReportDialog(ask) { Text = "Supervisory visit" })
         {
-            ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Anchor = AnchorStyles.Left });
             visits.DropDown += (s, e) =>
             {
                 visits.Items.Clear();
