@@ -37,6 +37,7 @@ public class MainWindow : Form
         reports.DropDownItems.Add("ClientEmergencyInformation", null, (s, e) => ReportDialog.Run(this, "Client Emergency Information", (c, d) => new Reports.ClientEmergencyInformation(c, d)));
         reports.DropDownItems.Add("CCPReport", null, (s, e) => ReportDialog.Run(this, "Client Care Plan",
             (c, d) => c.Profile.FirstActiveOnDate(d, typeof(Client.CCP)) is Client.CCP p ? new Reports.CCPReport(p) : null));
+        reports.DropDownItems.Add("SVVisitReport", null, (s, e) => ReportDialog.RunSVVisit(this));
         menu_.Items.Add(reports);
         ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
         foreach (TableFormat f in TableFormat.Load())

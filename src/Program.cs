@@ -15,6 +15,10 @@ public static class Program
         Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
+        // the supervisory visit tables (SVVisit names them only through DBTable)
+        SELRABEX.SVVisit.DBTable = "sv_visits";
+        SELRABEX.SVVisit.DField.DBTable = "sv_visits_d";
+        SELRABEX.SVVisit.SField.DBTable = "sv_visits_s";
         Application.Run(new MainWindow());
     }
 }
