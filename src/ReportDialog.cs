@@ -109,10 +109,10 @@ public class ReportDialog : Form
     /// </summary>
     public static void RunSVVisit(IWin32Window owner)
     {
-        SELRABEX.Reports.SVVisitReport ask = new SELRABEX.Reports.SVVisitReport(null, null);
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
         List<SELRABEX.SVVisit> all = new List<SELRABEX.SVVisit>();
         SELRABEX.SVVisit visit;
-        using (ReportDialog dlg = new ReportDialog(ask) { Text = "Supervisory visit" })
+        using (ReportDialog dlg = new ReportDialog("Supervisory visit", f))
         {
             ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Anchor = AnchorStyles.Left });
             visits.DropDown += (s, e) =>
@@ -120,7 +120,7 @@ public class ReportDialog : Form
                 visits.Items.Clear();
                 all.Clear();
                 using (IDbConnection conn = DBUtils.OpenConnection)
-                    foreach (Client c in ask.Filter.SelectedClients)
+                    foreach (Client c in f.SelectedClients)
                         if (SELRABEX.SVVisit.Load(conn, c) && c.Storage.ContainsKey(typeof(SELRABEX.SVVisit)))
                             foreach (SELRABEX.SVVisit v in c.Storage[typeof(SELRABEX.SVVisit)])
                             {
