@@ -198,4 +198,27 @@ public class ReportFrameworkTests
         string csv = CsvExport.Generate(new List<List<string>> { new List<string> { "1", "Doe, Jane", "say \"hi\"" } }, ",", new[] { "N", "Name", "Note" });
         Assert.Equal("N,Name,Note\r\n1,\"Doe, Jane\",\"say \"\"hi\"\"\"\r\n", csv);
     }
+
+    [Fact]
+    public void TableTextReachesAPrintedFile()
+    {
+        string ps = System.IO.Path.GetTempFileName();
+        var pd = new System.Drawing.Printing.PrintDocument();
+        pd.PrinterSettings.PrintToFile = true;
+        pd.PrinterSettings.PrintFileName = ps;
+        pd.PrintController = new System.Drawing.Printing.StandardPrintController();
+        pd.PrintPage += (s, e) =>
+        {
+            e.Graphics.PageUnit = GraphicsUnit.Inch;
+            RepTable.Table t = new RepTable.Table { Location = new PointF(1, 1), Width = 5 };
+            t.Add(0, "Printed cell text", "fontFamily:Arial;fontSize:10");
+            t.Print(e.Graphics);
+        };
+        pd.Print();
+        var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- " + ps) { UseShellExecute = false, RedirectStandardOutput = true });
+        string text = gs.StandardOutput.ReadToEnd();
+        gs.WaitForExit();
+        System.IO.File.Delete(ps);
+        Assert.Contains("Printed cell text", text);
+    }
 }

@@ -28,6 +28,7 @@ namespace RepTable
 		public static void Draw(Graphics g, string text, Font font, RectangleF r, StringFormat f)
 		{
 			float k = Scale(g);
+			f = new StringFormat(f) { FormatFlags = f.FormatFlags | StringFormatFlags.NoClip };
 			InPixels(g, () => { g.DrawString(text, font, Brushes.Black, new RectangleF(r.X * k, r.Y * k, r.Width * k, r.Height * k), f); return SizeF.Empty; });
 		}
 
