@@ -268,3 +268,54 @@ ALTER TABLE employees ADD COLUMN IF NOT EXISTS sex int unsigned NULL, ADD COLUMN
 CREATE OR REPLACE VIEW employee_enroll AS
   SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
   WHERE d.department = 3;
+
+-- letters to the case managers (Letter), each with one content row in mif or ccnf; print_records notes who printed what
+CREATE TABLE IF NOT EXISTS letters (
+  id     int unsigned auto_increment primary key,
+  date   date NULL,
+  type   int unsigned NULL,
+  client int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS mif (
+  id          int unsigned auto_increment primary key,
+  letter      int unsigned NULL,
+  date        date NULL,
+  client      int unsigned NULL,
+  member      varchar(255) NULL,
+  medicaid    varchar(255) NULL,
+  cmname      varchar(255) NULL,
+  type        int unsigned NULL,
+  serviceType int unsigned NULL,
+  direction   int unsigned NULL,
+  resp        int unsigned NULL,
+  c_checks    varchar(255) NULL,
+  provider    varchar(255) NULL,
+  c_date      date NULL,
+  d_date      date NULL,
+  c_text      text NULL,
+  d_text      text NULL,
+  comment     text NULL
+);
+
+CREATE TABLE IF NOT EXISTS ccnf (
+  id      int unsigned auto_increment primary key,
+  letter  int unsigned NULL,
+  date    date NULL,
+  client  int unsigned NULL,
+  type    int unsigned NULL,
+  version int NULL,
+  c_date  date NULL,
+  d_date  date NULL,
+  comment text NULL,
+  d_text  text NULL
+);
+
+CREATE TABLE IF NOT EXISTS print_records (
+  id        int unsigned auto_increment primary key,
+  type      varchar(255) NULL,
+  printId   int unsigned NULL,
+  printCode varchar(255) NULL,
+  userId    int unsigned NULL,
+  date      datetime NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
