@@ -517,3 +517,55 @@ CREATE TABLE IF NOT EXISTS sv_visits_s (
   value  text NULL
 );
 
+
+
+-- letters to the case managers (Letter), each with one content row in mif or ccnf; print_records notes who printed what
+CREATE TABLE IF NOT EXISTS letters (
+  id     int unsigned auto_increment primary key,
+  date   date NULL,
+  type   int unsigned NULL,
+  client int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS mif (
+  id          int unsigned auto_increment primary key,
+  letter      int unsigned NULL,
+  date        date NULL,
+  client      int unsigned NULL,
+  member      varchar(255) NULL,
+  medicaid    varchar(255) NULL,
+  cmname      varchar(255) NULL,
+  type        int unsigned NULL,
+  serviceType int unsigned NULL,
+  direction   int unsigned NULL,
+  resp        int unsigned NULL,
+  c_checks    varchar(255) NULL,
+  provider    varchar(255) NULL,
+  c_date      date NULL,
+  d_date      date NULL,
+  c_text      text NULL,
+  d_text      text NULL,
+  comment     text NULL
+);
+
+CREATE TABLE IF NOT EXISTS ccnf (
+  id      int unsigned auto_increment primary key,
+  letter  int unsigned NULL,
+  date    date NULL,
+  client  int unsigned NULL,
+  type    int unsigned NULL,
+  version int NULL,
+  c_date  date NULL,
+  d_date  date NULL,
+  comment text NULL,
+  d_text  text NULL
+);
+
+CREATE TABLE IF NOT EXISTS print_records (
+  id        int unsigned auto_increment primary key,
+  type      varchar(255) NULL,
+  printId   int unsigned NULL,
+  printCode varchar(255) NULL,
+  userId    int unsigned NULL,
+  date      datetime NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
