@@ -269,6 +269,307 @@ CREATE OR REPLACE VIEW employee_enroll AS
   SELECT d.id, d.date, d.department, e.id AS employee FROM personal.dep_enroll d JOIN employees e ON e.personal_id = d.employee
   WHERE d.department = 3;
 
+-- visits: start keeps the time of day on 0001-01-01, step is Common.StepType.Type, len the units,
+-- status 0 None 1 Planned 2 Visited 3 Billable 4 Cancelled (5 Volonteer for PCS)
+CREATE TABLE IF NOT EXISTS rn_visits (
+  id             int unsigned auto_increment primary key,
+  client         int unsigned NULL,
+  employee       int unsigned NULL,
+  cosignemployee int unsigned NULL,
+  date           date NULL,
+  start          datetime NULL,
+  step           int unsigned NULL,
+  len            int unsigned NULL,
+  status         int unsigned NULL,
+  adm            int unsigned NULL,
+  warning        int unsigned NULL,
+  creason        int unsigned NULL,
+  letter         int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS selrabex_visits (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NULL,
+  employee    int unsigned NULL,
+  date        date NULL,
+  start       datetime NULL,
+  step        int unsigned NULL,
+  len         int unsigned NULL,
+  status      int unsigned NULL,
+  warning     int unsigned NULL,
+  billingrate float NULL,
+  code        varchar(255) NULL,
+  subType     int NULL,
+  letter      int unsigned NULL,
+  creason     int unsigned NULL
+);
+
+-- days of a client a user changed by hand: the schedule copy leaves them alone
+CREATE TABLE IF NOT EXISTS visits_custom (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NULL,
+  date   date NULL,
+  userId int unsigned NULL
+);
+
+-- office work of employees
+CREATE TABLE IF NOT EXISTS emp_visits (
+  id       int unsigned auto_increment primary key,
+  employee int unsigned NULL,
+  date     date NULL,
+  start    datetime NULL,
+  step     int unsigned NULL,
+  len      int unsigned NULL,
+  status   int unsigned NULL
+);
+
+-- documents attached to RN visits
+CREATE TABLE IF NOT EXISTS secured_docs (
+  id      int unsigned auto_increment primary key,
+  rnvisit int unsigned NOT NULL,
+  name    varchar(255) NULL
+);
+
+-- adult day health attendance by remote client id
+CREATE TABLE IF NOT EXISTS pcs_adh_info (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL
+);
+
+-- the billing unit (KDC.DomainModel.Cloud.Common.PCSUnitType) of a Medicaid number under a provider
+-- type, from date on
+CREATE TABLE IF NOT EXISTS client_billing_info (
+  id            int unsigned auto_increment primary key,
+  medicaid      varchar(255) NOT NULL,
+  provider_type int unsigned NOT NULL,
+  date          date NOT NULL,
+  unit_type     int unsigned NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS billing__refferals (
+  id   int unsigned auto_increment primary key,
+  name varchar(255) NULL
+);
+
+-- one screening per SSN (written 123-45-6789)
+CREATE TABLE IF NOT EXISTS billing__screeningforms (
+  id        int unsigned auto_increment primary key,
+  lastname  varchar(255) NULL,
+  firstname varchar(255) NULL,
+  ssn       varchar(11) NULL,
+  refferal  int unsigned NULL,
+  username  varchar(255) NULL
+);
+
+
+-- emergency contacts 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS client_contacts (
+  id         int unsigned auto_increment primary key,
+  client     int unsigned NOT NULL,
+  number     int NOT NULL,
+  name       varchar(255) NULL,
+  relation   varchar(255) NULL,
+  home_phone varchar(255) NULL,
+  work_phone varchar(255) NULL,
+  address    varchar(255) NULL
+);
+
+-- nurses by their remote id (sv_visits.nurseId, rnId), and the supervising RNs 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS nurses (
+  id   int unsigned primary key,
+  name varchar(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_nurses (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  number int NOT NULL,
+  nurse  int unsigned NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS client_allergies (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  allergy varchar(255) NOT NULL
+);
+
+-- a client's ICD records: the codes written on one date make one record
+CREATE TABLE IF NOT EXISTS client_icd_codes (
+  id          int unsigned auto_increment primary key,
+  client      int unsigned NOT NULL,
+  date        date NOT NULL,
+  code        varchar(20) NULL,
+  description varchar(255) NULL
+);
+
+-- a client's medication lists: the lines written on one date make one list
+CREATE TABLE IF NOT EXISTS client_medications (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  date   date NOT NULL,
+  name   varchar(255) NULL,
+  dose   varchar(255) NULL
+);
+
+-- emergency-room visits, by the client's RemoteId
+CREATE TABLE IF NOT EXISTS client_emergency_rooms (
+  id            int unsigned auto_increment primary key,
+  remote_client int NOT NULL,
+  date          date NOT NULL,
+  hospital      varchar(255) NULL,
+  note          varchar(255) NULL
+);
+
+-- the care plans of a client: the form version from date on; the plan's field values are the
+-- rows of client_ccp_records whose owner is the plan
+CREATE TABLE IF NOT EXISTS client_ccp (
+  id      int unsigned auto_increment primary key,
+  client  int unsigned NOT NULL,
+  date    date NOT NULL,
+  version int NOT NULL DEFAULT 2
+);
+
+CREATE TABLE IF NOT EXISTS client_ccp_records (
+  id    int unsigned auto_increment primary key,
+  owner int unsigned NOT NULL,
+  code  varchar(50) NOT NULL,
+  text  text NULL
+);
+
+-- a client's insurance; parts and payors ticked with 1, directives 1 yes 2 no
+CREATE TABLE IF NOT EXISTS client_insurance (
+  id                 int unsigned auto_increment primary key,
+  client             int unsigned NOT NULL,
+  medicare           varchar(255) NULL,
+  medicare_a         tinyint NULL,
+  medicare_b         tinyint NULL,
+  medicare_c         tinyint NULL,
+  medicare_d         tinyint NULL,
+  private_pay        tinyint NULL,
+  indigent           tinyint NULL,
+  private_insurance  varchar(255) NULL,
+  advance_directives int NULL,
+  living_will        int NULL
+);
+
+CREATE TABLE IF NOT EXISTS pharmacies (
+  id        int unsigned auto_increment primary key,
+  name      varchar(255) NULL,
+  phone     varchar(255) NULL,
+  phone_ext varchar(255) NULL,
+  fax       varchar(255) NULL,
+  fax_ext   varchar(255) NULL
+);
+
+-- the preferred hospitals 1 and 2 of a client
+CREATE TABLE IF NOT EXISTS client_hospitals (
+  id     int unsigned auto_increment primary key,
+  client int unsigned NOT NULL,
+  number int NOT NULL,
+  name   varchar(255) NULL
+);
+
+-- a client's sex (M/F) and pharmacy; a doctor's phones, UPIN and address
+ALTER TABLE clients ADD COLUMN IF NOT EXISTS Sex varchar(1) NULL, ADD COLUMN IF NOT EXISTS Pharmacy int unsigned NULL;
+ALTER TABLE doctors ADD COLUMN IF NOT EXISTS phone varchar(255) NULL, ADD COLUMN IF NOT EXISTS phone_ext varchar(255) NULL,
+  ADD COLUMN IF NOT EXISTS fax varchar(255) NULL, ADD COLUMN IF NOT EXISTS fax_ext varchar(255) NULL,
+  ADD COLUMN IF NOT EXISTS upin varchar(255) NULL, ADD COLUMN IF NOT EXISTS address varchar(255) NULL;
+
+-- supervisory visits (SELRABEX.SVVisit) with their check/number fields (sv_visits_d) and text fields (sv_visits_s)
+CREATE TABLE IF NOT EXISTS sv_visits (
+  id               int unsigned auto_increment primary key,
+  client           int unsigned NULL,
+  date             date NULL,
+  userrecord       int unsigned NULL,
+  daterecord       datetime NULL,
+  nurseId          int NULL,
+  rnId             int NULL,
+  publishId        varchar(255) NULL,
+  general          int unsigned NULL,
+  activityLevel    int unsigned NULL,
+  assistanceNeeded int unsigned NULL,
+  vital1           varchar(10) NULL,
+  vital2           varchar(10) NULL,
+  vital3           varchar(10) NULL,
+  vital4           varchar(10) NULL,
+  vital5           varchar(10) NULL,
+  vital6           varchar(10) NULL,
+  vital7           varchar(10) NULL,
+  comments         text NULL,
+  signature        mediumtext NULL,
+  signDate         varchar(255) NULL,
+  datePCP          date NULL,
+  dateSV           date NULL
+);
+
+CREATE TABLE IF NOT EXISTS sv_visits_d (
+  id     int unsigned auto_increment primary key,
+  visit  int unsigned NULL,
+  member varchar(50) NULL,
+  value  int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS sv_visits_s (
+  id     int unsigned auto_increment primary key,
+  visit  int unsigned NULL,
+  member varchar(50) NULL,
+  value  text NULL
+);
+
+
+
+-- letters to the case managers (Letter), each with one content row in mif or ccnf; print_records notes who printed what
+CREATE TABLE IF NOT EXISTS letters (
+  id     int unsigned auto_increment primary key,
+  date   date NULL,
+  type   int unsigned NULL,
+  client int unsigned NULL
+);
+
+CREATE TABLE IF NOT EXISTS mif (
+  id          int unsigned auto_increment primary key,
+  letter      int unsigned NULL,
+  date        date NULL,
+  client      int unsigned NULL,
+  member      varchar(255) NULL,
+  medicaid    varchar(255) NULL,
+  cmname      varchar(255) NULL,
+  type        int unsigned NULL,
+  serviceType int unsigned NULL,
+  direction   int unsigned NULL,
+  resp        int unsigned NULL,
+  c_checks    varchar(255) NULL,
+  provider    varchar(255) NULL,
+  c_date      date NULL,
+  d_date      date NULL,
+  c_text      text NULL,
+  d_text      text NULL,
+  comment     text NULL
+);
+
+CREATE TABLE IF NOT EXISTS ccnf (
+  id      int unsigned auto_increment primary key,
+  letter  int unsigned NULL,
+  date    date NULL,
+  client  int unsigned NULL,
+  type    int unsigned NULL,
+  version int NULL,
+  c_date  date NULL,
+  d_date  date NULL,
+  comment text NULL,
+  d_text  text NULL
+);
+
+CREATE TABLE IF NOT EXISTS print_records (
+  id        int unsigned auto_increment primary key,
+  type      varchar(255) NULL,
+  printId   int unsigned NULL,
+  printCode varchar(255) NULL,
+  userId    int unsigned NULL,
+  date      datetime NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 -- notes on a client and a date: printed on the attendance reports (report_notes), the clients' feedback (client_notes)
 CREATE TABLE IF NOT EXISTS report_notes (
   id     int unsigned auto_increment primary key,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -28,11 +29,27 @@ public class MainWindow : Form
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
             reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+        // the birthday list in its two sorts
+        foreach (bool byDate in new[] { true, false })
+            reports.DropDownItems.Add(new Reports.ClientsBirthdays(byDate).Name, null, (s, e) => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
+        // the reports made for one client
+        reports.DropDownItems.Add("ClientInformation", null, (s, e) => ReportDialog.Run(this, "Client Information", (c, d) => new Reports.ClientInformation(c, d)));
+        reports.DropDownItems.Add("ClientEmergencyInformation", null, (s, e) => ReportDialog.Run(this, "Client Emergency Information", (c, d) => new Reports.ClientEmergencyInformation(c, d)));
+        reports.DropDownItems.Add("CCPReport", null, (s, e) => ReportDialog.Run(this, "Client Care Plan",
+            (c, d) => c.Profile.FirstActiveOnDate(d, typeof(Client.CCP)) is Client.CCP p ? new Reports.CCPReport(p) : null));
+        reports.DropDownItems.Add("SVVisitReport", null, (s, e) => ReportDialog.RunSVVisit(this));
         menu_.Items.Add(reports);
         ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
         foreach (TableFormat f in TableFormat.Load())
             dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
         menu_.Items.Add(dictionaries);
+        ToolStripMenuItem visits = new ToolStripMenuItem("&Visits");
+        visits.DropDownItems.Add("&Missing RN visits...", null, (s, e) => PlanMissingRNVisits());
+        menu_.Items.Add(visits);
+        ToolStripMenuItem billing = new ToolStripMenuItem("&Billing");
+        billing.DropDownItems.Add("&Units statistics", null, (s, e) => new SELRABEX.UnitsReportForm().Show(this));
+        billing.DropDownItems.Add("&Screening...", null, (s, e) => Screening());
+        menu_.Items.Add(billing);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
     }
@@ -59,6 +76,41 @@ public class MainWindow : Form
         DictionaryForm form = f.Name == "comments" ? new CommentsForm(f) : new DictionaryForm(f);
         if (form.RefreshDictionary())
             form.Show();
+    }
+
+    // asks for a month and lists the RN visits the active clients miss in it, to plan them
+    private void PlanMissingRNVisits()
+    {
+        using (Utils.Dialog.AskDate ask = new Utils.Dialog.AskDate { Text = "Month" })
+        {
+            if (ask.ShowDialog(this) != DialogResult.OK)
+                return;
+            DateTime month = new DateTime(ask.Date.Value.Year, ask.Date.Value.Month, 1);
+            List<Client> clients = Client.NameOrdered(Client.ActiveClients(month, month.AddMonths(1).AddDays(-1)));
+            using (SELRABEX.RNMissingVisitsForm form = new SELRABEX.RNMissingVisitsForm(month, MissingRNVisits(month, clients), clients))
+                form.ShowDialog(this);
+        }
+    }
+
+    // the projected visit of each client that falls in the month, by client and month
+    public static Dictionary<uint, Dictionary<DateTime, RNVisit>> MissingRNVisits(DateTime month, List<Client> clients)
+    {
+        Dictionary<uint, Dictionary<DateTime, RNVisit>> missing = new Dictionary<uint, Dictionary<DateTime, RNVisit>>();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            foreach (RNVisit.RNPlanInfo info in RNVisit.RNPlanInfo.LoadPlanInfoList(conn, month, month.AddMonths(1).AddDays(-1), clients.Select(c => (int)c.Id).ToList()))
+                if (info.MissingVisit != null && info.Missing.Value.Year == month.Year && info.Missing.Value.Month == month.Month && !missing.ContainsKey(info.Visit.ClientId))
+                    missing[info.Visit.ClientId] = new Dictionary<DateTime, RNVisit> { { month, info.MissingVisit } };
+        return missing;
+    }
+
+    // the screening of a client chosen from the active ones; ScreeningForm refuses a user without the role
+    private void Screening()
+    {
+        Dialog.AskItem ask = new Dialog.AskItem(Client.NameOrdered(Client.ActiveClients()).ToArray(), "Id", "FullName");
+        Client c = ask.ShowDialog(this) == DialogResult.OK ? ask.Value as Client : null;
+        if (c != null && !Ref.ScreeningForm.Open(CMN.Adapt.Open, c.FirstName, c.LastName, c.SSNReport)
+            && !KDC.Persistence.Facade.Common.CommonUserService.Current.HasRole("screening"))
+            MessageBox.Show(this, "Screening needs the \"screening\" role.", Text);
     }
 
     // the menu later parts add their commands to

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -9,13 +10,15 @@ using System.Windows.Forms;
 /// </summary>
 public class ReportDialog : Form
 {
-    public ReportDialog(PrintReport report)
+    public ReportDialog(PrintReport report) : this(report.Name, report.Filter)
     {
-        report_ = report;
-        Text = report.Name;
+    }
+
+    private ReportDialog(string name, SELRABEX.ReportFilter f)
+    {
+        Text = name;
         Width = 460;
         Height = 560;
-        SELRABEX.ReportFilter f = report.Filter;
         DateTimePicker month = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "MMMM yyyy" };
         f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Month, Add("Month", month));
         f.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Day, Add("Day", new DateTimePicker()));
@@ -61,6 +64,30 @@ public class ReportDialog : Form
             if (dlg.ShowDialog(owner) != DialogResult.OK)
                 return;
         }
+        Preview(owner, report);
+    }
+
+    /// <summary>
+    /// Runs a report made for one client on a day: the first client of the dialog's list and its
+    /// day; make gives null when there is nothing to print for them.
+    /// </summary>
+    public static void Run(IWin32Window owner, string name, Func<Client, DateTime, PrintReport> make)
+    {
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
+        using (ReportDialog dlg = new ReportDialog(name, f))
+        {
+            if (dlg.ShowDialog(owner) != DialogResult.OK || f.SelectedClients.Count == 0)
+                return;
+        }
+        PrintReport report = make(f.SelectedClients[0], f.Day.Date);
+        if (report == null)
+            MessageBox.Show(owner, "Nothing to print for " + f.SelectedClients[0].FullName + " on that day.", name);
+        else
+            Preview(owner, report);
+    }
+
+    private static void Preview(IWin32Window owner, PrintReport report)
+    {
         using (IDbConnection conn = DBUtils.OpenConnection)
         {
             if (!report.PreloadData(conn))
@@ -74,6 +101,56 @@ public class ReportDialog : Form
         else
             using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = report.Document, Width = 900, Height = 700 })
                 preview.ShowDialog(owner);
+    }
+
+    /// <summary>
+    /// Prints one supervisory visit: the visits of the clients chosen in the dialog are listed, the
+    /// one picked is printed with SVVisitReport.
+    /// </summary>
+    public static void RunSVVisit(IWin32Window owner)
+    {
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
+        List<SELRABEX.SVVisit> all = new List<SELRABEX.SVVisit>();
+        SELRABEX.SVVisit visit;
+        using (ReportDialog dlg = new ReportDialog("Supervisory visit", f))
+        {
+            ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Anchor = AnchorStyles.Left });
+            visits.DropDown += (s, e) =>
+            {
+                visits.Items.Clear();
+                all.Clear();
+                using (IDbConnection conn = DBUtils.OpenConnection)
+                    foreach (Client c in f.SelectedClients)
+                        if (SELRABEX.SVVisit.Load(conn, c) && c.Storage.ContainsKey(typeof(SELRABEX.SVVisit)))
+                            foreach (SELRABEX.SVVisit v in c.Storage[typeof(SELRABEX.SVVisit)])
+                            {
+                                all.Add(v);
+                                visits.Items.Add(c.FullName + "   " + DTime.ToMMddyyyy(v.Date, "/"));
+                            }
+            };
+            if (dlg.ShowDialog(owner) != DialogResult.OK || visits.SelectedIndex < 0)
+                return;
+            visit = all[visits.SelectedIndex];
+        }
+        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = SVVisitReport(visit).Document, Width = 900, Height = 700 })
+            preview.ShowDialog(owner);
+    }
+
+    /// <summary>
+    /// The report of a stored visit: its fields loaded, its Last Visit the date of the client's
+    /// visit before it (its own date for the client's first).
+    /// </summary>
+    public static SELRABEX.Reports.SVVisitReport SVVisitReport(SELRABEX.SVVisit visit)
+    {
+        Client client = Client.Get(visit.ClientId);
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        {
+            visit.LoadFields(conn, true);
+            SELRABEX.SVVisit.Load(conn, client);
+        }
+        if (visit.get("dateSV") == null)
+            visit.set("dateSV", new DTime(client.Storage[typeof(SELRABEX.SVVisit)].Cast<SELRABEX.SVVisit>().Select(v => v.Date).Where(d => d < visit.Date).DefaultIfEmpty(visit.Date).Max()));
+        return new SELRABEX.Reports.SVVisitReport(client, visit);
     }
 
     /// <summary>
@@ -117,6 +194,5 @@ public class ReportDialog : Form
         return box;
     }
 
-    private readonly PrintReport report_;
     private readonly TableLayoutPanel layout_ = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
 }
