@@ -38,6 +38,11 @@ public class MainWindow : Form
         reports.DropDownItems.Add("CCPReport", null, (s, e) => ReportDialog.Run(this, "Client Care Plan",
             (c, d) => c.Profile.FirstActiveOnDate(d, typeof(Client.CCP)) is Client.CCP p ? new Reports.CCPReport(p) : null));
         reports.DropDownItems.Add("SVVisitReport", null, (s, e) => ReportDialog.RunSVVisit(this));
+        // reports made with an input: the monthly attendance loads its own notes; the week of an employee and the RN schedule are asked for
+        reports.DropDownItems.Add("AttendanceReport", null, (s, e) => ReportDialog.Run(this, new Reports.AttendanceReport(null)));
+        reports.DropDownItems.Add("AttendanceReport1", null, (s, e) => ReportDialog.Run(this, new Reports.AttendanceReport1(null)));
+        reports.DropDownItems.Add("WeekEmployeeReport", null, (s, e) => ReportDialog.RunWeekEmployee(this));
+        reports.DropDownItems.Add("RNScheduleReport", null, (s, e) => ReportDialog.RunRNSchedule(this));
         menu_.Items.Add(reports);
         ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
         foreach (TableFormat f in TableFormat.Load())

@@ -154,6 +154,60 @@ public class ReportDialog : Form
     }
 
     /// <summary>
+    /// The week of one employee: the employee is asked with the filter; the week of the filter's
+    /// day is loaded for them and printed.
+    /// </summary>
+    public static void RunWeekEmployee(IWin32Window owner)
+    {
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
+        WeekAttendance week = new WeekAttendance();
+        using (ReportDialog dlg = new ReportDialog("Week of an employee", f))
+        {
+            ComboBox employee = dlg.Add("Employee", Employees());
+            if (dlg.ShowDialog(owner) != DialogResult.OK || employee.SelectedItem == null)
+                return;
+            week.EmployeeId = ((Employee)employee.SelectedItem).Id;
+        }
+        week.SetDate(f.Day.Date);
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            if (!week.Load(conn))
+            {
+                MessageBox.Show(owner, "The week could not be loaded.", "Week of an employee");
+                return;
+            }
+        // in rows of an hour, wide enough for its visits, as the week is shown
+        week.AdjustRange(Common.StepType.Type.HOLIDAY);
+        Preview(owner, new Reports.WeekEmployeeReport(week));
+    }
+
+    /// <summary>
+    /// The RN schedule: the RN and the order (client name or ZIP) are asked with the filter; the
+    /// schedule from the filter's day is loaded and its pages shown.
+    /// </summary>
+    public static void RunRNSchedule(IWin32Window owner)
+    {
+        SELRABEX.ReportFilter f = new SELRABEX.ReportFilter();
+        Reports.RNScheduleReport doc;
+        using (ReportDialog dlg = new ReportDialog("RN Schedule Report", f))
+        {
+            ComboBox rn = dlg.Add("RN", Employees());
+            ComboBox sort = dlg.Add("Sort", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            sort.Items.AddRange(new object[] { "Client Name", "ZIP" });
+            sort.SelectedIndex = 0;
+            if (dlg.ShowDialog(owner) != DialogResult.OK || rn.SelectedItem == null)
+                return;
+            doc = new Reports.RNScheduleReport((string)sort.SelectedItem);
+            using (IDbConnection conn = DBUtils.OpenConnection)
+                if (!doc.Load(conn, f.Day.Date, ((Employee)rn.SelectedItem).Id))
+                {
+                    MessageBox.Show(owner, "The report's data could not be loaded.", doc.Name);
+                    return;
+                }
+        }
+        Run(owner, doc);
+    }
+
+    /// <summary>
     /// Builds a Tool3 document's pages and shows them, one printed page each.
     /// </summary>
     public static void Run(IWin32Window owner, Common.Report.Tool3.Document doc)
@@ -180,6 +234,19 @@ public class ReportDialog : Form
         layout_.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
         layout_.Controls.Add(control);
         return control;
+    }
+
+    // every employee by name; the first is chosen
+    private static ComboBox Employees()
+    {
+        ComboBox box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "FullName" };
+        Employee.List_t all = new Employee.List_t();
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            Employee.LoadList(SqlMacros.QueryCommand("select * from employees", conn), all);
+        box.Items.AddRange(Employee.NameOrdered(all).ToArray());
+        if (box.Items.Count > 0)
+            box.SelectedIndex = 0;
+        return box;
     }
 
     // a picker of an id/name list; the first row is chosen

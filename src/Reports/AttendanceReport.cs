@@ -1,4 +1,5 @@
 using System;
+using SELRABEX;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
@@ -7,7 +8,7 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using Color = Main.Color;
 using RepTable;
-using Sql;
+using static Sql;
 
 
 namespace Reports

@@ -1,8 +1,9 @@
 using System;
+using SELRABEX;
 using System.Data;
 using System.Drawing;
 using System.Collections.Generic;
-using Sql;
+using static Sql;
 using Common;
 using Common.Report.Tool3;
 using Drawing = System.Drawing;

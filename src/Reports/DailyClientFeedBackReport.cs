@@ -1,10 +1,11 @@
 using System;
+using SELRABEX;
 using System.Linq;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
-using Sql;
+using static Sql;
 using Log;
 using TELBELIA.Persistence.Facade.Common.Services;
 

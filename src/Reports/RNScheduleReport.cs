@@ -1,10 +1,11 @@
 using System;
+using SELRABEX;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Windows.Forms;
 
-using Sql;
+using static Sql;
 using CMN;
 using CMN.DBRecord;
 using Common;

@@ -1,4 +1,5 @@
 using System;
+using SELRABEX;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
@@ -6,7 +7,7 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using RepTable;
 using Color = Main.Color;
-using Sql;
+using static Sql;
 
 namespace Reports
 {

@@ -1,4 +1,5 @@
 using System;
+using SELRABEX;
 using System.Net.Mail;
 using System.Data;
 using System.Drawing;
