@@ -94,7 +94,8 @@ public class Record
         return value;
     }
 
-    protected static IDbCommand Command(string text, IDbConnection conn, IDbTransaction tran, IEnumerable<object> values)
+    // a command whose values are bound as the parameters @p0, @p1, ... in their order
+    internal static IDbCommand Command(string text, IDbConnection conn, IDbTransaction tran, IEnumerable<object> values)
     {
         IDbCommand cmd = SqlMacros.QueryCommand(text, conn, tran);
         int i = 0;
