@@ -14,11 +14,9 @@ public class CancelReason : Sql.IdObject<CancelReason>
         }
     }
 
-    /// <summary>
-    /// Lookups do not trigger loading, so they return null until Items or LoadList has run.
-    /// </summary>
     public static CancelReason Find(uint id)
     {
+        Init();
        if (idList_ == null || !idList_.ContainsKey(id))
         {
             return null;
@@ -27,6 +25,7 @@ public class CancelReason : Sql.IdObject<CancelReason>
     }
     public static CancelReason Find(string code)
     {
+        Init();
         if (codeList_ == null || !codeList_.ContainsKey(code))
         {
             return null;

@@ -252,6 +252,18 @@ public class AttendanceReportsTests
     }
 
     [Fact]
+    public void DailyFeedbackShowsTheReasonOfACancelledVisitOnTheFirstLookup()
+    {
+        SeedMonth();
+        Db.Exec("delete from cancel_reasons; insert into cancel_reasons(id,code,name,mcode) values(71,'HOSP','Hospital',3),(72,'VAC','Vacation',4)");
+        Db.Exec("update selrabex_visits set creason = 71 where client = 10101 and date = @p0", Day(17));
+        // whatever an earlier test left in the lookup's cache, the report's lookup is the first
+        typeof(CancelReason).GetField("idList_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        string text = ClientDocumentsTests.Print(Filtered(new DailyClientFeedBackReport(), Day(17))).Single()[0];
+        Assert.Contains("Cancelled [Hospital]", text);
+    }
+
+    [Fact]
     public void RNScheduleHasABlockAClientWithPastAndNextRNDatesByNameOrByZip()
     {
         Provider(10102, Type.RN);
