@@ -56,11 +56,14 @@ public class DomainTests
         string[] lines = f.ToText().Split(new[] { "\r\n" }, StringSplitOptions.None);
 
         Assert.Equal("ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240305*0907*U*00401*000000001*0*T:~", lines[0]);
-        Assert.StartsWith("GS*HS*", lines[1]);
-        Assert.EndsWith("*1*X*004010X092A1~", lines[1]);
+        // GS01-GS08: code, sender, receiver, date, time, group control number, agency, version
+        string[] gs = lines[1].Split('*');
+        Assert.Equal(9, gs.Length);
+        Assert.Equal(new[] { "GS", "HS", "", "" }, gs.Take(4));
+        Assert.Equal(new[] { "1", "X", "004010X092A1~" }, gs.Skip(6));
         Assert.Equal("ST*270*1~", lines[2]);
         Assert.Equal("NM1***Doe*Jane****MI*AB12345C~", lines[5]);
-        Assert.Equal("SE*4*1~", lines[7]);
+        Assert.Equal("SE*6*1~", lines[7]);
         Assert.Equal("GE*1*1~", lines[8]);
         Assert.Equal("IEA*1*000000001~", lines[9]);
 

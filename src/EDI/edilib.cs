@@ -307,9 +307,8 @@ namespace EDI
 			public override string ToText()
 			{
 				string result = "GS";
-				// The sender appears twice, in the GS02 and GS06 positions, so the group control
-				// number is GS07 here, not GS06.
-				string[] values = {code_, sender_, receiver_, CCYYMMDD, HHMM, sender_, ControlNumber.ToString(), gs07_, gs08_};
+				// GS06 is the group control number, GS07 the agency code and GS08 the version.
+				string[] values = {code_, sender_, receiver_, CCYYMMDD, HHMM, ControlNumber.ToString(), gs07_, gs08_};
 				for (int i = 0; i < values.Length; i++) 
 				{
 					result += scheme.ElementSeparator;
@@ -357,8 +356,8 @@ namespace EDI
 				{
 					result += el.ToText();
 				}
-				// The SE count here includes only the body segments, not ST and SE themselves.
-				result += "SE" + scheme.ElementSeparator + Segments.Count.ToString() + scheme.ElementSeparator + ControlNumber.ToString() + scheme.SegmentTerminator+ "\r\n";
+				// The SE count includes every segment of the transaction set, ST and SE themselves too.
+				result += "SE" + scheme.ElementSeparator + (Segments.Count + 2).ToString() + scheme.ElementSeparator + ControlNumber.ToString() + scheme.SegmentTerminator+ "\r\n";
 				return result;				
 			}
 		}	
