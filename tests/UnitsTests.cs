@@ -22,7 +22,8 @@ public class UnitsTests
         Db.Exec("delete from rn_visits where date between '2001-01-01' and '2001-03-31'");
         Db.Exec("insert into selrabex_visits(client,date,step,len,status) values(1,'2001-01-03',4,8,3),(2,'2001-01-31',4,4,3),(1,'2001-02-01',4,2,4),(1,'2001-03-01',4,6,3)");
         Db.Exec("insert into rn_visits(client,date,step,len,status) values(1,'2001-01-10',1,1,2),(1,'2001-02-10',1,1,1),(2,'2001-02-28',1,2,1)");
-        using (UnitsForm f = new UnitsForm(new DateTime(2001, 1, 1), new DateTime(2001, 2, 28)))
+        // the pickers show month and year: the days picked do not narrow the months
+        using (UnitsForm f = new UnitsForm(new DateTime(2001, 1, 20), new DateTime(2001, 2, 15)))
         {
             f.Show();
             DataGridView grid = f.Controls.Find("gvUnits", true).OfType<DataGridView>().Single();

@@ -126,7 +126,7 @@ namespace SELRABEX
             {
             var    transaction = DBUtils.BeginTransaction ( conn );
             string message     = "";
-            bool   success     = false;
+            bool   success     = true;
             foreach ( RNVisit x in list )
                 {
                 success = x.DBSave ( conn, transaction, ref message );

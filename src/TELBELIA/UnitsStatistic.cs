@@ -31,13 +31,14 @@ namespace TELBELIA.Persistence.Billing
     public static class UnitsStatisticRecordFacade
     {
         /// <summary>
-        /// Counts and sums the PCS and RN visits dated from..to (both days included).
+        /// Counts and sums the PCS and RN visits of from's month through to's month (whole months).
         /// </summary>
         public static List<UnitsStatisticRecord> GetRecords(IDbConnection conn, DateTime from, DateTime to)
         {
             string q = "select '{0}' department, year(date) year, month(date) month, step, status, count(*) visits, sum(len) units from {1}"
-                + " where date >= @p0 and date <= @p1 group by year(date), month(date), step, status";
-            IDbCommand cmd = DomainQuery.Command(string.Format(q, "PCS", "selrabex_visits") + " union all " + string.Format(q, "RN", "rn_visits"), conn, from, to);
+                + " where date >= @p0 and date < @p1 group by year(date), month(date), step, status";
+            IDbCommand cmd = DomainQuery.Command(string.Format(q, "PCS", "selrabex_visits") + " union all " + string.Format(q, "RN", "rn_visits"), conn,
+                new DateTime(from.Year, from.Month, 1), new DateTime(to.Year, to.Month, 1).AddMonths(1));
             CMN.DBItem<UnitsStatisticRecord>.List_t l = new CMN.DBItem<UnitsStatisticRecord>.List_t();
             UnitsStatisticRecord.LoadList(cmd, l);
             return l;
