@@ -265,6 +265,7 @@ public class AttendanceReportsTests
         Visit("rn_visits", 10122, 10121, Day(14), 9, 2, 1);
         Visit("selrabex_visits", 10122, 10122, Day(11), 8, 4, 1);
         Visit("selrabex_visits", 10122, 10122, Day(13), 8, 4, 1);
+        Visit("selrabex_visits", 10122, 10122, Day(17), 8, 4, 1);   // the eighth day: not in the week
         RNScheduleReport byName = new RNScheduleReport("Client Name"), byZip = new RNScheduleReport("ZIP");
         using (IDbConnection conn = DBUtils.OpenConnection)
         {

@@ -94,7 +94,7 @@ namespace Reports
             Item.List_t al = new Item.List_t();
             bool ret = Item.LoadList(SqlMacros.QueryCommand(sqlCommand, conn, null), al);
             // Visits are loaded for seven days from dt, and only if the first query succeeded.
-            ret = ret ? SELRABEXVisit.LoadList(conn, new DTime(dt), new DTime(dt.AddDays(7)), visits) : ret;
+            ret = ret ? SELRABEXVisit.LoadList(conn, new DTime(dt), new DTime(dt.AddDays(6)), visits) : ret;
             if (ret)
             {
                 foreach (SELRABEXVisit v in visits)
