@@ -148,7 +148,7 @@ public class AttendanceReportsTests
         Assert.Single(notes[10101]);
 
         Bitmap[] pages = Pages(r);
-        Assert.Equal(2, pages.Length);   // the program's page, then the one its end asks for
+        Assert.Single(pages);   // the program's end asks for no empty page
         Assert.Equal(new[] { "1-1", "2-8", "9-15", "16-22", "23-29", "30-31" },
             Built<List<DateTime[]>>(r, "weeks").Select(w => w[0].Day + "-" + w[1].Day));
 

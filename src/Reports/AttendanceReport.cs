@@ -293,7 +293,7 @@ namespace Reports
                 if(c == null)
                 {
                     ++currentClient;
-                    e.HasMorePages = true;
+                    e.HasMorePages = currentClient < clients_.Count;
                     break;
                 }
                 // A header row only renames the page title and takes no height.
