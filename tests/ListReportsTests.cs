@@ -173,8 +173,8 @@ public class ListReportsTests
     [Fact]
     public void BirthdaysOfTheMonthSortedByDateAndByName()
     {
-        SeedClient(9841, "Bdaya", "Amy", "2024-01-01");
-        SeedClient(9842, "Bdayb", "Bill", "2024-01-01");
+        SeedClient(9841, "Bdayb", "Amy", "2024-01-01");
+        SeedClient(9842, "Bdaya", "Bill", "2024-01-01");
         SeedClient(9843, "Bdayc", "Cat", "2024-01-01");
         SeedClient(9844, "Bdayd", "Dan", "2024-01-01", "2024-04-01");
         SeedClient(9845, "Bdaye", "Eve", "2024-01-01");
@@ -187,7 +187,7 @@ public class ListReportsTests
             Assert.True(Preload(r));
             Assert.True(Pages(r) > 0);
             var mine = Built<Sql.BaseObject<Client>.List_t>(r, "clients_").Where(c => c.LastName.StartsWith("Bday")).Select(c => c.FirstName);
-            Assert.Equal(byDate ? new[] { "Bill", "Cat", "Amy" } : new[] { "Amy", "Bill", "Cat" }, mine);
+            Assert.Equal(byDate ? new[] { "Bill", "Cat", "Amy" } : new[] { "Bill", "Amy", "Cat" }, mine);
         }
     }
 

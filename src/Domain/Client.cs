@@ -64,7 +64,7 @@ public partial class Client : Sql.IdObject<Client>, ILocalClient
         List_t result = new List_t();
         using (IDbConnection conn = DBUtils.OpenConnection)
             LoadList(DomainQuery.Command("select * from clients", conn), result);
-        return result;
+        return NameOrdered(result);
     }
 
     public static List_t ActiveClients()
