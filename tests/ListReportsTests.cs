@@ -98,9 +98,17 @@ public class ListReportsTests
             "(9802, '2024-03-01', '', ''), (9802, '2024-03-01', 'E11', 'Diabetes'), (9802, '2024-03-01', 'I10', 'Hypertension'), " +
             "(9803, '2024-07-01', 'I10', 'Hypertension')");
         var r = Report(new ClientsByICD(), Day);
-        Answer<Utils.Dialog.AskItemList>(f => Controls<TextBox>(f).Single().Text = "I10 - Hypertension", DialogResult.OK);
+        List<string> offered = null;
+        Answer<Utils.Dialog.AskItemList>(f =>
+        {
+            var list = Controls<CheckedListBox>(f).Single();
+            offered = list.Items.Cast<string>().ToList();
+            list.SetItemChecked(list.Items.IndexOf("I10 - Hypertension"), true);
+        }, DialogResult.OK);
         Assert.True(Preload(r));
         Assert.True(Pages(r) > 0);
+        // the codes of the active clients' records on the day, once each, sorted
+        Assert.Equal(new[] { "E11 - Diabetes", "I10 - Hypertension" }, offered.Where(s => s.EndsWith("Diabetes") || s.EndsWith("Hypertension")));
         Assert.Equal(new[] { "I10 - Hypertension" }, Built<List<string>>(r, "texts_"));
         // the codes of the record on the day: Ann's later record and Cy's first one come after it
         Assert.Equal(new[] { "Icdone, Ann I10", "Icdtwo, Ben I10" }, Mine(Built<List<List<string>>>(r, "clients_"), "Icd"));

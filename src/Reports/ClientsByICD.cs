@@ -57,8 +57,8 @@ namespace Reports
 			dt_ = Filter.Day.Date;
 			List<string> list = new List<string>();
 			List<string> list2 = new List<string>();
-			// The list offered to the user is built from an empty array, so the dialog starts with
-			// no entries.
+			list.AddRange(Client.ActiveClients(dt_).SelectMany(c => c.ICDCodes(dt_, false)).Select(c => c.Key + " - " + c.Value).Distinct());
+			list.Sort();
 			AskItemList askItemList = new AskItemList(list.ToArray());
 			if (askItemList.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
