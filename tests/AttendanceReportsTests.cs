@@ -148,7 +148,7 @@ public class AttendanceReportsTests
         Assert.Single(notes[10101]);
 
         Bitmap[] pages = Pages(r);
-        Assert.Equal(2, pages.Length);   // the program's page, then the one its end asks for
+        Assert.Single(pages);   // the program's end asks for no empty page
         Assert.Equal(new[] { "1-1", "2-8", "9-15", "16-22", "23-29", "30-31" },
             Built<List<DateTime[]>>(r, "weeks").Select(w => w[0].Day + "-" + w[1].Day));
 
@@ -277,6 +277,7 @@ public class AttendanceReportsTests
         Visit("rn_visits", 10122, 10121, Day(14), 9, 2, 1);
         Visit("selrabex_visits", 10122, 10122, Day(11), 8, 4, 1);
         Visit("selrabex_visits", 10122, 10122, Day(13), 8, 4, 1);
+        Visit("selrabex_visits", 10122, 10122, Day(17), 8, 4, 1);   // the eighth day: not in the week
         RNScheduleReport byName = new RNScheduleReport("Client Name"), byZip = new RNScheduleReport("ZIP");
         using (IDbConnection conn = DBUtils.OpenConnection)
         {
