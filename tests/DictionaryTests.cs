@@ -116,11 +116,11 @@ public class DictionaryTests
             DataGridView g = Grid(form);
             foreach (DialogResult answer in new[] { DialogResult.No, DialogResult.Yes })
             {
-                // Mono's grid never raises UserDeletingRow on the Delete key: raised here as .NET's does
-                DataGridViewRowCancelEventArgs e = new DataGridViewRowCancelEventArgs(g.Rows[Row(g, id)]);
+                g.CurrentCell = g.Rows[Row(g, id)].Cells["name"];
                 Answer(answer);
-                typeof(DataGridView).GetMethod("OnUserDeletingRow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g, new object[] { e });
-                Assert.Equal(answer == DialogResult.No, e.Cancel);
+                // the Delete key as the grid gets it (SendKeys reaches no window without a window manager)
+                typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g, new object[] { new KeyEventArgs(Keys.Delete) });
+                Assert.Equal(answer == DialogResult.No, g.Rows.Cast<DataGridViewRow>().Any(r => (string)r.HeaderCell.Value == id.ToString()));
                 Assert.Equal(answer == DialogResult.No ? 1L : 0L, Convert.ToInt64(Db.Scalar("select count(*) from doctors where id=@p0", id)));
             }
         }

@@ -381,6 +381,20 @@ namespace SELRABEX.UI
             }
         }
 
+        // Mono's grid deletes rows on the Delete key without raising UserDeletingRow
+        private void gvTable_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Delete && gvTable.SelectedRows.Count == 1 && !gvTable.SelectedRows[0].IsNewRow)
+            {
+                DataGridViewRowCancelEventArgs args = new DataGridViewRowCancelEventArgs(gvTable.SelectedRows[0]);
+                gvTable_UserDeletingRow(gvTable, args);
+                if (!args.Cancel)
+                {
+                    gvTable.Rows.Remove(args.Row);
+                }
+            }
+        }
+
         private IContainer components = null;
         private DataGridView gvTable;
         private TableLayoutPanel layout_;
@@ -406,6 +420,7 @@ namespace SELRABEX.UI
             // 
             // gvTable
             // 
+            this.gvTable.AllowUserToDeleteRows = false;
             this.gvTable.AllowUserToResizeColumns = false;
             this.gvTable.AllowUserToResizeRows = false;
             dataGridViewCellStyle1.BackColor = SystemColors.GradientInactiveCaption;
@@ -432,6 +447,7 @@ namespace SELRABEX.UI
             this.gvTable.CellBeginEdit += new DataGridViewCellCancelEventHandler(this.gvTable_CellBeginEdit);
             this.gvTable.CellEndEdit += new DataGridViewCellEventHandler(this.gvTable_CellEndEdit);
             this.gvTable.UserDeletingRow += new DataGridViewRowCancelEventHandler(this.gvTable_UserDeletingRow);
+            this.gvTable.KeyDown += new KeyEventHandler(this.gvTable_KeyDown);
             // 
             // layout_
             // 
