@@ -41,6 +41,7 @@ public class DictionaryTests
         Assert.True(g.BeginEdit(true));
         g.EditingControl.Text = text;
         Assert.True(g.EndEdit());
+        Application.DoEvents();
     }
     static long Seed(string sql, params object[] values)
     {
@@ -93,10 +94,6 @@ public class DictionaryTests
         {
             DataGridView g = Grid(form);
             int row = g.NewRowIndex;
-            // Mono's grid ends the first edit of its new row before the row becomes a row, so the
-            // form sees no value then: the row is made first
-            Edit(g, row, "phone", "");
-            Assert.NotEqual(row, g.NewRowIndex);
             Edit(g, row, "phone", "(973) 555-0103");
             Assert.Null(g.Rows[row].HeaderCell.Value);
             Assert.Equal(0L, Convert.ToInt64(Db.Scalar("select count(*) from doctors where phone='(973) 555-0103'")));
@@ -173,7 +170,6 @@ public class DictionaryTests
 
             int row = g.NewRowIndex;
             Db.Exec("delete from comments where text = 'dict new note'");
-            Edit(g, row, "text", "");
             Edit(g, row, "text", "dict new note");
             Assert.Equal(2, g.Rows[row].Cells["type"].Value);
             Assert.Equal(2, Convert.ToInt32(Db.Scalar("select type from comments where text = 'dict new note'")));

@@ -287,6 +287,12 @@ namespace SELRABEX.UI
         {
             int col = e.ColumnIndex;
             int row = e.RowIndex;
+            if (row == gvTable.NewRowIndex)
+            {
+                // Mono shows a new row's values only once its edit has ended and the grid has added the next new row: saved then
+                BeginInvoke(new Action(() => { if (row != gvTable.NewRowIndex) gvTable_CellEndEdit(sender, e); }));
+                return;
+            }
             object val = gvTable.Rows[row].Cells[col].Value;
             string name = gvTable.Columns[col].Name;
             object id = gvTable.Rows[row].HeaderCell.Value;
