@@ -78,8 +78,9 @@ public class MemberVersion : IdObject<MemberVersion>
         List_t lst = new List_t();
         bool success = LoadList(SqlMacros.QueryCommand("select * from member_versions", conn, null), lst);
         foreach (MemberVersion mv in lst)
-        {
             Add(mv);
+        foreach (MemberVersion mv in lst)
+        {
             // temp fix. simply create EOC record as a copy of MV record
             if (mv.Id == 0 && mv.Code == "F5588")
             {

@@ -263,13 +263,22 @@ public class ListReportsTests
     }
 
     [Fact]
-    public void LevelOfCareListsNoClientWithoutAMemberVersion()
+    public void LevelOfCareListsTheClientsWithoutAMemberVersionOfTheLast11Months()
     {
         SeedClient(9891, "Level", "Lu", "2024-01-01");
+        SeedClient(9892, "Levelstale", "Sy", "2024-01-01");
+        SeedClient(9893, "Levelfresh", "Fy", "2024-01-01");
+        // the F5588 row comes first; its CP copy takes the text of the MV row all the same
+        Db.Exec("delete from member_versions where client between 9891 and 9893; insert into member_versions (client, code, date, year, text) values " +
+            "(9892, 'F5588', '2023-05-20', 2023, ''), (9892, 'MV', '2023-05-15', 2023, 'Level 2'), (9893, 'MV', '2024-01-10', 2024, 'Level 1')");
         var r = Report(new LevelOfCareReport(), Day);
         Assert.True(Preload(r));
         Assert.True(Pages(r) > 0);
-        Assert.Empty(Built<Client.List_t>(r, "clients_"));
+        Assert.Equal(new uint[] { 9891, 9892 }, Built<Client.List_t>(r, "clients_").Select(c => c.Id).Where(id => id >= 9891 && id <= 9893));
+        var dates = Built<Dictionary<uint, DTime>>(r, "dates_");
+        Assert.Null(dates[9891]);
+        Assert.Equal(new DateTime(2023, 5, 15), dates[9892].Date);
+        Assert.Equal("Level 2", MemberVersion.Get(9892, 2023, "CP").Text);
     }
 
     [Fact]

@@ -95,10 +95,12 @@ namespace Reports
             clients_.Clear();
             Client.List_t clients = new Client.List_t();
             bool ret = Client.LoadActiveClients(dt_, conn, clients);
+            ret = ret && MemberVersion.Load(conn);
             foreach (Client client in clients)
             {
-                DTime member_version = null;
-                bool displayed = false;
+                MemberVersion mv = MemberVersion.Get(client.Id, (uint)dt_.Year, "MV") ?? MemberVersion.Get(client.Id, (uint)dt_.Year - 1, "MV");
+                DTime member_version = mv == null ? null : mv.Date;
+                bool displayed = true;
                 if (member_version != null)
                 {
                     if (!(member_version.Date.AddMonths(11) < dt_))
