@@ -109,7 +109,7 @@ public class ClientDocumentsTests
             "insert into client_icd_codes (client, date, code, description) values (9921, '2024-01-01', 'I10', 'Hypertension');" +
             "insert into client_ccp (id, client, date, version) values (9921, 9921, '2024-02-01', 1), (9922, 9921, '2024-04-01', 2);" +
             "insert into client_ccp_records (owner, code, text) values (9921, 'l1', 'Plan, Paula'), (9921, 'b20_bp', '1'), (9921, 'b20_hr', '0'), " +
-            "(9921, 'b20_rr', '1'), (9921, 's18_1', 'Impaired'), (9921, 's18_1', 'Hard of hearing'), (9922, 'l1', 'Plan, P.')");
+            "(9921, 'b20_rr', '1'), (9921, 's18_1', 'Impaired'), (9921, 's18_1', 'Hard of hearing'), (9921, 's_pcp', 'Dr Pcpname'), (9922, 'l1', 'Plan, P.')");
         var plans = c.Profile.GetItems(typeof(Client.CCP)).Cast<Client.CCP>().ToList();
         Assert.Same(plans[0], c.Profile.FirstActiveOnDate(new DateTime(2024, 3, 1), typeof(Client.CCP)));
         Assert.Equal("1", plans[0].Record("b20_bp").Value);
@@ -119,6 +119,7 @@ public class ClientDocumentsTests
         Assert.Equal(6, v1.Count);
         Assert.Contains("Plan, Paula", v1[0][0]);
         Assert.Contains("I10(Hypertension)", v1[0][0]);
+        Assert.Contains("PCP’s name: Dr Pcpname", v1[0][0]);
         Assert.Equal(2, Ticks(v1[0][1]));                    // BP and RR, not HR
         Assert.Contains("Hard of hearing", v1[1][0]);       // the last value of a code counts
         Assert.Contains("1. VITAL SIGNS MONITORING:", v1[2][0]);

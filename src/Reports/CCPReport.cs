@@ -297,7 +297,7 @@ namespace Reports
             table = main.AddObjectRow(0, main.Rows.Count, new object[] { "9. Date initial plan is created: ", styleSimple, ccp_.getValue("l10"), styleData }, e.Graphics);
             table.Columns[0].Width = 2.5f;
 
-            string pcp = ccp_.getValue("pcp") as string;
+            string pcp = ccp_.getValue("s_pcp") as string;
             table = main.AddObjectRow(0, main.Rows.Count, new object[] { "10. Client’s PCP’s name: ", styleSimple, pcp, styleData }, e.Graphics);
             table.Columns[0].Width = 2.5f;
 
