@@ -25,7 +25,7 @@ public class ClientDocumentsTests
 
     // prints the report to a PostScript file and reads its text back with ghostscript: the text
     // and the PostScript of each page
-    static List<string[]> Print(PrintReport r)
+    internal static List<string[]> Print(PrintReport r)
     {
         string dir = Path.Combine(Path.GetTempPath(), "docs9-" + Guid.NewGuid());
         Directory.CreateDirectory(dir);

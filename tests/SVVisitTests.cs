@@ -176,5 +176,6 @@ public class SVVisitTests
     public void BlankFormPrints()
     {
         Assert.True(Ink(Page(new SVPCSFormGenerator.BlankReport()), null) > 5000);
+        Assert.Contains("11. HYGIENE:", ClientDocumentsTests.Print(new SVPCSFormGenerator.BlankReport())[0][0]);
     }
 }

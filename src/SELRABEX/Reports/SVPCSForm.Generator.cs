@@ -387,6 +387,7 @@ styleBold}, e.Graphics);
                     list.Add(" " + SVVisit.Hygienes[item]);
                     list.Add(style);
                 }
+                T.AddObjectRow(0, 8, list.ToArray(), e.Graphics, true);
 
                 list.Clear();
                 list.AddRange(new object[] { "12. ACTIVITY LEVEL: ", styleBold });
@@ -414,7 +415,7 @@ styleBold}, e.Graphics);
                         "", "", "", "", "", "", "", "", "", "", "", "" //Total, Moderate, Minimum 12 parameters
                     });
                 }
-                T.AddObjectRow(0, 8, list.ToArray(), e.Graphics, true);
+                T.AddObjectRow(0, 9, list.ToArray(), e.Graphics, true);
 
                 list.Clear();
                 list.AddRange(new object[] { "13. MENTAL STATUS:  ", styleBold });
@@ -425,14 +426,14 @@ styleBold}, e.Graphics);
                     list.Add(" " + SVVisit.MentalStatus[item]);
                     list.Add(style);
                 }
-                T.AddObjectRow(0, 9, list.ToArray(), e.Graphics, true);
+                T.AddObjectRow(0, 10, list.ToArray(), e.Graphics, true);
 
-                T.AddObjectRow(0, 10, new object[] { "14. HEALTH MONITORING (check if any changes from previous SV):", styleBold }, e.Graphics, true);
+                T.AddObjectRow(0, 11, new object[] { "14. HEALTH MONITORING (check if any changes from previous SV):", styleBold }, e.Graphics, true);
 
                 string[] titleArray = { "- mental status?", "- functional status", "- medical condition?", "- treatment regimen?",
                                             "- medication regimen?", "- skin integrity?", "- level of mobility?" };
                 string[] titleVarName = {"mental","func","med","t_reg","m_reg","skin","lmob" };
-                Table tb = T.AddTable(0, 11, 6, 5);
+                Table tb = T.AddTable(0, 12, 6, 5);
                 tb.Width = T.Width;
                 // Each question row is laid out as indented text, Yes box, "Yes", No box, "No",
                 // then a comment cell. ask at 100 leaves both boxes unchecked.
@@ -458,7 +459,7 @@ styleBold}, e.Graphics);
                                             "18. Last Doctor's appointment?",
                                             "19. Is client satisfied with provided services?" };
                 List<RepTable.Table> tables = new List<RepTable.Table>();
-                // i runs 14 to 18, placing rows 12 to 16 right after the health monitoring table
+                // i runs 14 to 18, placing rows 13 to 17 right after the health monitoring table
                 // and picking titleArray[i - 14], which is questions 15 to 19.
                 for (int i = 14; i <= 18; i++)
                 {
@@ -468,7 +469,7 @@ styleBold}, e.Graphics);
                     // reason instead of Yes/No.
                     if (i != 17)
                     {
-                        tb = T.AddObjectRow(0, i - 2, new object[] { titleArray[i - 14], styleBold,
+                        tb = T.AddObjectRow(0, i - 1, new object[] { titleArray[i - 14], styleBold,
                         ask == 1, styleCheck, " Yes", style,
                         ask == 2, styleCheck, " No", style,
                         c_content, style
@@ -481,7 +482,7 @@ styleBold}, e.Graphics);
                     else
                     {
                         string c17_date = "";
-                        tb = T.AddObjectRow(0, i - 2, new object[] { titleArray[i - 14], styleBold,
+                        tb = T.AddObjectRow(0, i - 1, new object[] { titleArray[i - 14], styleBold,
                         "Date:", style,
                         c17_date, styleData,
                         "      Reason:", style,
