@@ -191,7 +191,11 @@ public class AttendanceReportsTests
         int split = clients.IndexOf(null);
         Assert.True(clients.FindIndex(c => c?.Id == 10102) < split && split < clients.FindIndex(c => c?.Id == 10101));
         Assert.DoesNotContain(clients, c => c?.Id == 10103);
-        Assert.True(Pages(r).Length >= 2);
+        Bitmap[] pages = Pages(r);
+        Assert.True(pages.Length >= 2);
+        // the RN client has no plan: its visit shows all the same
+        Db.Exec("delete from rn_visits where client = 10102");
+        Assert.True(Differ(pages[0], Pages(Filtered(new WeekClientsReport(), Day(9)))[0]));
     }
 
     [Fact]

@@ -229,9 +229,7 @@ namespace Reports
                     int wd = (int)dt.DayOfWeek;
                     Client.Schedule s = c.Active(dt) 
                         ? Client.Schedule.ItemOnDate(dt, c.Profile) : null;
-                    if (s == null)
-                        break;
-               
+                    if (s != null)
                     foreach (Client.Schedule.Line l in s.Lines)
                     {
                         // Only schedule lines whose week plan marks this weekday with 'H' and
