@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -99,8 +100,21 @@ public class ReportDialog : Form
         if (report.ExternalExport)
             report.Export();
         else
-            using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = report.Document, Width = 900, Height = 700 })
-                preview.ShowDialog(owner);
+            ShowPages(owner, report.Document);
+    }
+
+    // shows the document's pages in the preview; Mono's preview ignores Landscape and draws the sheet
+    // as the paper size is, so a landscape document is shown upright on its paper turned
+    private static void ShowPages(IWin32Window owner, PrintDocument doc)
+    {
+        PageSettings s = doc.DefaultPageSettings;
+        if (s.Landscape)
+        {
+            s.PaperSize = new PaperSize(s.PaperSize.PaperName, s.PaperSize.Height, s.PaperSize.Width);
+            s.Landscape = false;
+        }
+        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = doc, Width = 900, Height = 700 })
+            preview.ShowDialog(owner);
     }
 
     /// <summary>
@@ -132,8 +146,7 @@ public class ReportDialog : Form
                 return;
             visit = all[visits.SelectedIndex];
         }
-        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = SVVisitReport(visit).Document, Width = 900, Height = 700 })
-            preview.ShowDialog(owner);
+        ShowPages(owner, SVVisitReport(visit).Document);
     }
 
     /// <summary>
@@ -215,7 +228,6 @@ public class ReportDialog : Form
         doc.Create();
         System.Drawing.Printing.PrintDocument pd = new System.Drawing.Printing.PrintDocument { DocumentName = doc.Name };
         pd.DefaultPageSettings.Landscape = doc.Landscape;
-        pd.QueryPageSettings += (s, e) => e.PageSettings.Landscape = doc.Landscape;
         int next = 0;
         pd.BeginPrint += (s, e) => next = 0;
         pd.PrintPage += (s, e) =>
@@ -224,8 +236,7 @@ public class ReportDialog : Form
                 doc.Pages[next++].PrintPage(e.Graphics).Print(e.Graphics);
             e.HasMorePages = next < doc.Pages.Count;
         };
-        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = pd, Width = 900, Height = 700 })
-            preview.ShowDialog(owner);
+        ShowPages(owner, pd);
     }
 
     private T Add<T>(string label, T control) where T : Control
