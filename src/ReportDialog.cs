@@ -34,8 +34,8 @@ public class ReportDialog : Form
         f.SetProgramsDepend(programs);
         ListBox clients = Add("Clients", new ListBox { Height = 90, DisplayMember = "FullName" });
         f.SetClientDepend(clients);
-        Button choose = Add("", new Button { Text = "Choose clients..." });
-        choose.Click += (s, e) =>
+        choose_ = Add("", new Button { Text = "Choose clients..." });
+        choose_.Click += (s, e) =>
         {
             var active = Client.NameOrdered(Client.ActiveClients(DateTime.Today)).ToDictionary(c => c.FullName + " #" + c.Id);
             Utils.Dialog.AskItemList ask = new Utils.Dialog.AskItemList(active.Keys.ToArray());
@@ -129,7 +129,8 @@ public class ReportDialog : Form
         using (ReportDialog dlg = new ReportDialog("Supervisory visit", f))
         {
             ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Anchor = AnchorStyles.Left });
-            visits.DropDown += (s, e) =>
+            // filled once the clients are chosen (under Mono a list filled as it drops down shows empty the first time)
+            dlg.choose_.Click += (s, e) =>
             {
                 visits.Items.Clear();
                 all.Clear();
@@ -272,5 +273,6 @@ public class ReportDialog : Form
         return box;
     }
 
+    private readonly Button choose_;
     private readonly TableLayoutPanel layout_ = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
 }
