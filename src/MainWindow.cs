@@ -18,45 +18,62 @@ public class MainWindow : Form
         Height = 600;
         menu_ = new MenuStrip();
         ToolStripMenuItem file = new ToolStripMenuItem("&File");
-        file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+        Command(file, "E&xit", () => Close());
         menu_.Items.Add(file);
         ToolStripMenuItem employees = new ToolStripMenuItem("&Employees");
-        employees.DropDownItems.Add("&Employee...", null, (s, e) => OpenEmployee());
+        Command(employees, "&Employee...", () => OpenEmployee());
         menu_.Items.Add(employees);
         // every report of the program, run through the report dialog
         ToolStripMenuItem reports = new ToolStripMenuItem("&Reports");
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(PrintReport)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
-            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
+            Command(reports, t.Name, () => ReportDialog.Run(this, (PrintReport)Activator.CreateInstance(t)));
         foreach (Type t in typeof(PrintReport).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Common.Report.Tool3.Document)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name))
-            reports.DropDownItems.Add(t.Name, null, (s, e) => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
+            Command(reports, t.Name, () => ReportDialog.Run(this, (Common.Report.Tool3.Document)Activator.CreateInstance(t)));
         // the birthday list in its two sorts
         foreach (bool byDate in new[] { true, false })
-            reports.DropDownItems.Add(new Reports.ClientsBirthdays(byDate).Name, null, (s, e) => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
+            Command(reports, new Reports.ClientsBirthdays(byDate).Name, () => ReportDialog.Run(this, new Reports.ClientsBirthdays(byDate)));
         // the reports made for one client
-        reports.DropDownItems.Add("ClientInformation", null, (s, e) => ReportDialog.Run(this, "Client Information", (c, d) => new Reports.ClientInformation(c, d)));
-        reports.DropDownItems.Add("ClientEmergencyInformation", null, (s, e) => ReportDialog.Run(this, "Client Emergency Information", (c, d) => new Reports.ClientEmergencyInformation(c, d)));
-        reports.DropDownItems.Add("CCPReport", null, (s, e) => ReportDialog.Run(this, "Client Care Plan",
+        Command(reports, "ClientInformation", () => ReportDialog.Run(this, "Client Information", (c, d) => new Reports.ClientInformation(c, d)));
+        Command(reports, "ClientEmergencyInformation", () => ReportDialog.Run(this, "Client Emergency Information", (c, d) => new Reports.ClientEmergencyInformation(c, d)));
+        Command(reports, "CCPReport", () => ReportDialog.Run(this, "Client Care Plan",
             (c, d) => c.Profile.FirstActiveOnDate(d, typeof(Client.CCP)) is Client.CCP p ? new Reports.CCPReport(p) : null));
-        reports.DropDownItems.Add("SVVisitReport", null, (s, e) => ReportDialog.RunSVVisit(this));
+        Command(reports, "SVVisitReport", () => ReportDialog.RunSVVisit(this));
         // reports made with an input: the monthly attendance loads its own notes; the week of an employee and the RN schedule are asked for
-        reports.DropDownItems.Add("AttendanceReport", null, (s, e) => ReportDialog.Run(this, new Reports.AttendanceReport(null)));
-        reports.DropDownItems.Add("AttendanceReport1", null, (s, e) => ReportDialog.Run(this, new Reports.AttendanceReport1(null)));
-        reports.DropDownItems.Add("WeekEmployeeReport", null, (s, e) => ReportDialog.RunWeekEmployee(this));
-        reports.DropDownItems.Add("RNScheduleReport", null, (s, e) => ReportDialog.RunRNSchedule(this));
+        Command(reports, "AttendanceReport", () => ReportDialog.Run(this, new Reports.AttendanceReport(null)));
+        Command(reports, "AttendanceReport1", () => ReportDialog.Run(this, new Reports.AttendanceReport1(null)));
+        Command(reports, "WeekEmployeeReport", () => ReportDialog.RunWeekEmployee(this));
+        Command(reports, "RNScheduleReport", () => ReportDialog.RunRNSchedule(this));
         menu_.Items.Add(reports);
         ToolStripMenuItem dictionaries = new ToolStripMenuItem("&Dictionaries");
         foreach (TableFormat f in TableFormat.Load())
-            dictionaries.DropDownItems.Add(f.Title, null, (s, e) => OpenDictionary(f));
+            Command(dictionaries, f.Title, () => OpenDictionary(f));
         menu_.Items.Add(dictionaries);
         ToolStripMenuItem visits = new ToolStripMenuItem("&Visits");
-        visits.DropDownItems.Add("&Missing RN visits...", null, (s, e) => PlanMissingRNVisits());
+        Command(visits, "&Missing RN visits...", () => PlanMissingRNVisits());
         menu_.Items.Add(visits);
         ToolStripMenuItem billing = new ToolStripMenuItem("&Billing");
-        billing.DropDownItems.Add("&Units statistics", null, (s, e) => new SELRABEX.UnitsReportForm().Show(this));
-        billing.DropDownItems.Add("&Screening...", null, (s, e) => Screening());
+        Command(billing, "&Units statistics", () => new SELRABEX.UnitsReportForm().Show(this));
+        Command(billing, "&Screening...", () => Screening());
         menu_.Items.Add(billing);
         MainMenuStrip = menu_;
         Controls.Add(menu_);
+    }
+
+    // adds a command to the menu: its error is shown and the program goes on, however it was picked
+    // (under Mono, Application.ThreadException does not see the errors of an item picked with the keyboard)
+    private static void Command(ToolStripMenuItem menu, string text, Action command)
+    {
+        menu.DropDownItems.Add(text, null, (s, e) =>
+        {
+            try
+            {
+                command();
+            }
+            catch (Exception x)
+            {
+                MessageBox.Show(x.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        });
     }
 
     // picks an employee and opens the employee form on it; prior and next go through all employees by name
