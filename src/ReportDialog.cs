@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -33,8 +34,8 @@ public class ReportDialog : Form
         f.SetProgramsDepend(programs);
         ListBox clients = Add("Clients", new ListBox { Height = 90, DisplayMember = "FullName" });
         f.SetClientDepend(clients);
-        Button choose = Add("", new Button { Text = "Choose clients..." });
-        choose.Click += (s, e) =>
+        choose_ = Add("", new Button { Text = "Choose clients..." });
+        choose_.Click += (s, e) =>
         {
             var active = Client.NameOrdered(Client.ActiveClients(DateTime.Today)).ToDictionary(c => c.FullName + " #" + c.Id);
             Utils.Dialog.AskItemList ask = new Utils.Dialog.AskItemList(active.Keys.ToArray());
@@ -99,8 +100,21 @@ public class ReportDialog : Form
         if (report.ExternalExport)
             report.Export();
         else
-            using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = report.Document, Width = 900, Height = 700 })
-                preview.ShowDialog(owner);
+            ShowPages(owner, report.Document);
+    }
+
+    // shows the document's pages in the preview; Mono's preview ignores Landscape and draws the sheet
+    // as the paper size is, so a landscape document is shown upright on its paper turned
+    private static void ShowPages(IWin32Window owner, PrintDocument doc)
+    {
+        PageSettings s = doc.DefaultPageSettings;
+        if (s.Landscape)
+        {
+            s.PaperSize = new PaperSize(s.PaperSize.PaperName, s.PaperSize.Height, s.PaperSize.Width);
+            s.Landscape = false;
+        }
+        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = doc, Width = 900, Height = 700 })
+            preview.ShowDialog(owner);
     }
 
     /// <summary>
@@ -115,7 +129,8 @@ public class ReportDialog : Form
         using (ReportDialog dlg = new ReportDialog("Supervisory visit", f))
         {
             ComboBox visits = dlg.Add("Supervisory visit", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Anchor = AnchorStyles.Left });
-            visits.DropDown += (s, e) =>
+            // filled once the clients are chosen (under Mono a list filled as it drops down shows empty the first time)
+            dlg.choose_.Click += (s, e) =>
             {
                 visits.Items.Clear();
                 all.Clear();
@@ -132,8 +147,7 @@ public class ReportDialog : Form
                 return;
             visit = all[visits.SelectedIndex];
         }
-        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = SVVisitReport(visit).Document, Width = 900, Height = 700 })
-            preview.ShowDialog(owner);
+        ShowPages(owner, SVVisitReport(visit).Document);
     }
 
     /// <summary>
@@ -215,7 +229,6 @@ public class ReportDialog : Form
         doc.Create();
         System.Drawing.Printing.PrintDocument pd = new System.Drawing.Printing.PrintDocument { DocumentName = doc.Name };
         pd.DefaultPageSettings.Landscape = doc.Landscape;
-        pd.QueryPageSettings += (s, e) => e.PageSettings.Landscape = doc.Landscape;
         int next = 0;
         pd.BeginPrint += (s, e) => next = 0;
         pd.PrintPage += (s, e) =>
@@ -224,8 +237,7 @@ public class ReportDialog : Form
                 doc.Pages[next++].PrintPage(e.Graphics).Print(e.Graphics);
             e.HasMorePages = next < doc.Pages.Count;
         };
-        using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = pd, Width = 900, Height = 700 })
-            preview.ShowDialog(owner);
+        ShowPages(owner, pd);
     }
 
     private T Add<T>(string label, T control) where T : Control
@@ -261,5 +273,6 @@ public class ReportDialog : Form
         return box;
     }
 
+    private readonly Button choose_;
     private readonly TableLayoutPanel layout_ = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
 }
