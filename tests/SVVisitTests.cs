@@ -103,9 +103,19 @@ public class SVVisitTests
         Assert.Null(SVVisit.Find(91201, new DateTime(2026, 12, 2)));
 
         string json = v.ToJSON();
-        foreach (string pair in new[] { "'_c13_mental':'1'", "'_b113a':'1'", "'_s118':'clear'", "'general':'2'",
-            "'comments':'O''Neil visited'", "'datePCP':'11/20/2026'", "'vital3':''" })
+        foreach (string pair in new[] { "'_c13_mental':'1'", "'_b113a':'1'", "'_s118':'clear'", "'general':'1'",
+            "'comments':'O\\'Neil visited'", "'datePCP':'11/20/2026'", "'vital3':''" })
             Assert.Contains(pair, json);
+
+        // exported and imported again, the visit reads the same; a vital sent as null or a number stops nothing
+        SVVisit back = new SVVisit();
+        back.FromJSON(json);
+        Assert.Equal(2u, back.getUInt("general"));
+        Assert.Equal(1u, back.getUInt("assistanceNeeded"));
+        Assert.Equal("O'Neil visited", back.getString("comments"));
+        back.FromJSON("{'vital1':null,'vital2':120,'comments':'C:\\\\notes'}");
+        Assert.Equal("C:\\notes", back.getString("comments"));
+        Assert.Contains("'comments':'C:\\\\notes'", back.ToJSON());
     }
 
     [Fact]

@@ -92,8 +92,8 @@ namespace SELRABEX
         if (GeneralFields.Contains(key))
         {
           // Vital readings are cut to their first 10 characters before they are stored. A null
-          // value for a vital key throws here, because Length is read without a null check.
-          if (key.StartsWith("vital") && value.Length > 10)
+          // value for a vital key is stored as null.
+          if (key.StartsWith("vital") && value != null && value.Length > 10)
             value = value.Substring(0, 10);
           set(key, value);
           continue;
@@ -175,9 +175,10 @@ namespace SELRABEX
       // others
       foreach (var f in UIntFields)
       {
-        // General, activityLevel and assistanceNeeded are written as stored. The one added on
-        // import is not subtracted here.
-        pairs.Add(FieldToJSON(f, getUInt(f).ToString()));
+        // General, activityLevel and assistanceNeeded are written zero-based, as FromJSON reads
+        // them: the one added on import is subtracted here, and an unset value (0) is left out.
+        if (getUInt(f) > 0)
+          pairs.Add(FieldToJSON(f, (getUInt(f) - 1).ToString()));
       }
       // The date is written month/day/year with "/" as separator, the same format FromJSON parses
       // for this key.
@@ -191,10 +192,10 @@ namespace SELRABEX
 
     string FieldToJSON(string name, string value)
     {
-      // The output is single-quoted pseudo-JSON, and quotes inside a value are doubled. For
-      // example, O'Neil becomes 'O''Neil'. The name itself is not escaped. A null value is written
-      // as an empty string.
-      return string.Format("'{0}':'{1}'", name, value == null ? "" : value.Replace("'", "''"));
+      // The output is single-quoted JSON, and quotes and backslashes inside a value are escaped.
+      // For example, O'Neil becomes 'O\'Neil'. The name itself is not escaped. A null value is
+      // written as an empty string.
+      return string.Format("'{0}':{1}", name, JsonConvert.ToString(value == null ? "" : value, '\''));
     }
 
     // loads the date of the client's last visit on or before d where the d-field had the given value, or null
