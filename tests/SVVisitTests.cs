@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SELRABEX;
 using SELRABEX.Reports;
 using Xunit;
@@ -186,6 +189,12 @@ public class SVVisitTests
     public void BlankFormPrints()
     {
         Assert.True(Ink(Page(new SVPCSFormGenerator.BlankReport()), null) > 5000);
-        Assert.Contains("11. HYGIENE:", ClientDocumentsTests.Print(new SVPCSFormGenerator.BlankReport())[0][0]);
+        string[] page = ClientDocumentsTests.Print(new SVPCSFormGenerator.BlankReport())[0];
+        Assert.Contains("11. HYGIENE:", page[0]);
+        // every title has its cell in the grid: the right borders of the four label columns (the grid's
+        // 2nd, 4th, 6th and 8th vertical lines) count them
+        int[] down = Regex.Matches(page[1], @"(?m)^([\d.]+) [\d.]+ m \1 [\d.]+ l S").Cast<Match>().GroupBy(m => m.Groups[1].Value)
+            .OrderBy(g => double.Parse(g.Key, CultureInfo.InvariantCulture)).Select(g => g.Count()).ToArray();
+        Assert.Equal(SVPCSFormGenerator.BlankReport.Titles.Count, down[1] + down[3] + down[5] + down[7]);
     }
 }

@@ -75,7 +75,7 @@ namespace SELRABEX.Reports
                         titles.Add(new Title("   Productive", "d204"));
                         titles.Add(new Title("   Non-productive", "d205"));
                         // Empty titles pad the column so the next section starts where intended in
-                        // the 21-row grid.
+                        // the 22-row grid.
                         titles.Add(new Title(""));
 
                         titles.Add(new Title("3. GI"));
@@ -178,7 +178,7 @@ namespace SELRABEX.Reports
             string styleBold = "fontSize:8;fontStyle:bold";
             string styleData = "fontSize:8;fontStyle:bold";
             string styleCheck = "fontSize:8;fontStyle:bold;align:right";
-            Pen pen = new Pen(Brushes.Black, 0.01f);
+            static Pen pen = new Pen(Brushes.Black, 0.01f);
 
             //------------------------------------------------------------------------------------
             // Print the report
@@ -233,9 +233,9 @@ namespace SELRABEX.Reports
                 T.AddObjectRow(0, 4, new object[] { "OBSERVATION / ASSESSMENT:     (*) New problem     (+) Continuous problem     (±) Periodic problem",
 styleBold}, e.Graphics);
 
-                // Eight columns by 21 rows. The even columns hold labels and each odd column is a
-                // narrow marker cell. Titles beyond 84 rows have no place in the grid.
-                Table t = T.AddTable(0, 5, 8, 21);
+                // Eight columns by 22 rows. The even columns hold labels and each odd column is a
+                // narrow marker cell. Titles beyond 88 rows have no place in the grid.
+                Table t = T.AddTable(0, 5, 8, 22);
                 t.Width = T.Width;
                 t.outerBorderWidth = 0.01f;
                 t.innerBorderWidth = 0.01f;
@@ -246,9 +246,9 @@ styleBold}, e.Graphics);
                 {
                     t.Columns[i * 2 + 1].Width = labelX;
                     // The remaining width is shared evenly among the four label columns.
-                    t.Columns[i * 2].Width = (t.Width - labelX) / 4;
+                    t.Columns[i * 2].Width = (t.Width - 4 * labelX) / 4;
                 }
-                // Every grid row is one line of bold 8-point text high, which fixes the 21-row
+                // Every grid row is one line of bold 8-point text high, which fixes the 22-row
                 // grid height.
                 size = Text.OneLineSize(e.Graphics, "C", styleData);
                 float rowY = size.Height;
@@ -355,7 +355,7 @@ styleBold}, e.Graphics);
                         t.Add(iCol + 1, nCol, "", "cellBackColor:lightgray");
                     }
                     nCol++;
-                    // After row 21 the fill wraps to the top of the next label/marker column pair.
+                    // After row 22 the fill wraps to the top of the next label/marker column pair.
                     if (nCol >= t.Rows.Count)
                     {
                         nCol = 0;

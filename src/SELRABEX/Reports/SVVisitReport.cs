@@ -29,7 +29,7 @@ namespace SELRABEX.Reports
 		private string styleData = "fontSize:8;fontStyle:bold";
         private string styleDataSmall = "fontSize:7;fontStyle:bold";
 		private string styleCheck = "fontSize:8;fontStyle:bold;align:right";
-		private Pen pen = new Pen(Brushes.Black, 0.01f);
+		private static Pen pen = new Pen(Brushes.Black, 0.01f);
 
         public SVVisitReport(Client c, SVVisit svisit)
         {
@@ -135,9 +135,8 @@ namespace SELRABEX.Reports
             for (int i = 0; i < 4; i++)
             {
                 tl.Columns[i * 2 + 1].Width = checkWidth;
-                // Text columns split what is left after one mark width is taken off; with four
-                // mark columns the total can come out wider than tl.Width.
-                tl.Columns[i * 2].Width = (tl.Width - checkWidth) / 4;
+                // Text columns split what is left after the four mark widths are taken off.
+                tl.Columns[i * 2].Width = (tl.Width - 4 * checkWidth) / 4;
             }
 
             size = RepTable.Text.OneLineSize(e.Graphics, "C", styleData);
@@ -419,7 +418,7 @@ namespace SELRABEX.Reports
                 commentRow.Rows[0].Height = 1;
             }
 
-            // The signature block goes in at row 6 of the outer table.
+            // The signature block goes in below the last row of the outer table: six columns, three rows.
             RepTable.Table ts = table.AddTable(0, 6, 3);
             ts.Width = table.Width;
 
