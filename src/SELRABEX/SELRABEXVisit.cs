@@ -451,7 +451,7 @@ namespace SELRABEX
 
 			/// <summary>
 			/// Replaces any existing custom mark for this client and date with one owned by the
-			/// current user; any exception is swallowed and reported as false.
+			/// current user; an exception is reported as false, with its message in err.
 			/// </summary>
 			public static bool Update(DateTime dt, uint client, IDbConnection conn, IDbTransaction tran, ref string err)
 			{
@@ -467,7 +467,7 @@ namespace SELRABEX
 					long id = 0;
 					rslt = Sql.InsertRow(cmd, ref id, ref err);
 				}
-				catch (Exception) { }
+				catch (Exception e) { err = e.Message; }
 				return rslt;
 			}
 

@@ -103,7 +103,8 @@ namespace SELRABEX.UI
                         {
                             if (format_.ContainFieldLabel(gvTable.Columns[i].Name, "SHA256"))
                             {
-                                gvTable.Rows[row].Cells[i].Style.ForeColor = gvTable.Rows[row].Cells[i].Style.BackColor;
+                                gvTable.Rows[row].Cells[i].Style.ForeColor = gvTable.Rows[row].Cells[i].InheritedStyle.BackColor;
+                                gvTable.Rows[row].Cells[i].Style.SelectionForeColor = gvTable.Rows[row].Cells[i].InheritedStyle.SelectionBackColor;
                             }
                             gvTable.Rows[row].Cells[i].Value = r[gvTable.Columns[i].Name];
                         }
@@ -248,7 +249,7 @@ namespace SELRABEX.UI
                 }
             }
 
-            return res.Split(null, 1 + res.Length / 250);
+            return Enumerable.Range(0, 1 + (res.Length - 1) / 250).Select(i => res.Substring(i * 250, Math.Min(250, res.Length - i * 250))).ToArray();
         }
 
         private string HistoryQuery(int row, uint id, object val, string name)
@@ -297,7 +298,7 @@ namespace SELRABEX.UI
             string name = gvTable.Columns[col].Name;
             object id = gvTable.Rows[row].HeaderCell.Value;
 
-            if (editedValue == val)
+            if (object.Equals(editedValue, val))
             {
                 return;
             }
