@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SELRABEX;
 using SELRABEX.Reports;
 using Xunit;
@@ -103,9 +106,19 @@ public class SVVisitTests
         Assert.Null(SVVisit.Find(91201, new DateTime(2026, 12, 2)));
 
         string json = v.ToJSON();
-        foreach (string pair in new[] { "'_c13_mental':'1'", "'_b113a':'1'", "'_s118':'clear'", "'general':'2'",
-            "'comments':'O''Neil visited'", "'datePCP':'11/20/2026'", "'vital3':''" })
+        foreach (string pair in new[] { "'_c13_mental':'1'", "'_b113a':'1'", "'_s118':'clear'", "'general':'1'",
+            "'comments':'O\\'Neil visited'", "'datePCP':'11/20/2026'", "'vital3':''" })
             Assert.Contains(pair, json);
+
+        // exported and imported again, the visit reads the same; a vital sent as null or a number stops nothing
+        SVVisit back = new SVVisit();
+        back.FromJSON(json);
+        Assert.Equal(2u, back.getUInt("general"));
+        Assert.Equal(1u, back.getUInt("assistanceNeeded"));
+        Assert.Equal("O'Neil visited", back.getString("comments"));
+        back.FromJSON("{'vital1':null,'vital2':120,'comments':'C:\\\\notes'}");
+        Assert.Equal("C:\\notes", back.getString("comments"));
+        Assert.Contains("'comments':'C:\\\\notes'", back.ToJSON());
     }
 
     [Fact]
@@ -176,6 +189,12 @@ public class SVVisitTests
     public void BlankFormPrints()
     {
         Assert.True(Ink(Page(new SVPCSFormGenerator.BlankReport()), null) > 5000);
-        Assert.Contains("11. HYGIENE:", ClientDocumentsTests.Print(new SVPCSFormGenerator.BlankReport())[0][0]);
+        string[] page = ClientDocumentsTests.Print(new SVPCSFormGenerator.BlankReport())[0];
+        Assert.Contains("11. HYGIENE:", page[0]);
+        // every title has its cell in the grid: the right borders of the four label columns (the grid's
+        // 2nd, 4th, 6th and 8th vertical lines) count them
+        int[] down = Regex.Matches(page[1], @"(?m)^([\d.]+) [\d.]+ m \1 [\d.]+ l S").Cast<Match>().GroupBy(m => m.Groups[1].Value)
+            .OrderBy(g => double.Parse(g.Key, CultureInfo.InvariantCulture)).Select(g => g.Count()).ToArray();
+        Assert.Equal(SVPCSFormGenerator.BlankReport.Titles.Count, down[1] + down[3] + down[5] + down[7]);
     }
 }
