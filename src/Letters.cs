@@ -63,7 +63,7 @@ public class Letter : Sql.IdObject<Letter>
     /// </summary>
     public bool Save(IDbConnection conn, ref string err)
     {
-        IDbTransaction ta = DBUtils.BeginTransaction(conn);
+        using IDbTransaction ta = DBUtils.BeginTransaction(conn);
         bool ret =  base.DBSave(conn, ta, ref err);
         if (ret)
         {
@@ -87,7 +87,8 @@ public class Letter : Sql.IdObject<Letter>
         // new letter only has once saved.
         if (ret)
         {
-            // Throws if the content of the matching type was never created or loaded.
+            // Throws if the content of the matching type was never created or loaded; the
+            // transaction, disposed on the way out, then rolls back.
             if (Type == Types.MIF)
             {
                 mif_.set("letter", Id);
@@ -107,6 +108,7 @@ public class Letter : Sql.IdObject<Letter>
         if (ret)
         {
             ta.Commit();
+            removedContext_.Clear();
         }
         else
         {

@@ -73,7 +73,7 @@ public class LettersTests
         foreach (SELRABEXVisit v in visits)
             l.AddContext(new Letter.Context(v));
         string err = "";
-        Letter read = null, reread = null;
+        Letter read = null, reread = null, other = new Letter(new DateTime(2024, 4, 9), Letter.Types.MIF, 9631, true);
         using (IDbConnection conn = DBUtils.OpenConnection)
         {
             Assert.True(l.Save(conn, ref err), err);
@@ -82,12 +82,16 @@ public class LettersTests
             read.RemoveContext(read.ContextList.Single(c => c.UID == "selrabex9632"));
             Assert.True(read.Save(conn, ref err), err);
             Assert.True(Letter.Load(conn, l.Id, ref reread));
+            Assert.IsType<DBNull>(Db.Scalar("select letter from selrabex_visits where id = 9632"));
+            // the removed visit, then covered by another letter, stays with it when the first is saved again
+            other.AddContext(new Letter.Context(visits.Single(v => v.Id == 9632)));
+            Assert.True(other.Save(conn, ref err) && read.Save(conn, ref err), err);
         }
 
         Assert.Equal(MIF.Types.FYI, reread.MIF.Type);
         Assert.Equal(new[] { "selrabex9631" }, reread.ContextList.Select(c => c.UID));
         Assert.Equal((long)l.Id, Convert.ToInt64(Db.Scalar("select letter from selrabex_visits where id = 9631")));
-        Assert.IsType<DBNull>(Db.Scalar("select letter from selrabex_visits where id = 9632"));
+        Assert.Equal((long)other.Id, Convert.ToInt64(Db.Scalar("select letter from selrabex_visits where id = 9632")));
     }
 
     [Fact]
@@ -106,6 +110,18 @@ public class LettersTests
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar("select count(*) from letters where client = 9611")));
         Assert.IsType<DBNull>(Db.Scalar("select letter from selrabex_visits where id = 9611"));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar("select count(*) from history where type = 7 and refValue = 9611")));
+
+        // a letter whose content row is gone: its save throws, and rolls back, so the connection goes on
+        SeedClient(9612, "Gone", "Gina");
+        Letter gone = new Letter(new DateTime(2024, 4, 2), Letter.Types.MIF, 9612), read = null;
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        {
+            Assert.True(gone.Save(conn, ref err), err);
+            Db.Exec("delete from mif where letter = @p0", gone.Id);
+            Assert.True(Letter.Load(conn, gone.Id, ref read));
+            Assert.ThrowsAny<Exception>(() => read.Save(conn, ref err));
+            Assert.True(Letter.Load(conn, gone.Id, ref read));
+        }
     }
 
     [Fact]
