@@ -22,6 +22,11 @@ public class ScreeningTests
             Assert.Equal(0u, Ref.ScreeningForm.GetRef("900-00-0002", conn));
             Assert.Null(Ref.ScreeningForm.Get("900-00-0009", conn));
             Assert.Equal(0u, Ref.ScreeningForm.GetRef("900-00-0009", conn));
+            // a load that fails (here on a closed connection) is done again on the next lookup
+            IDbConnection closed = DBUtils.OpenConnection;
+            closed.Close();
+            Assert.False(Ref.ScreeningForm.Load(closed));
+            Assert.Equal(9102u, Ref.ScreeningForm.GetRef("900-00-0001", conn));
         }
     }
 
@@ -52,6 +57,12 @@ public class ScreeningTests
         Assert.True(OpenChoosing(9102));
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar("select count(*) from billing__screeningforms where ssn = '900-00-0001'")));
         Assert.Equal(9102L, Convert.ToInt64(Db.Scalar("select refferal from billing__screeningforms where ssn = '900-00-0001' and username = @p0", CommonUserService.Current.Name)));
+        // its referral since removed, the screening still opens
+        Db.Exec("update billing__screeningforms set refferal = 9109 where ssn = '900-00-0001'");
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            Ref.ScreeningForm.Load(conn);
+        Assert.True(OpenChoosing(9101));
+        Assert.Equal(9101L, Convert.ToInt64(Db.Scalar("select refferal from billing__screeningforms where ssn = '900-00-0001'")));
     }
 
     static void Seed()

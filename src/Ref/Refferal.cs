@@ -79,6 +79,7 @@ namespace Ref
                     scr_[s.getString("ssn")] = s;
                 return true;
             }
+            scr_ = null;
             return false;
         }
 
@@ -86,7 +87,7 @@ namespace Ref
         {
             if (scr_ == null)
                 Load(conn);
-            // Throws when scr_ is still null because the first Load call failed.
+            // A failed Load leaves scr_ null, so the next call loads again; this one throws.
             if (!scr_.ContainsKey(ssn))
                 return null;
             return scr_[ssn];
@@ -114,8 +115,8 @@ namespace Ref
                 lst.Add(new Refferal());
                 lst.AddRange(((Dictionary<uint, Refferal>)Refferal.Refs).Values.ToArray());
                 Dialog.AskItem ask = new Dialog.AskItem(lst.ToArray(), "Id", "Name");
-                // A stored referral id must exist in Refs, or the indexer throws.
-                if (sf != null && sf.getUInt("refferal") > 0)
+                // A stored referral that is no longer in Refs leaves no item chosen.
+                if (sf != null && Refferal.Refs.ContainsKey(sf.getUInt("refferal")))
                 {
                     ask.Value = ((Dictionary<uint, Refferal>)Refferal.Refs)[sf.getUInt("refferal")];
                 }
