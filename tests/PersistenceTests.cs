@@ -115,6 +115,14 @@ public class PersistenceTests
         Assert.Equal(123456788931000UL, c.UniqueTCN);
         r.Read();
         Assert.Equal("NEXT", r.Name);
+        // a self-closing claim without a status: the next claim is the reader's next node
+        r = Element("<CLAIMS><CLAIM tcn=\"123456789011000\" amount=\"$1\"/><CLAIM tcn=\"2\"></CLAIM></CLAIMS>");
+        r.Read();
+        Assert.True((c = new ICN.GHP.Claim()).ReadXml(r));
+        Assert.False(c.IsDenied);
+        Assert.StartsWith("\t1\t\t\t123456789011000", c.Text);
+        r.Read();
+        Assert.Equal("2", r.GetAttribute("tcn"));
 
         Db.Exec("delete from vicnclaims where member = 'CL1'");
         Db.Exec("insert into vicnclaims(icn,provider,tcn,member,startDate,status,amount) values(2,'P',100000000002000,'CL1','2024-01-31 10:00','PAID',5),(1,'P',100000000001000,'CL1','2024-01-01','DENIED',1),(3,'P',100000000003000,'CL1','2024-02-01','PAID',1)");
@@ -123,6 +131,9 @@ public class PersistenceTests
             Assert.True(ICN.GHP.Claim.LoadList(conn, null, new DateTime(2024, 1, 1), new DateTime(2024, 1, 31), list));
         Assert.Equal(new ulong[] { 100000000001000, 100000000002000 }, list.ConvertAll(x => x.TCN).ToArray());
         Assert.True(list[0].IsDenied);
+        using (IDbConnection conn = DBUtils.OpenConnection)
+        using (IDbTransaction tran = conn.BeginTransaction())
+            Assert.True(ICN.GHP.Claim.LoadList(conn, tran, new DateTime(2024, 1, 1), new DateTime(2024, 1, 31), list));
     }
 
     [Fact]

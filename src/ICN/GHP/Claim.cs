@@ -158,7 +158,7 @@ namespace ICN.GHP
             startDate_ = DTime.fromMMddyyyy(s, "/");
             s = r.GetAttribute("throughDate");
             throughDate_ = DTime.fromMMddyyyy(s, "/");
-            status_ = r.GetAttribute("status");
+            status_ = r.GetAttribute("status") ?? "";
 
             s = r.GetAttribute("amount");
             if (s != null)
@@ -176,7 +176,10 @@ namespace ICN.GHP
             }
 
 
-            // Consumes child nodes up to </CLAIM> so the caller resumes after this claim.
+            // Consumes child nodes up to </CLAIM> so the caller resumes after this claim; a
+            // self-closing <CLAIM/> has none.
+            if (r.IsEmptyElement)
+                return true;
             while (r.Read())
             {
                 if (r.Name == "CLAIM" && r.NodeType == XmlNodeType.EndElement)
@@ -231,7 +234,7 @@ namespace ICN.GHP
         {
 
             // Both ends of the startDate range are inclusive, compared on the date part only.
-            return LoadList(SqlMacros.QueryCommand(String.Format("select * from vicnclaims where  date(startDate) >= {0} and date(startDate) <= {1} order by icn", from.Date.SqlValue(), to.Date.SqlValue()), conn, null), result);
+            return LoadList(SqlMacros.QueryCommand(String.Format("select * from vicnclaims where  date(startDate) >= {0} and date(startDate) <= {1} order by icn", from.Date.SqlValue(), to.Date.SqlValue()), conn, tran), result);
         }
         public string Text
         {
