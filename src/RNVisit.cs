@@ -602,8 +602,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
     }
 
     /// <summary>
-    /// Shift is null when step or len is 0, so that case reaches Shift.Length and throws rather
-    /// than returning true.
+    /// Shift is null when step or len is 0, which makes the visit invalid.
     /// </summary>
     public bool IsInvalid
     {
@@ -612,7 +611,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
             if (EmployeeId == 0
                 || ClientId == 0
                 || Status == Statuses.None
-                || Shift.Length == 0)
+                || Shift == null || Shift.Length == 0)
             {
                 return true;
             }

@@ -175,6 +175,9 @@ public class VisitsTests
         string rnErr = "";
         Assert.False(wa.CheckVisit(rn, ref rnErr));
         Assert.EndsWith("for office work", rnErr);
+        // with a status but no shift the visit is invalid
+        rn.Shift = null;
+        Assert.True(rn.IsInvalid);
     }
 
     [Fact]
