@@ -59,7 +59,7 @@ public class DomainTests
         // GS01-GS08: code, sender, receiver, date, time, group control number, agency, version
         string[] gs = lines[1].Split('*');
         Assert.Equal(9, gs.Length);
-        Assert.Equal(new[] { "GS", "HS", "", "" }, gs.Take(4));
+        Assert.Equal(new[] { "GS", "HS", "SENDER", "RECEIVER" }, gs.Take(4));
         Assert.Equal(new[] { "1", "X", "004010X092A1~" }, gs.Skip(6));
         Assert.Equal("ST*270*1~", lines[2]);
         Assert.Equal("NM1***Doe*Jane****MI*AB12345C~", lines[5]);

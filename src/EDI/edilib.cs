@@ -234,8 +234,8 @@ namespace EDI
 				get{return code_;}
 				set{code_ = value;}
 			}
-			private string sender_ = "";
-			private string receiver_ = "";
+			public string sender_ = "SENDER";
+			public string receiver_ = "RECEIVER";
 			private DateTime date_ = DateTime.Now;
 			public string CCYYMMDD
 			{
