@@ -270,7 +270,7 @@ public class WeekAttendance
         
         foreach (SELRABEXVisit v in psslist_.ClientVisits)
         {
-            Client c = Client.Get(ClientId, false);
+            Client c = Client.Get(v.ClientId, false);
             string medicaid = c.Medicaid;
             var p = MedicaidProvider.FindByDBId(c.Program(v.Date));
             if (p != null)
@@ -553,7 +553,7 @@ public class WeekAttendance
         {
             foreach (EmpVisit v in emplist_.Get(visit.EmployeeId, visit.Date))
             {
-                if (v.Id != visit.Id && v.Id != 0)
+                if (v.Id != 0)
                     if (v.Status != EmpVisit.Statuses.Cancelled && visit.Status != SELRABEXVisit.Statuses.Cancelled && Shift.Conflicted(v.Shift, visit.Shift))
                     {
                         ret = false;
@@ -613,7 +613,7 @@ public class WeekAttendance
         {
             foreach (EmpVisit v in emplist_.Get(visit.EmployeeId, visit.Date))
             {
-                if (v.Id != visit.Id && v.Id != 0)
+                if (v.Id != 0)
                     if (v.Status != EmpVisit.Statuses.Cancelled && visit.Status != RNVisit.Statuses.Cancelled && Shift.Conflicted(v.Shift, visit.Shift))
                     {
                         ret = false;
@@ -643,7 +643,7 @@ public class WeekAttendance
         {
             foreach (RNVisit v in rnlist_.Get(visit.EmployeeId, visit.Date, false))
             {
-                if (v.Id != visit.Id && v.Id != 0)
+                if (v.Id != 0)
                     if (v.Status != RNVisit.Statuses.Cancelled && visit.Status != EmpVisit.Statuses.Cancelled && Shift.Conflicted(v.Shift, visit.Shift))
                     {
                         ret = false;
@@ -658,7 +658,7 @@ public class WeekAttendance
         {
             foreach (SELRABEXVisit v in psslist_.Get(visit.EmployeeId, visit.Date, false))
             {
-                if (v.Id != visit.Id && v.Id != 0)
+                if (v.Id != 0)
                     if (v.Status != SELRABEXVisit.Statuses.Cancelled && visit.Status != EmpVisit.Statuses.Cancelled && Shift.Conflicted(v.Shift, visit.Shift))
                     {
                         ret = false;
