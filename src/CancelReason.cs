@@ -10,7 +10,7 @@ public class CancelReason : Sql.IdObject<CancelReason>
     private static void Init()
     {
         if (idList_ == null) {
-            LoadList(DBUtils.OpenConnection, null);
+            using (IDbConnection conn = DBUtils.OpenConnection) LoadList(conn, null);
         }
     }
 
