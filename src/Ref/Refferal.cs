@@ -123,7 +123,7 @@ namespace Ref
                 if (ask.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     Refferal r = ask.Value as Refferal;
-                    ScreeningForm f = new ScreeningForm(lastname, firstname, ssn, r.Id, CommonUserService.Current.Name);
+                    ScreeningForm f = new ScreeningForm(lastname, firstname, ssn, r == null ? 0 : r.Id, CommonUserService.Current.Name);
                     bool ok;
                     if (sf != null)
                     {
