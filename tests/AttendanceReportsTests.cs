@@ -90,12 +90,16 @@ public class AttendanceReportsTests
         return (T)r.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r);
     }
 
-    // the report printed into a preview: its pages
+    // the report printed into a preview: its pages (printing is cut after 25)
     static Bitmap[] Pages(PrintReport r)
     {
         PreviewPrintController pc = new PreviewPrintController();
+        int n = 0;
+        PrintPageEventHandler cut = (s, e) => e.HasMorePages &= ++n < 25;
         r.Document.PrintController = pc;
+        r.Document.PrintPage += cut;
         r.Document.Print();
+        r.Document.PrintPage -= cut;
         return pc.GetPreviewPageInfo().Select(p => new Bitmap(p.Image)).ToArray();
     }
 
@@ -265,6 +269,21 @@ public class AttendanceReportsTests
         typeof(CancelReason).GetField("idList_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         string text = ClientDocumentsTests.Print(Filtered(new DailyClientFeedBackReport(), Day(17))).Single()[0];
         Assert.Contains("Cancelled [Hospital]", text);
+    }
+
+    [Fact]
+    public void ARecordTallerThanAPageIsPrintedAndPrintingGoesOn()
+    {
+        SeedMonth();
+        SeedEmployee(10111, "Aworker");
+        for (int i = 0; i < 50; i++)
+            Visit("selrabex_visits", 10101, 10111, Day(10), 8, 1, 3);
+        Db.Exec("insert into report_notes(client,date,text) values(10101,@p0,@p1)", Day(12), string.Join("\n", Enumerable.Repeat("A long note", 80)));
+        // each report ends by itself, long before the cut
+        Assert.True(Pages(Filtered(new DailyClientFeedBackReport(), Day(10))).Length < 25);
+        Assert.True(Pages(Filtered(new WeekClientsReport(), Day(9))).Length < 25);
+        Assert.True(Pages(Filtered(new WeekEmployeesReport(), Day(9))).Length < 25);
+        Assert.True(Pages(Filtered(new AttendanceReport(null), March, 10101)).Length < 25);
     }
 
     [Fact]

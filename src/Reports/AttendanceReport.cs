@@ -561,8 +561,9 @@ namespace Reports
                     h += t4.Rows[i].Height;
                 }
                 // If the block does not fit, its rows are removed and currentClient is left
-                // unchanged, so the same client is printed first on the next page.
-                if(H - h <= 0)
+                // unchanged, so the same client is printed first on the next page; a block taller
+                // than a whole page is printed as far as it fits, as the first block of its page.
+                if(r1 > 1 && H - h <= 0)
                 {
                     while(t4.Rows.Count > r1) t4.RemoveRow(t4.Rows.Count - 1);
                     e.HasMorePages = true;

@@ -353,8 +353,9 @@ namespace Reports
         tbl.GetCell(0, row).outerBorderWidth = 0.01f;
 
         // If the row would leave 0.1 or less of the page, it is removed and currentClient is not
-        // advanced. That record is tried again at the top of the next page.
-        if (remH - tbl.Rows[row].Height <= 0.1)
+        // advanced. That record is tried again at the top of the next page; a record taller than
+        // a whole page is printed as far as it fits, as the first row of its page.
+        if (row > 1 && remH - tbl.Rows[row].Height <= 0.1)
         {
           tbl.RemoveRow(row);
           e.HasMorePages = true;
@@ -478,8 +479,9 @@ namespace Reports
         tbl.GetCell(2, row).outerBorderWidth = 0.01f;
         tbl.GetCell(0, row).outerBorderWidth = 0.01f;
 
-        // As in PrintPage, a row that does not fit is removed and printed on the next page.
-        if (remH - tbl.Rows[row].Height <= 0.1)
+        // As in PrintPage, a row that does not fit is removed and printed on the next page,
+        // unless it is the first row of its page.
+        if (row > 1 && remH - tbl.Rows[row].Height <= 0.1)
         {
           tbl.RemoveRow(row);
           e.HasMorePages = true;

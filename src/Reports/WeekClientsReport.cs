@@ -337,8 +337,9 @@ namespace Reports
                 }
                 // The whole client must fit with more than 0.2 to spare. Otherwise its rows are
                 // removed and currentClient is not advanced, so the client is printed whole on the
-                // next page.
-                if (top - delta <= 0.2f)
+                // next page; a client taller than a whole page is printed as far as it fits, as
+                // the first client of its page.
+                if (row > 1 && top - delta <= 0.2f)
                 {
                     // can't add full client, truncate and journal it later
                     while (t.Rows.Count > row)

@@ -303,8 +303,9 @@ namespace Reports
                     delta += t.Rows[r].Height;
                 }
                 // An employee who would leave 0.2 or less is removed and retried whole on the next
-                // page, since currentEmployee is not advanced.
-                if (top - delta <= 0.2f)
+                // page, since currentEmployee is not advanced; an employee taller than a whole page
+                // is printed as far as it fits, as the first employee of its page.
+                if (row > 1 && top - delta <= 0.2f)
                 {
                     // can't add full Employee, truncate and journal it later
                     while (t.Rows.Count > row)
