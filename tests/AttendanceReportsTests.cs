@@ -211,17 +211,23 @@ public class AttendanceReportsTests
         Visit("selrabex_visits", 10101, 10111, Day(10), 8, 4, 3);
         Visit("rn_visits", 10102, 10111, Day(11), 9, 2, 1);
         Db.Exec("insert into emp_visits(employee,date,start,step,len,status) values(10111,@p0,'0001-01-01 13:00:00',3,2,2)", Day(12));
-        Func<uint, Bitmap[]> week = employee =>
+        Func<uint, WeekEmployeeReport> week = employee =>
         {
             WeekAttendance w = new WeekAttendance { EmployeeId = employee };
             w.SetDate(Day(12));
             using (IDbConnection conn = DBUtils.OpenConnection)
                 Assert.True(w.Load(conn));
-            return Pages(new WeekEmployeeReport(w));
+            return new WeekEmployeeReport(w);
         };
-        Bitmap[] pages = week(10111);
+        Bitmap[] pages = Pages(week(10111));
         Assert.Single(pages);
-        Assert.True(Differ(pages[0], week(10112)[0]));
+        Assert.True(Differ(pages[0], Pages(week(10112))[0]));
+        // a cancelled visit at the same time as another shows too; without time rows (no
+        // AdjustRange) the grid has one-hour rows, 8 AM to 10 PM, and stays on the page
+        Visit("rn_visits", 10102, 10111, Day(10), 8, 2, 4);
+        string text = ClientDocumentsTests.Print(week(10111)).Single()[0];
+        Assert.Contains("8:00 AM - 9:00 AM", text);
+        Assert.Contains("10:00 PM", text);
     }
 
     [Fact]

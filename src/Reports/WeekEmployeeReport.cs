@@ -66,10 +66,10 @@ namespace Reports
 			float hoursRelDayCount = 4.5f;
 			t3.Columns[0].Width = .5f;
             List<TimeSpan[]> times = week_.Times;
-            // With no times, a single 8:00–23:00 entry is used so the grid still has a range.
+            // With no times, one-hour entries from 8:00 to 23:00 are used so the grid still has a range.
             if(times.Count == 0)
             {
-                times.Add(new TimeSpan[]{ new TimeSpan(8, 0, 0), new TimeSpan(23, 0, 0) });
+                for (int h = 8; h < 23; h++) times.Add(new TimeSpan[]{ new TimeSpan(h, 0, 0), new TimeSpan(h + 1, 0, 0) });
             }
             // times must not be empty here, or the division would be by zero. The check above
             // guarantees this.
@@ -95,24 +95,24 @@ namespace Reports
 
                 Dictionary<TimeSpan, object> intervals = new Dictionary<TimeSpan, object>();
                 Dictionary<TimeSpan, TimeSpan> endTimes = new Dictionary<TimeSpan,TimeSpan>();
-                // SELRABEX, RN and office visits are keyed by start time. Two visits starting at the
-                // same time on one day make Dictionary.Add throw.
+                // SELRABEX, RN and office visits are keyed by start time, plus one tick for each
+                // visit keyed before, so two visits starting at the same time on one day both show.
                 foreach (SELRABEXVisit item in week_.SELRABEX.Get(week_.EmployeeId, dtDate, false))
                 {
-                    intervals.Add(item.Shift.StartTime, item);
-                    endTimes.Add(item.Shift.StartTime, item.Shift.EndTime);
+                    intervals.Add(item.Shift.StartTime + new TimeSpan(intervals.Count), item);
+                    endTimes.Add(item.Shift.StartTime + new TimeSpan(endTimes.Count), item.Shift.EndTime);
                     wdLength[(int)dtDate.DayOfWeek] += item.Shift.EndTime - item.Shift.StartTime;
                 }
                 foreach (RNVisit item in week_.RN.Get(week_.EmployeeId, dtDate, false))
                 {
-                    intervals.Add(item.Shift.StartTime, item);
-                    endTimes.Add(item.Shift.StartTime, item.Shift.EndTime);
+                    intervals.Add(item.Shift.StartTime + new TimeSpan(intervals.Count), item);
+                    endTimes.Add(item.Shift.StartTime + new TimeSpan(endTimes.Count), item.Shift.EndTime);
                     wdLength[(int)dtDate.DayOfWeek] += item.Shift.EndTime - item.Shift.StartTime;
                 }
                 foreach (EmpVisit item in week_.EMP.Get(week_.EmployeeId, dtDate))
                 {
-                    intervals.Add(item.Shift.StartTime, item);
-                    endTimes.Add(item.Shift.StartTime, item.Shift.EndTime);
+                    intervals.Add(item.Shift.StartTime + new TimeSpan(intervals.Count), item);
+                    endTimes.Add(item.Shift.StartTime + new TimeSpan(endTimes.Count), item.Shift.EndTime);
                     wdLength[(int)dtDate.DayOfWeek] += item.Shift.EndTime - item.Shift.StartTime;
                 }
                 // Sorting the start times makes the day's rows run top to bottom in time order.
