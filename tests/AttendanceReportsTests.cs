@@ -178,6 +178,9 @@ public class AttendanceReportsTests
         Assert.Equal(3, t.GetItem(4, 1).ColSpan);
         Assert.Equal("Bmonthly, Ann", Text((Table)pages[1].Table.GetItem(0, 2), 0, 1));
         Assert.Equal(2, Pages(r).Length);
+        // loaded again, the report builds its pages anew
+        Filtered(r, March, 10101, 10102);
+        Assert.Equal(2, pages.Count);
     }
 
     [Fact]

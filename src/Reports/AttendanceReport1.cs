@@ -152,6 +152,7 @@ namespace Reports
       DateTime d1 = new DateTime(year_, month_, 1);
       DateTime d2 = d1.AddMonths(1).AddDays(-1);
       currentClient = 0;
+      pdoc_.Pages.Clear();
       weeks = new List<System.DateTime[]>();
       // Splits the month into Sunday-to-Saturday weeks, with the first and last weeks clipped to
       // the month. For example, a month starting on a Wednesday the 1st opens with the week [1st,
