@@ -21,6 +21,7 @@ namespace Reports
     public bool PreloadData( IDbConnection conn, DateTime dt, List<uint> plist )
     { 
       pssvisits_.Clear();
+      rnvisits_.Clear();
       month_ = dt.Month;
       year_ = dt.Year;
       // Notes are loaded only once per instance. If notes were passed to the constructor, no
