@@ -113,6 +113,11 @@ public class ClientReportsTests
         Assert.Equal(Enumerable.Range(9741, 30).Select(i => (uint)i), clients.Select(c => c.Id).OrderBy(i => i));
         Assert.Equal(2, Print(report));
         Assert.Equal(20, (int)Field(report, "currentClient"));   // the second page begins with the 21st client
+        // on a day before the discharge, the discharged client is listed too
+        report.Filter.SetTimeDepend(SELRABEX.ReportFilter.TimeDepend.Day, new DateTimePicker { Value = new DateTime(2020, 6, 1) });
+        using (IDbConnection conn = DBUtils.OpenConnection)
+            report.PreloadData(conn);
+        Assert.Contains(9772u, clients.Select(c => c.Id));
     }
 
     [Fact]
