@@ -73,7 +73,7 @@ public class ClientDocumentsTests
         Db.Exec("delete from client_addresses where client = 9911; delete from client_insurance where client = 9911; delete from client_contacts where client = 9911;" +
             "delete from client_hospitals where client = 9911; delete from client_icd_codes where client = 9911; delete from client_ccp where client = 9911; delete from client_ccp_records where owner = 9911;" +
             "delete from doctors where id = 9911; delete from pharmacies where id = 9911; delete from case_managers where id = 9911;" +
-            "insert into client_addresses (client, kind, address, city, state, zip, county) values (9911, 'real', '5 Oak Rd', 'Newark', 'NJ', '07102', 'Essex');" +
+            "insert into client_addresses (client, kind, address, city, state, zip, county) values (9911, 'real', '5 Oak Rd', 'Newark', 'NJ', '07102', 'Essex County Township Area');" +
             "insert into case_managers (id, name, phone, phone_ext) values (9911, 'Carl Manager', '555-0190', '12');" +
             "insert into doctors (id, name, upin, phone) values (9911, 'Dr Adams', 'UP9911', '555-0111');" +
             "insert into pharmacies (id, name, phone) values (9911, 'Corner Pharmacy', '555-0122');" +
@@ -91,7 +91,7 @@ public class ClientDocumentsTests
 
         List<string[]> pages = Print(new ClientEmergencyInformation(c, Day));
         Assert.Equal(2, pages.Count);
-        foreach (string s in new[] { "Dr Adams", "UP9911", "Corner Pharmacy", "555-0122", "St Mary", "Ella Doe", "Daughter", "Fred Doe", "555-0144", "MC9911" })
+        foreach (string s in new[] { "Essex County Township Area", "Dr Adams", "UP9911", "Corner Pharmacy", "555-0122", "St Mary", "Ella Doe", "Daughter", "Fred Doe", "555-0144", "MC9911" })
             Assert.Contains(s, pages[0][0]);
         Assert.DoesNotContain("ST MARY,", pages[0][0].ToUpper());
         // the diagnoses of the record in force on the day, and the care plan's medical information

@@ -123,13 +123,13 @@ namespace Reports
 				}, e.Graphics);
                 for (int i = 0; i < t1.Columns.Count; i++)
                 {
-                    // Columns 2, 6 and 9 hold blank spacer cells and are not sized to their
+                    // Columns 2, 7 and 10 hold blank spacer cells and are not sized to their
                     // content.
                     switch (i)
                     {
                         case 2:
-                        case 6:
-                        case 9:
+                        case 7:
+                        case 10:
                             break;
 
                         default:
