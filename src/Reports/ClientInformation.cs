@@ -150,12 +150,12 @@ namespace Reports
             }, e.Graphics);
 
             // Cells here are 0 "CITY:", 1 city, 2 spacer, 3 "STATE:", 4 state, 5 "ZIP:", 6 zip, 7
-            // spacer, 8 "COUNTY:", 9 county, 10 spacer. Columns 2, 6 and 9 are left unsized.
+            // spacer, 8 "COUNTY:", 9 county, 10 spacer. Columns 2, 7 and 10 are left unsized.
             for (int i = 0; i < t.Columns.Count; i++)
             {
                 switch (i)
                 {
-                    case 2: case 6: case 9:
+                    case 2: case 7: case 10:
                         continue;
                 }
                 t.Columns[i].AdjustWidthByCell(0, e.Graphics);
