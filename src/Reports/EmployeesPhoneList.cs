@@ -103,7 +103,7 @@ namespace Reports
             if (ret)
             {
                 Employee.SearchFilter filter = new Employee.SearchFilter();
-                EmployeeSearchFilterForm formf = new EmployeeSearchFilterForm(filter);
+                using (EmployeeSearchFilterForm formf = new EmployeeSearchFilterForm(filter))
 
                 // Cancelling the filter dialog returns false, so nothing is printed. Only
                 // employees that pass the filter are listed.
