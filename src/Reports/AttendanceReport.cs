@@ -273,8 +273,8 @@ namespace Reports
                 t4.Add(i + 1, 0, str, styleSmaller);
                 t4.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
                 t4.Rows[0].Height = rowHeight;
-                H -= rowHeight;
             }
+            H -= rowHeight;
             t4.Add(colCount, 0, "Allow", styleSmall);
             t4.GetCell(colCount, 0).outerBorderWidth = 0.01f;
             t4.Columns[colCount].AdjustWidthByCell(0, e.Graphics);
