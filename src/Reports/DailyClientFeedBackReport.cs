@@ -113,7 +113,7 @@ namespace Reports
             clientids[day].Add(client_);
           }
         }
-        foreach (DateTime dt in clientids.Keys)
+        foreach (DateTime dt in clientids.Keys.OrderBy(d => d))
         {
           Client.List_t clients = new Client.List_t();
           foreach (uint cid in clientids[dt])
