@@ -44,7 +44,7 @@ namespace DocumentGenerator
 			if (w > 0)
 			{
 				float lft = real.Left;
-				Pen p = new Pen(DrawBrush, w);
+				using (Pen p = new Pen(DrawBrush, w))
 				// The last middle is skipped so no divider is drawn after the final child.
 				for (int i = 0; i < middles.Count - 1; i++)
 				{
@@ -56,7 +56,7 @@ namespace DocumentGenerator
 			w = OuterBorderWidth;
 			if (w > 0)
 			{
-				Pen p = new Pen(DrawBrush, w);
+				using (Pen p = new Pen(DrawBrush, w))
 				g.DrawRectangle(p, real.X, real.Y, real.Width, real.Height);
 			}
 		}
