@@ -35,8 +35,7 @@ namespace Reports
         {
             clients_.Clear();
             dt_ = Filter.Day.Date;
-            Client.LoadActiveClients(dt_, conn, clients_);
-            return true;
+            return Client.LoadActiveClients(dt_, conn, clients_);
         }
 
 
