@@ -181,11 +181,13 @@ namespace Reports
             {
                 // try to add clients' lines
                 Client c = clients_[currentClient];
-                // RN/SELRABEX separator: skip it and force a new page, even if space remains.
+                // RN/SELRABEX separator: skip it and force a new page, even if space remains, when
+                // clients are on this page and clients follow.
                 if (c == null)
                 {
                     currentClient++;
-                    e.HasMorePages = true;
+                    if (t.Rows.Count == 1) continue;
+                    e.HasMorePages = currentClient < clients_.Count;
                     break;
                 }
                 ClientPhones p = ClientAddressService.GetPhones(c);
