@@ -140,6 +140,7 @@ namespace Reports
                 // After saving, the folder containing the file is opened.
                 System.Diagnostics.Process.Start(Path.GetDirectoryName(dlg.FileName));
             }
+            dlg.Dispose();
         }
     }
 }
