@@ -292,7 +292,7 @@ public class AttendanceReportsTests
         Assert.True(Pages(Filtered(new DailyClientFeedBackReport(), Day(10))).Length < 25);
         Assert.True(Pages(Filtered(new WeekClientsReport(), Day(9))).Length < 25);
         Assert.True(Pages(Filtered(new WeekEmployeesReport(), Day(9))).Length < 25);
-        Assert.True(Pages(Filtered(new AttendanceReport(null), March, 10101)).Length < 25);
+        Assert.Single(Pages(Filtered(new AttendanceReport(null), March, 10101)));   // and no empty page after it
     }
 
     [Fact]

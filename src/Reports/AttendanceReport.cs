@@ -284,8 +284,9 @@ namespace Reports
             t4.GetCell(colCount + 1, 0).outerBorderWidth = 0.01f;
             t4.Columns[colCount + 1].AdjustWidthByCell(0, e.Graphics);
             // H is the height still free on this page. Each client block is measured after it is
-            // built and removed again if it does not fit.
-            while(H > 0 && currentClient < clients_.Count)
+            // built and removed again if it does not fit. The null that ends a program is taken
+            // even when a block taller than the page has used it all.
+            while(currentClient < clients_.Count && (H > 0 || clients_[currentClient] == null))
             {
                 Client c = clients_[currentClient];
                 // A null ends a program. It is consumed, and the page is ended so the next program
