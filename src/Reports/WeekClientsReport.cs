@@ -176,8 +176,9 @@ namespace Reports
             top -= 2 * rowHeight;
             t.outerBorderWidth = 0.01f;
 
-            // go on as they fit
-            while (top > 0 && currentClient < clients_.Count)
+            // go on as they fit (the separator is taken even when a client taller than the page
+            // has used it all)
+            while (currentClient < clients_.Count && (top > 0 || clients_[currentClient] == null))
             {
                 // try to add clients' lines
                 Client c = clients_[currentClient];
