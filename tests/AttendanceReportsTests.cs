@@ -90,12 +90,16 @@ public class AttendanceReportsTests
         return (T)r.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r);
     }
 
-    // the report printed into a preview: its pages
+    // the report printed into a preview: its pages (printing is cut after 25)
     static Bitmap[] Pages(PrintReport r)
     {
         PreviewPrintController pc = new PreviewPrintController();
+        int n = 0;
+        PrintPageEventHandler cut = (s, e) => e.HasMorePages &= ++n < 25;
         r.Document.PrintController = pc;
+        r.Document.PrintPage += cut;
         r.Document.Print();
+        r.Document.PrintPage -= cut;
         return pc.GetPreviewPageInfo().Select(p => new Bitmap(p.Image)).ToArray();
     }
 
@@ -174,6 +178,9 @@ public class AttendanceReportsTests
         Assert.Equal(3, t.GetItem(4, 1).ColSpan);
         Assert.Equal("Bmonthly, Ann", Text((Table)pages[1].Table.GetItem(0, 2), 0, 1));
         Assert.Equal(2, Pages(r).Length);
+        // loaded again, the report builds its pages anew
+        Filtered(r, March, 10101, 10102);
+        Assert.Equal(2, pages.Count);
     }
 
     [Fact]
@@ -207,17 +214,23 @@ public class AttendanceReportsTests
         Visit("selrabex_visits", 10101, 10111, Day(10), 8, 4, 3);
         Visit("rn_visits", 10102, 10111, Day(11), 9, 2, 1);
         Db.Exec("insert into emp_visits(employee,date,start,step,len,status) values(10111,@p0,'0001-01-01 13:00:00',3,2,2)", Day(12));
-        Func<uint, Bitmap[]> week = employee =>
+        Func<uint, WeekEmployeeReport> week = employee =>
         {
             WeekAttendance w = new WeekAttendance { EmployeeId = employee };
             w.SetDate(Day(12));
             using (IDbConnection conn = DBUtils.OpenConnection)
                 Assert.True(w.Load(conn));
-            return Pages(new WeekEmployeeReport(w));
+            return new WeekEmployeeReport(w);
         };
-        Bitmap[] pages = week(10111);
+        Bitmap[] pages = Pages(week(10111));
         Assert.Single(pages);
-        Assert.True(Differ(pages[0], week(10112)[0]));
+        Assert.True(Differ(pages[0], Pages(week(10112))[0]));
+        // a cancelled visit at the same time as another shows too; without time rows (no
+        // AdjustRange) the grid has one-hour rows, 8 AM to 10 PM, and stays on the page
+        Visit("rn_visits", 10102, 10111, Day(10), 8, 2, 4);
+        string text = ClientDocumentsTests.Print(week(10111)).Single()[0];
+        Assert.Contains("8:00 AM - 9:00 AM", text);
+        Assert.Contains("10:00 PM", text);
     }
 
     [Fact]
@@ -265,6 +278,21 @@ public class AttendanceReportsTests
         typeof(CancelReason).GetField("idList_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         string text = ClientDocumentsTests.Print(Filtered(new DailyClientFeedBackReport(), Day(17))).Single()[0];
         Assert.Contains("Cancelled [Hospital]", text);
+    }
+
+    [Fact]
+    public void ARecordTallerThanAPageIsPrintedAndPrintingGoesOn()
+    {
+        SeedMonth();
+        SeedEmployee(10111, "Aworker");
+        for (int i = 0; i < 50; i++)
+            Visit("selrabex_visits", 10101, 10111, Day(10), 8, 1, 3);
+        Db.Exec("insert into report_notes(client,date,text) values(10101,@p0,@p1)", Day(12), string.Join("\n", Enumerable.Repeat("A long note", 80)));
+        // each report ends by itself, long before the cut
+        Assert.True(Pages(Filtered(new DailyClientFeedBackReport(), Day(10))).Length < 25);
+        Assert.True(Pages(Filtered(new WeekClientsReport(), Day(9))).Length < 25);
+        Assert.True(Pages(Filtered(new WeekEmployeesReport(), Day(9))).Length < 25);
+        Assert.Single(Pages(Filtered(new AttendanceReport(null), March, 10101)));   // and no empty page after it
     }
 
     [Fact]

@@ -273,8 +273,8 @@ namespace Reports
                 t4.Add(i + 1, 0, str, styleSmaller);
                 t4.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
                 t4.Rows[0].Height = rowHeight;
-                H -= rowHeight;
             }
+            H -= rowHeight;
             t4.Add(colCount, 0, "Allow", styleSmall);
             t4.GetCell(colCount, 0).outerBorderWidth = 0.01f;
             t4.Columns[colCount].AdjustWidthByCell(0, e.Graphics);
@@ -284,8 +284,9 @@ namespace Reports
             t4.GetCell(colCount + 1, 0).outerBorderWidth = 0.01f;
             t4.Columns[colCount + 1].AdjustWidthByCell(0, e.Graphics);
             // H is the height still free on this page. Each client block is measured after it is
-            // built and removed again if it does not fit.
-            while(H > 0 && currentClient < clients_.Count)
+            // built and removed again if it does not fit. The null that ends a program is taken
+            // even when a block taller than the page has used it all.
+            while(currentClient < clients_.Count && (H > 0 || clients_[currentClient] == null))
             {
                 Client c = clients_[currentClient];
                 // A null ends a program. It is consumed, and the page is ended so the next program
@@ -561,8 +562,9 @@ namespace Reports
                     h += t4.Rows[i].Height;
                 }
                 // If the block does not fit, its rows are removed and currentClient is left
-                // unchanged, so the same client is printed first on the next page.
-                if(H - h <= 0)
+                // unchanged, so the same client is printed first on the next page; a block taller
+                // than a whole page is printed as far as it fits, as the first block of its page.
+                if(r1 > 1 && H - h <= 0)
                 {
                     while(t4.Rows.Count > r1) t4.RemoveRow(t4.Rows.Count - 1);
                     e.HasMorePages = true;

@@ -176,16 +176,19 @@ namespace Reports
             top -= 2 * rowHeight;
             t.outerBorderWidth = 0.01f;
 
-            // go on as they fit
-            while (top > 0 && currentClient < clients_.Count)
+            // go on as they fit (the separator is taken even when a client taller than the page
+            // has used it all)
+            while (currentClient < clients_.Count && (top > 0 || clients_[currentClient] == null))
             {
                 // try to add clients' lines
                 Client c = clients_[currentClient];
-                // RN/SELRABEX separator: skip it and force a new page, even if space remains.
+                // RN/SELRABEX separator: skip it and force a new page, even if space remains, when
+                // clients are on this page and clients follow.
                 if (c == null)
                 {
                     currentClient++;
-                    e.HasMorePages = true;
+                    if (t.Rows.Count == 1) continue;
+                    e.HasMorePages = currentClient < clients_.Count;
                     break;
                 }
                 ClientPhones p = ClientAddressService.GetPhones(c);
@@ -337,8 +340,9 @@ namespace Reports
                 }
                 // The whole client must fit with more than 0.2 to spare. Otherwise its rows are
                 // removed and currentClient is not advanced, so the client is printed whole on the
-                // next page.
-                if (top - delta <= 0.2f)
+                // next page; a client taller than a whole page is printed as far as it fits, as
+                // the first client of its page.
+                if (row > 1 && top - delta <= 0.2f)
                 {
                     // can't add full client, truncate and journal it later
                     while (t.Rows.Count > row)
