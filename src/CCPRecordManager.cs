@@ -31,7 +31,7 @@ public class CCPRecordManager:DataRecord.Manager
             // "select distinct" removes repeated (code, text) pairs, so each list starts with no
             // duplicate texts. The order of texts inside a list follows the order the rows come
             // back in.
-            if (DBObject.LoadList(SqlMacros.QueryCommand("select distinct code,text from client_ccp_records", DBUtils.OpenConnection, (IDbTransaction)null), list))
+            if (DBObject.LoadList(SqlMacros.QueryCommand("select distinct code,text from client_ccp_records", DBUtils.OpenConnection, null), list))
             {
                 foreach (DBObject i in list)
                 {

@@ -113,12 +113,12 @@ namespace Ref
                 List<Refferal> lst = new CMN.DBItem<Refferal>.List_t();
                 // A blank first item lets the user clear the referral.
                 lst.Add(new Refferal());
-                lst.AddRange(((Dictionary<uint, Refferal>)Refferal.Refs).Values.ToArray());
+                lst.AddRange(Refferal.Refs.Values.ToArray());
                 Dialog.AskItem ask = new Dialog.AskItem(lst.ToArray(), "Id", "Name");
                 // A stored referral that is no longer in Refs leaves no item chosen.
                 if (sf != null && Refferal.Refs.ContainsKey(sf.getUInt("refferal")))
                 {
-                    ask.Value = ((Dictionary<uint, Refferal>)Refferal.Refs)[sf.getUInt("refferal")];
+                    ask.Value = Refferal.Refs[sf.getUInt("refferal")];
                 }
                 if (ask.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
