@@ -142,14 +142,12 @@ namespace EDI
 					string month = date_.Month.ToString();
 					if (month.Length < 2)
 						month = "0" + month;
-					string sMonth = month;
 
 					string day = date_.Day.ToString();
 					if (day.Length < 2)
 						day = "0" + day;
-					string sDay = day;
 				
-					return sYear + sMonth + sDay;
+					return sYear + month + day;
 				}
 			}
 			public string HHMM
@@ -159,14 +157,12 @@ namespace EDI
 					string hour = date_.Hour.ToString();
 					if (hour.Length < 2) 
 						hour= "0" + hour;
-					string sHour = hour;
 
 					string minute = date_.Minute.ToString();
 					if (minute.Length < 2)
 						minute = "0" + minute;
-					string sMinute = minute;
 
-					return sHour + sMinute;
+					return hour + minute;
 				}
 			}
 			public string StandartsID
@@ -246,14 +242,12 @@ namespace EDI
 					string month = date_.Month.ToString();
 					if (month.Length < 2)
 						month = "0" + month;
-					string sMonth = month;
 
 					string day = date_.Day.ToString();
 					if (day.Length < 2)
 						day = "0" + day;
-					string sDay = day;
 				
-					return sYear + sMonth + sDay;
+					return sYear + month + day;
 				}
 			}
 			public string YYMMDD
@@ -265,14 +259,12 @@ namespace EDI
 					string month = date_.Month.ToString();
 					if (month.Length < 2)
 						month = "0" + month;
-					string sMonth = month;
 
 					string day = date_.Day.ToString();
 					if (day.Length < 2)
 						day = "0" + day;
-					string sDay = day;
 				
-					return sYear + sMonth + sDay;
+					return sYear + month + day;
 				}
 			}
 			public string HHMM
@@ -282,14 +274,12 @@ namespace EDI
 					string hour = date_.Hour.ToString();
 					if (hour.Length < 2) 
 						hour= "0" + hour;
-					string sHour = hour;
 
 					string minute = date_.Minute.ToString();
 					if (minute.Length < 2)
 						minute = "0" + minute;
-					string sMinute = minute;
 
-					return sHour + sMinute;
+					return hour + minute;
 				}
 			}
 			private string gs07_ = "X";
