@@ -419,14 +419,13 @@ public class WeekAttendance
             return false;
 
         RNVisit.RNPlanInfo found = null;
-        foreach (RNVisit.RNPlanInfo r in all.All(ClientId))
+        foreach (RNVisit.RNPlanInfo info in all.All(ClientId))
         {
-            RNVisit.RNPlanInfo q = r as RNVisit.RNPlanInfo;
-            RNVisit v = q.Visit;
-            if (v.SubType == RNVisit.SubTypes.PostHospital && q.PreviousInterval > 2)
+            RNVisit v = info.Visit;
+            if (v.SubType == RNVisit.SubTypes.PostHospital && info.PreviousInterval > 2)
                 continue;
             if (found == null || found.Visit.Date < v.Date)
-                found = q;
+                found = info;
             // Stops scanning once a visit after this week has been chosen.
             if (found != null && found.Visit.Date > DateTo)
                 break;
