@@ -483,8 +483,7 @@ public class WeekAttendance
             List<TimeSpan[]> list = new List<TimeSpan[]>();
             for (int i = 0; i < times_.Count; i += 2)
             {
-                var p = new TimeSpan[2] { times_[i], times_[i + 1] };
-                list.Add(p);
+                list.Add(new TimeSpan[2] { times_[i], times_[i + 1] });
             }
             return list;
         }
@@ -699,8 +698,7 @@ public class WeekAttendance
 
     public int[] FindRows(TimeSpan start, TimeSpan end)
     {
-        int[] result = new int[] { FirstRow(start), LastRow(end) };
-        return result;
+        return new int[] { FirstRow(start), LastRow(end) };
     }
 
     /// <summary>
