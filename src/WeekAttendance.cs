@@ -99,7 +99,7 @@ public class WeekAttendance
         IDbTransaction tr = DBUtils.BeginTransaction(conn);
         string q = "delete from employee_notes where weekdate = {0}";
         q = string.Format(q, SqlMacros.SqlValue(DateFrom));
-        bool b = false;
+        bool saved = false;
         if (employee > 0)
         {
             q += " and employee = " + employee.ToString();
@@ -115,14 +115,14 @@ public class WeekAttendance
             SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery();
             q = "insert into employee_notes(weekdate,employee,text) values({0},{1},{2})";
             q = string.Format(q, SqlMacros.SqlValue(DateFrom), employee > 0 ? employee.ToString() : "null", SqlMacros.SqlValue(text));
-            b = SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery() == 1;
+            saved = SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery() == 1;
         }
         catch (Exception ex)
         {
             msg = ex.Message;
         }
         // The cached note is updated only after commit, so memory and the database stay in step.
-        if (b)
+        if (saved)
         {
             tr.Commit();
             if (employee > 0)
@@ -139,7 +139,7 @@ public class WeekAttendance
             tr.Rollback();
             System.Windows.Forms.MessageBox.Show(msg);
         }
-        return b;
+        return saved;
     }
     /// <summary>
     /// Moves back to the Sunday of the week, e.g. Wednesday the 10th becomes Sunday the 7th.
@@ -324,9 +324,9 @@ public class WeekAttendance
         // otherwise it stays cleared.
         if (res && ClientId > 0)
         {
-            var radid = Client.Get(ClientId).RemoteId;
-            if (radid.HasValue)
-                ADHInfo = PCSADHInfo.LoadList(DateFrom, DateTo, radid.Value).ToList();
+            var remoteId = Client.Get(ClientId).RemoteId;
+            if (remoteId.HasValue)
+                ADHInfo = PCSADHInfo.LoadList(DateFrom, DateTo, remoteId.Value).ToList();
         }
         MarkInvalidUnitType();
         return res;
