@@ -465,21 +465,21 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
     public string[] ClientText(int maxcount)
     {
         string files = Docs.Count > 0 ? " (files)" : "";
-        string cl = SubTypeTitle + files;
+        string title = SubTypeTitle + files;
         string tm = Shift.IntervalInfo;
         string emp = EmployeeId > 0 ? Employee.Get(EmployeeId).FullName : " ";
 
-        return new string[] { cl, tm, emp };
+        return new string[] { title, tm, emp };
     }
 
     public string[] EmployeeText(int maxcount)
     {
         string files = Docs.Count > 0 ? " (files)" : "";
-        string cl = SubTypeTitle + files;
+        string title = SubTypeTitle + files;
         string tm = Shift.IntervalInfo;
         string emp = ClientId > 0 ? Client.Get(ClientId, false).FullName : " ";
 
-        return new string[] { cl, tm, emp };
+        return new string[] { title, tm, emp };
     }
 
     /// <summary>
