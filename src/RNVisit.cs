@@ -227,7 +227,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
         /// </summary>
         public int FindLike(RNVisit v)
         {
-            int fl = 0;
+            int result = 0;
             var visits = Get(v.ClientId, v.Date, true);
             if (visits.Count > 0)
             {
@@ -235,21 +235,21 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
                 {
                     if (vi.Shift.Info == v.Shift.Info)
                     {
-                        fl = 1;
+                        result = 1;
                         if (vi.Status != v.Status || vi.EmployeeId != v.EmployeeId)
                         {
-                            fl = 3;
+                            result = 3;
                             break;
                         }
                     }
                     else if (Common.Shift.Conflicted(vi.Shift, v.Shift))
                     {
-                        fl = 2;
+                        result = 2;
                         break;
                     }
                 }
             }
-            return fl;
+            return result;
         }
 
         /// <summary>
