@@ -191,13 +191,13 @@ public class Letter : Sql.IdObject<Letter>
         // therefore 0..max Id, and rows in it that belong to letters not in the list are dropped
         // by the dictionary lookup.
         uint minId = 0, maxId = 0;
-        Dictionary<uint, Letter> l = new Dictionary<uint, Letter>();
-        foreach (Letter c in letters)
+        Dictionary<uint, Letter> byId = new Dictionary<uint, Letter>();
+        foreach (Letter letter in letters)
         {
             // Throws if the list holds the same letter Id twice.
-            l.Add(c.Id, c);
-            minId = minId > c.Id ? c.Id : minId;
-            maxId = maxId < c.Id ? c.Id : maxId;
+            byId.Add(letter.Id, letter);
+            minId = minId > letter.Id ? letter.Id : minId;
+            maxId = maxId < letter.Id ? letter.Id : maxId;
         }
         string q = String.Format("select * from ccnf where letter>={0} and letter <= {1}",
             minId, maxId);
@@ -207,8 +207,8 @@ public class Letter : Sql.IdObject<Letter>
         {
             foreach (CCNF c in lc)
             {
-                uint cl = c.getUInt("letter");
-                Letter lt = l.ContainsKey(cl) ? l[cl] : null;
+                uint letterId = c.getUInt("letter");
+                Letter lt = byId.ContainsKey(letterId) ? byId[letterId] : null;
                 if (lt != null)
                 {
                     lt.AddContent(c);
@@ -226,8 +226,8 @@ public class Letter : Sql.IdObject<Letter>
             {
                 foreach (MIF c in lm)
                 {
-                    uint cl = c.getUInt("letter");
-                    Letter lt = l.ContainsKey(cl) ? l[cl] : null;
+                    uint letterId = c.getUInt("letter");
+                    Letter lt = byId.ContainsKey(letterId) ? byId[letterId] : null;
                     if (lt != null)
                     {
                         lt.AddContent(c);
@@ -248,9 +248,9 @@ public class Letter : Sql.IdObject<Letter>
                 {
                     // Visits are added to the context without clearing it first, so loading a
                     // letter twice doubles its visit list.
-                    if (l.ContainsKey(c.Letter))
+                    if (byId.ContainsKey(c.Letter))
                     {
-                        l[c.Letter].AddContext(new Context(c));
+                        byId[c.Letter].AddContext(new Context(c));
                     }
                 }
             }
