@@ -89,9 +89,9 @@ public class MemberVersion : IdObject<MemberVersion>
                 eoc.set("code", "CP");
                 eoc.set("date", mv.Date);
                 eoc.set("year", mv.Year);
-                MemberVersion temp = Get(mv.ClientId, mv.Year, "MV");
-                if (temp != null)
-                    eoc.set("text", temp.Text);
+                MemberVersion mvRecord = Get(mv.ClientId, mv.Year, "MV");
+                if (mvRecord != null)
+                    eoc.set("text", mvRecord.Text);
                 // The derived record has Id 0 and exists only in the cache.
                 Add(eoc);
             }
