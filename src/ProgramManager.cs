@@ -76,8 +76,7 @@ public static class ProgramManager
             foreach (var p in All)
                 if (!p.ProviderIsHidden)
                 {
-                    var raw = string.Format("{0} - {1},   [{2} {3}]", p.Alias, p.ProviderId, p.Name, p.City);
-                    titles.Add(p.DBId, raw);
+                    titles.Add(p.DBId, string.Format("{0} - {1},   [{2} {3}]", p.Alias, p.ProviderId, p.Name, p.City));
                 }
             return titles;
         }
