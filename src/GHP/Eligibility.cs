@@ -49,7 +49,7 @@ namespace GHP
 
             // Dates arrive as MM/dd/yyyy with "/" separators.
             DTime dob = DTime.fromMMddyyyy(r.GetAttribute("dob"), "/");
-            set("dob", dob); ;
+            set("dob", dob);
 
             set("lastname", r.GetAttribute("lastname"));
             set("firstname", r.GetAttribute("firstname"));
