@@ -76,11 +76,11 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
                         var vinfo = new RNPlanInfo();
                         vinfo.Visit = visitsByClient[key][i];
                         vinfo.UnitsPerWeek = cl.UnitsPerWeek(vinfo.Visit.Date);
-                        double differenceInHours = Common.StepType.Steps[(int)cl.DefaultUnit(vinfo.Visit.Date)].Time.TotalHours;
+                        double unitHours = Common.StepType.Steps[cl.DefaultUnit(vinfo.Visit.Date)].Time.TotalHours;
                         // Monthly hours are the default unit's step length times units per week.
                         // At 6 hours or less the follow-up interval is 90 days, otherwise 60. For
                         // example, 0.25 h steps times 20 units gives 5 h, so the interval is 90.
-                        vinfo.Interval = (differenceInHours * vinfo.UnitsPerWeek) <= 6 ? 90 : 60;
+                        vinfo.Interval = (unitHours * vinfo.UnitsPerWeek) <= 6 ? 90 : 60;
                         // PreviousInterval and NextInterval are whole days between neighbouring
                         // visits of the same client. They stay -1 at the first and last visit
                         // respectively.
@@ -121,8 +121,8 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
                         var vinfo = new RNPlanInfo();
                         vinfo.Visit = visitsByClient[key][i];
                         vinfo.UnitsPerWeek = cl.UnitsPerWeek(vinfo.Visit.Date);
-                        double differenceInHours = Common.StepType.Steps[(int)cl.DefaultUnit(vinfo.Visit.Date)].Time.TotalHours;
-                        vinfo.Interval = (differenceInHours * vinfo.UnitsPerWeek) <= 6 ? 90 : 60;
+                        double unitHours = Common.StepType.Steps[cl.DefaultUnit(vinfo.Visit.Date)].Time.TotalHours;
+                        vinfo.Interval = (unitHours * vinfo.UnitsPerWeek) <= 6 ? 90 : 60;
                         vinfo.PreviousInterval = (i == 0) ? -1 : (int)(vinfo.Visit.Date - visitsByClient[key][i - 1].Date).TotalDays;
                         vinfo.NextInterval = (i == visitsByClient[key].Count - 1) ? -1 : (int)(visitsByClient[key][i + 1].Date - vinfo.Visit.Date).TotalDays;
 
