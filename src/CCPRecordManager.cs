@@ -33,10 +33,10 @@ public class CCPRecordManager:DataRecord.Manager
             // back in.
             if (DBObject.LoadList(SqlMacros.QueryCommand("select distinct code,text from client_ccp_records", DBUtils.OpenConnection, null), list))
             {
-                foreach (DBObject i in list)
+                foreach (DBObject row in list)
                 {
-                    string code = i.getString("code");
-                    string text = i.getString("text");
+                    string code = row.getString("code");
+                    string text = row.getString("text");
                     // A code seen for the first time gets its own list. Later rows with the same
                     // code add to that list.
                     if (!items_.ContainsKey(code))
