@@ -31,12 +31,12 @@ public class CCPRecordManager:DataRecord.Manager
             // "select distinct" removes repeated (code, text) pairs, so each list starts with no
             // duplicate texts. The order of texts inside a list follows the order the rows come
             // back in.
-            if (DBObject.LoadList(SqlMacros.QueryCommand("select distinct code,text from client_ccp_records", DBUtils.OpenConnection, (IDbTransaction)null), list))
+            if (DBObject.LoadList(SqlMacros.QueryCommand("select distinct code,text from client_ccp_records", DBUtils.OpenConnection, null), list))
             {
-                foreach (DBObject i in list)
+                foreach (DBObject row in list)
                 {
-                    string code = i.getString("code");
-                    string text = i.getString("text");
+                    string code = row.getString("code");
+                    string text = row.getString("text");
                     // A code seen for the first time gets its own list. Later rows with the same
                     // code add to that list.
                     if (!items_.ContainsKey(code))

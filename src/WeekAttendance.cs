@@ -99,7 +99,7 @@ public class WeekAttendance
         IDbTransaction tr = DBUtils.BeginTransaction(conn);
         string q = "delete from employee_notes where weekdate = {0}";
         q = string.Format(q, SqlMacros.SqlValue(DateFrom));
-        bool b = false;
+        bool saved = false;
         if (employee > 0)
         {
             q += " and employee = " + employee.ToString();
@@ -115,14 +115,14 @@ public class WeekAttendance
             SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery();
             q = "insert into employee_notes(weekdate,employee,text) values({0},{1},{2})";
             q = string.Format(q, SqlMacros.SqlValue(DateFrom), employee > 0 ? employee.ToString() : "null", SqlMacros.SqlValue(text));
-            b = SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery() == 1;
+            saved = SqlMacros.QueryCommand(q, conn, tr).ExecuteNonQuery() == 1;
         }
         catch (Exception ex)
         {
             msg = ex.Message;
         }
         // The cached note is updated only after commit, so memory and the database stay in step.
-        if (b)
+        if (saved)
         {
             tr.Commit();
             if (employee > 0)
@@ -139,7 +139,7 @@ public class WeekAttendance
             tr.Rollback();
             System.Windows.Forms.MessageBox.Show(msg);
         }
-        return b;
+        return saved;
     }
     /// <summary>
     /// Moves back to the Sunday of the week, e.g. Wednesday the 10th becomes Sunday the 7th.
@@ -324,9 +324,9 @@ public class WeekAttendance
         // otherwise it stays cleared.
         if (res && ClientId > 0)
         {
-            var radid = Client.Get(ClientId).RemoteId;
-            if (radid.HasValue)
-                ADHInfo = PCSADHInfo.LoadList(DateFrom, DateTo, radid.Value).ToList();
+            var remoteId = Client.Get(ClientId).RemoteId;
+            if (remoteId.HasValue)
+                ADHInfo = PCSADHInfo.LoadList(DateFrom, DateTo, remoteId.Value).ToList();
         }
         MarkInvalidUnitType();
         return res;
@@ -419,14 +419,13 @@ public class WeekAttendance
             return false;
 
         RNVisit.RNPlanInfo found = null;
-        foreach (RNVisit.RNPlanInfo r in all.All(ClientId))
+        foreach (RNVisit.RNPlanInfo info in all.All(ClientId))
         {
-            RNVisit.RNPlanInfo q = r as RNVisit.RNPlanInfo;
-            RNVisit v = q.Visit;
-            if (v.SubType == RNVisit.SubTypes.PostHospital && q.PreviousInterval > 2)
+            RNVisit v = info.Visit;
+            if (v.SubType == RNVisit.SubTypes.PostHospital && info.PreviousInterval > 2)
                 continue;
             if (found == null || found.Visit.Date < v.Date)
-                found = q;
+                found = info;
             // Stops scanning once a visit after this week has been chosen.
             if (found != null && found.Visit.Date > DateTo)
                 break;
@@ -484,8 +483,7 @@ public class WeekAttendance
             List<TimeSpan[]> list = new List<TimeSpan[]>();
             for (int i = 0; i < times_.Count; i += 2)
             {
-                var p = new TimeSpan[2] { times_[i], times_[i + 1] };
-                list.Add(p);
+                list.Add(new TimeSpan[2] { times_[i], times_[i + 1] });
             }
             return list;
         }
@@ -700,8 +698,7 @@ public class WeekAttendance
 
     public int[] FindRows(TimeSpan start, TimeSpan end)
     {
-        int[] result = new int[] { FirstRow(start), LastRow(end) };
-        return result;
+        return new int[] { FirstRow(start), LastRow(end) };
     }
 
     /// <summary>
