@@ -52,9 +52,9 @@ public partial class Employee
         // a field of the member "exval_<kind>_<field>", a date as DTime; null when the employee has no such credential
         public object getValue(string member)
         {
-            string[] mm = member.Split('_');
-            ExpiredValue v = mm.Length == 3 ? getItem(Convert.ToUInt32(mm[1])) as ExpiredValue : null;
-            object value = v == null ? null : v.get(mm[2]);
+            string[] parts = member.Split('_');
+            ExpiredValue v = parts.Length == 3 ? getItem(Convert.ToUInt32(parts[1])) as ExpiredValue : null;
+            object value = v == null ? null : v.get(parts[2]);
             return value is DateTime ? new DTime((DateTime)value) : value;
         }
         public object getItem(uint kindId)
