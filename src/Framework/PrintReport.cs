@@ -86,12 +86,12 @@ public abstract class PrintReport
 
     private static string[][] HeaderLines(string[] styles)
     {
-        string name = styles != null && styles.Length > 0 ? styles[0] : "fontFamily:Arial;fontSize:12;fontStyle:bold";
-        string rest = styles != null && styles.Length > 1 ? styles[1] : "fontFamily:Arial;fontSize:9";
+        string nameStyle = styles != null && styles.Length > 0 ? styles[0] : "fontFamily:Arial;fontSize:12;fontStyle:bold";
+        string restStyle = styles != null && styles.Length > 1 ? styles[1] : "fontFamily:Arial;fontSize:9";
         return new[] {
-            new[] { Company.Name, name },
-            new[] { Company.Address + ", " + Company.City + ", " + Company.State + " " + Company.Zip, rest },
-            new[] { "Phone: " + Company.Phone + "   Fax: " + Company.Fax, rest } };
+            new[] { Company.Name, nameStyle },
+            new[] { Company.Address + ", " + Company.City + ", " + Company.State + " " + Company.Zip, restStyle },
+            new[] { "Phone: " + Company.Phone + "   Fax: " + Company.Fax, restStyle } };
     }
 }
 
