@@ -25,5 +25,3 @@ namespace cmdlib { }
 namespace TELBELIA.Persistence.RemoteDb { }
 namespace TELBELIA.Report.Source { }
 namespace UTILS { }
-// imported before the files that fill them are in the build
-namespace Common { }
