@@ -84,35 +84,35 @@ namespace Reports
 				// on a second preview or print.
 				currentClient = 0;
 			}
-			float num = 0.2f;
+			float lineHeight = 0.2f;
 			// Rows that fit below the heading, leaving one 0.2 line for the column header: with
 			// 9.0 free, (9.0 - 0.2) / 0.2 / 2 = 22 rows.
-			int num2 = (int)((availableHeight - num) / num / 2f);
+			int rowsOnPage = (int)((availableHeight - lineHeight) / lineHeight / 2f);
 			// On the last page only the remaining clients are drawn; with none left, the table has
 			// only its header.
-			if (num2 > clients_.Count - currentClient)
+			if (rowsOnPage > clients_.Count - currentClient)
 			{
-				num2 = clients_.Count - currentClient;
+				rowsOnPage = clients_.Count - currentClient;
 			}
-			Table table2 = table.AddTable(0, 2, num2);
-			table2.Width = table.Width;
-			table2.Add(0, 0, "", styleBold);
-			table2.Add(1, 0, "Name", styleBold);
-			table2.Add(2, 0, "City", styleBold);
-			table2.Add(3, 0, "Phone", styleBold);
-			table2.Rows[0].Height = 2f * num;
-			for (int i = 0; i < table2.Columns.Count; i++)
+			Table clientTable = table.AddTable(0, 2, rowsOnPage);
+			clientTable.Width = table.Width;
+			clientTable.Add(0, 0, "", styleBold);
+			clientTable.Add(1, 0, "Name", styleBold);
+			clientTable.Add(2, 0, "City", styleBold);
+			clientTable.Add(3, 0, "Phone", styleBold);
+			clientTable.Rows[0].Height = 2f * lineHeight;
+			for (int i = 0; i < clientTable.Columns.Count; i++)
 			{
-				table2.GetCell(i, 0).outerBorderWidth = 0.01f;
+				clientTable.GetCell(i, 0).outerBorderWidth = 0.01f;
 				if (i != 1)
 				{
-					table2.Columns[i].AdjustWidthByCell(0, e.Graphics);
+					clientTable.Columns[i].AdjustWidthByCell(0, e.Graphics);
 				}
 			}
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < rowsOnPage; j++)
 			{
 				Client client = clients_[currentClient + j];
-				table2.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
+				clientTable.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
 				string text = client.FullName;
 				// Names longer than 26 characters are split onto a second line at ", ", which the
 				// double-height row leaves room for.
@@ -120,26 +120,26 @@ namespace Reports
 				{
 					text = text.Replace(", ", "\n");
 				}
-				table2.Add(1, j + 1, text, styleTitle + ";align:center");
-				table2.Add(2, j + 1, client.LegalCity, styleTitle + ";align:center");
+				clientTable.Add(1, j + 1, text, styleTitle + ";align:center");
+				clientTable.Add(2, j + 1, client.LegalCity, styleTitle + ";align:center");
 				string phonesString = ClientAddressService.GetPhonesString(client);
-				table2.Add(3, j + 1, phonesString, styleTitle + ";align:center");
-				table2.Rows[j + 1].Height = num * 2f;
-				for (int k = 0; k < table2.Columns.Count; k++)
+				clientTable.Add(3, j + 1, phonesString, styleTitle + ";align:center");
+				clientTable.Rows[j + 1].Height = lineHeight * 2f;
+				for (int k = 0; k < clientTable.Columns.Count; k++)
 				{
-					table2.GetCell(k, j + 1).outerBorderWidth = 0.01f;
+					clientTable.GetCell(k, j + 1).outerBorderWidth = 0.01f;
 					if (k != 1)
 					{
-						table2.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
+						clientTable.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
 					}
 				}
 			}
 			table.Print(e.Graphics, ref newRect);
 			// The index moves forward only when clients remain, so the last page leaves
 			// HasMorePages false and printing stops.
-			if (clients_.Count - currentClient > num2)
+			if (clients_.Count - currentClient > rowsOnPage)
 			{
-				currentClient += num2;
+				currentClient += rowsOnPage;
 				e.HasMorePages = true;
 			}
 		}

@@ -88,54 +88,54 @@ namespace Reports
 			{
 				currentClient = 0;
 			}
-			float num = 0.2f;
+			float lineHeight = 0.2f;
 			// Rows per page: free height less one header line, divided by the 0.4 height of each
 			// row; for example 6.0 free gives 14 rows.
-			int num2 = (int)((availableHeight - num) / num / 2f);
-			if (num2 > clients_.Count - currentClient)
+			int rowsOnPage = (int)((availableHeight - lineHeight) / lineHeight / 2f);
+			if (rowsOnPage > clients_.Count - currentClient)
 			{
-				num2 = clients_.Count - currentClient;
+				rowsOnPage = clients_.Count - currentClient;
 			}
-			Table table2 = table.AddTable(0, 2, num2);
-			table2.Width = table.Width;
-			table2.Add(0, 0, "", styleBold);
-			table2.Add(1, 0, "Client's Name", styleBold);
-			table2.Rows[0].Height = 2f * num;
-			for (int i = 0; i < table2.Columns.Count; i++)
+			Table clientTable = table.AddTable(0, 2, rowsOnPage);
+			clientTable.Width = table.Width;
+			clientTable.Add(0, 0, "", styleBold);
+			clientTable.Add(1, 0, "Client's Name", styleBold);
+			clientTable.Rows[0].Height = 2f * lineHeight;
+			for (int i = 0; i < clientTable.Columns.Count; i++)
 			{
-				table2.GetCell(i, 0).outerBorderWidth = 0.01f;
+				clientTable.GetCell(i, 0).outerBorderWidth = 0.01f;
 				if (i != 1)
 				{
-					table2.Columns[i].AdjustWidthByCell(0, e.Graphics);
+					clientTable.Columns[i].AdjustWidthByCell(0, e.Graphics);
 				}
 			}
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < rowsOnPage; j++)
 			{
 				Client client = clients_[currentClient + j];
-				table2.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
+				clientTable.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
 				string text = client.FullName;
 				// Long names break at ", " so they fit within the doubled row height.
 				if (text.Length > 26)
 				{
 					text = text.Replace(", ", "\n");
 				}
-				table2.Add(1, j + 1, text, styleTitle + ";align:center");
+				clientTable.Add(1, j + 1, text, styleTitle + ";align:center");
 				_ = ClientAddressService.GetPhonesString(client);
-				table2.Rows[j + 1].Height = num * 2f;
-				for (int k = 0; k < table2.Columns.Count; k++)
+				clientTable.Rows[j + 1].Height = lineHeight * 2f;
+				for (int k = 0; k < clientTable.Columns.Count; k++)
 				{
-					table2.GetCell(k, j + 1).outerBorderWidth = 0.01f;
+					clientTable.GetCell(k, j + 1).outerBorderWidth = 0.01f;
 					if (k != 1)
 					{
-						table2.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
+						clientTable.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
 					}
 				}
 			}
 			table.Print(e.Graphics, ref newRect);
 			// Continues on a new page only while unprinted clients remain after this one.
-			if (clients_.Count - currentClient > num2)
+			if (clients_.Count - currentClient > rowsOnPage)
 			{
-				currentClient += num2;
+				currentClient += rowsOnPage;
 				e.HasMorePages = true;
 			}
 		}

@@ -142,51 +142,51 @@ namespace Reports
 			{
 				currentClient = 0;
 			}
-			float num = 0.2f;
-			int num2 = (int)((availableHeight - num) / num / 2f);
-			if (num2 > clients_.Count - currentClient)
+			float lineHeight = 0.2f;
+			int rowsOnPage = (int)((availableHeight - lineHeight) / lineHeight / 2f);
+			if (rowsOnPage > clients_.Count - currentClient)
 			{
-				num2 = clients_.Count - currentClient;
+				rowsOnPage = clients_.Count - currentClient;
 			}
-			Table table2 = table.AddTable(0, 2, num2);
-			table2.Width = table.Width;
-			table2.Add(0, 0, "", styleBold);
-			table2.Add(1, 0, "Client's Name", styleBold);
-			table2.Add(2, 0, "Medication", styleBold);
-			table2.Rows[0].Height = 2f * num;
-			for (int i = 0; i < table2.Columns.Count; i++)
+			Table clientTable = table.AddTable(0, 2, rowsOnPage);
+			clientTable.Width = table.Width;
+			clientTable.Add(0, 0, "", styleBold);
+			clientTable.Add(1, 0, "Client's Name", styleBold);
+			clientTable.Add(2, 0, "Medication", styleBold);
+			clientTable.Rows[0].Height = 2f * lineHeight;
+			for (int i = 0; i < clientTable.Columns.Count; i++)
 			{
-				table2.GetCell(i, 0).outerBorderWidth = 0.01f;
+				clientTable.GetCell(i, 0).outerBorderWidth = 0.01f;
 				if (i != 3)
 				{
-					table2.Columns[i].AdjustWidthByCell(0, e.Graphics);
+					clientTable.Columns[i].AdjustWidthByCell(0, e.Graphics);
 				}
 			}
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < rowsOnPage; j++)
 			{
-				List<string> list = clients_[currentClient + j];
-				table2.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
-				string text = list[0];
+				List<string> row = clients_[currentClient + j];
+				clientTable.Add(0, j + 1, (currentClient + j + 1).ToString(), style + ";align:center");
+				string text = row[0];
 				if (text.Length > 26)
 				{
 					text = text.Replace(", ", "\n");
 				}
-				table2.Add(1, j + 1, text, styleTitle + ";align:center");
-				table2.Add(2, j + 1, list[1], styleTitle + ";align:center");
-				table2.Rows[j + 1].Height = num * 2f;
-				for (int k = 0; k < table2.Columns.Count; k++)
+				clientTable.Add(1, j + 1, text, styleTitle + ";align:center");
+				clientTable.Add(2, j + 1, row[1], styleTitle + ";align:center");
+				clientTable.Rows[j + 1].Height = lineHeight * 2f;
+				for (int k = 0; k < clientTable.Columns.Count; k++)
 				{
-					table2.GetCell(k, j + 1).outerBorderWidth = 0.01f;
+					clientTable.GetCell(k, j + 1).outerBorderWidth = 0.01f;
 					if (k != 3)
 					{
-						table2.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
+						clientTable.Columns[k].AdjustWidthByCell(j + 1, e.Graphics);
 					}
 				}
 			}
 			table.Print(e.Graphics, ref newRect);
-			if (clients_.Count - currentClient > num2)
+			if (clients_.Count - currentClient > rowsOnPage)
 			{
-				currentClient += num2;
+				currentClient += rowsOnPage;
 				e.HasMorePages = true;
 			}
 		}
