@@ -55,11 +55,11 @@ namespace Reports
 			clients_.Clear();
 			texts_.Clear();
 			dt_ = Filter.Day.Date;
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			list.AddRange(Client.ActiveClients(dt_).SelectMany(c => c.ICDCodes(dt_, false)).Select(c => c.Key + " - " + c.Value).Distinct());
-			list.Sort();
-			AskItemList askItemList = new AskItemList(list.ToArray());
+			List<string> choices = new List<string>();
+			List<string> chosenCodes = new List<string>();
+			choices.AddRange(Client.ActiveClients(dt_).SelectMany(c => c.ICDCodes(dt_, false)).Select(c => c.Key + " - " + c.Value).Distinct());
+			choices.Sort();
+			AskItemList askItemList = new AskItemList(choices.ToArray());
 			if (askItemList.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				// If the dialog is cancelled, no codes are chosen and the report comes out empty,
@@ -70,31 +70,30 @@ namespace Reports
 				{
 					// Each chosen item must contain " - ": the code is the text before it, as in
 					// "X - description" giving "X". Without it, Substring throws.
-					list2.Add(text.Substring(0, text.IndexOf(" - ")).Trim());
+					chosenCodes.Add(text.Substring(0, text.IndexOf(" - ")).Trim());
 					texts_.Add(text);
 				}
 			}
-			Client.List_t list_t = new Client.List_t();
-			Client.List_t list_t2 = Client.ActiveClients(dt_);
-			foreach (Client item in list_t2)
+			Client.List_t listed = new Client.List_t();
+			foreach (Client client in Client.ActiveClients(dt_))
 			{
 				// Only the ICD record in force on the filter day is checked; with
 				// returnCurrentIfNull false, a client lacking one is skipped.
-				ClientICD clientICD = item.ICDOnDate(dt_, returnCurrentIfNull: false);
+				ClientICD clientICD = client.ICDOnDate(dt_, returnCurrentIfNull: false);
 				if (!(clientICD is null))
 				{
-					List<ClientICD10> list3 = ClientICDFacade.Codes10(clientICD, removeEmpty: true);
-					foreach (ClientICD10 item2 in list3)
+					List<ClientICD10> codes = ClientICDFacade.Codes10(clientICD, removeEmpty: true);
+					foreach (ClientICD10 code in codes)
 					{
 						// A client appears only once, with the first of their codes found in the
 						// chosen set.
-						if (list2.Contains(item2.Code) && !list_t.Contains(item))
+						if (chosenCodes.Contains(code.Code) && !listed.Contains(client))
 						{
-							list_t.Add(item);
-							List<string> list4 = new List<string>();
-							list4.Add(item.FullName);
-							list4.Add(item2.Code);
-							clients_.Add(list4);
+							listed.Add(client);
+							List<string> row = new List<string>();
+							row.Add(client.FullName);
+							row.Add(code.Code);
+							clients_.Add(row);
 							// Stops after the first match; together with the Contains check, this
 							// prevents duplicate rows.
 							break;

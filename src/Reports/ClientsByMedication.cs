@@ -58,8 +58,7 @@ namespace Reports
 			texts_.Clear();
 			filtered.Clear();
 			dt_ = Filter.Day.Date;
-			Client.List_t list_t = Client.ActiveClients(dt_);
-			foreach (Client item in list_t)
+			foreach (Client item in Client.ActiveClients(dt_))
 			{
 				// Uses the latest medication list dated on or before the filter day; LastOrDefault
 				// relies on Medications being in date order.
@@ -89,30 +88,30 @@ namespace Reports
 					}
 				}
 			}
-			List<string> list = filtered.Keys.ToList();
+			List<string> choices = filtered.Keys.ToList();
 			// Sorted so the choice list is alphabetical; the dictionary order would otherwise
 			// depend on the order of insertion.
-			list.Sort();
-			AskItemList askItemList = new AskItemList(list.ToArray());
+			choices.Sort();
+			AskItemList askItemList = new AskItemList(choices.ToArray());
 			if (askItemList.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				Client.List_t list_t2 = new Client.List_t();
+				Client.List_t listed = new Client.List_t();
 				object[] values = askItemList.Values;
 				// A chosen value must be one of the dictionary keys offered, or the lookup throws.
-				foreach (string text2 in values)
+				foreach (string medication in values)
 				{
-					texts_.Add(text2);
-					foreach (Client item2 in filtered[text2])
+					texts_.Add(medication);
+					foreach (Client client in filtered[medication])
 					{
 						// A client matching several chosen medications is listed once, under the
 						// first one chosen that matches.
-						if (!list_t2.Contains(item2))
+						if (!listed.Contains(client))
 						{
-							list_t2.Add(item2);
-							List<string> list3 = new List<string>();
-							list3.Add(item2.FullName);
-							list3.Add(text2);
-							clients_.Add(list3);
+							listed.Add(client);
+							List<string> row = new List<string>();
+							row.Add(client.FullName);
+							row.Add(medication);
+							clients_.Add(row);
 						}
 					}
 				}
