@@ -48,8 +48,7 @@ namespace Reports
 			// list.
 			clients_.Clear();
 			Dictionary<string, Client.List_t> dictionary = new Dictionary<string, Client.List_t>();
-			Client.List_t list_t = Client.ActiveClients();
-			foreach (Client item in list_t)
+			foreach (Client item in Client.ActiveClients())
 			{
 				if (!dictionary.ContainsKey(item.LegalCity))
 				{

@@ -60,8 +60,7 @@ namespace Reports
 			dt_ = Filter.Day.Date;
 			doctor_ = Filter.Doctor;
 			doctorText = Filter.DoctorText;
-			Client.List_t list_t = Client.ActiveClients(dt_);
-			foreach (Client item in list_t)
+			foreach (Client item in Client.ActiveClients(dt_))
 			{
 				// A client matches only on an exact match of the stored Doctor id.
 				if (item.getUInt("Doctor") == doctor_)

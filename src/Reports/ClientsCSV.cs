@@ -50,8 +50,7 @@ namespace Reports
 
 		public override bool PreloadData(System.Data.IDbConnection conn)
 		{
-			Client.List_t list_t = Client.ActiveClients();
-			clients_ = Client.NameOrdered(list_t.ToArray());
+			clients_ = Client.NameOrdered(Client.ActiveClients().ToArray());
 			return true;
 		}
 
@@ -61,7 +60,7 @@ namespace Reports
 
 		public override void Export()
 		{
-			List<List<string>> list = new List<List<string>>();
+			List<List<string>> rows = new List<List<string>>();
 			DateTime date = DateTime.Now.Date;
 			string[] headers = new string[6] { "Number", "Name", "Medicaid", "Enrolled", "Phone", "Real Address" };
 			for (int i = 0; i < clients_.Count; i++)
@@ -70,20 +69,20 @@ namespace Reports
 				string phonesString = ClientAddressService.GetPhonesString(client);
 				// With returnCurrentIfNull set, a client with no enrolment date gets the current
 				// date in the Enrolled column.
-				DTime dTime = client.EnrollDate(DateTime.Now, returnCurrentIfNull: true);
+				DTime enrolled = client.EnrollDate(DateTime.Now, returnCurrentIfNull: true);
 				_ = client.DischargeDate(DateTime.Now, returnCurrentIfNull: true);
-				list.Add(new List<string>
+				rows.Add(new List<string>
 				{
 					(i + 1).ToString(),
 					client.FullName,
 					client.Medicaid,
-					DTime.ToMMddyyyy(dTime),
+					DTime.ToMMddyyyy(enrolled),
 					phonesString,
 					client.FullRealAddress
 				});
 			}
 			// Header order must match the order of the six values added for each row.
-			string contents = CsvExport.Generate(list, ",", headers);
+			string contents = CsvExport.Generate(rows, ",", headers);
 			System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
 			saveFileDialog.Filter = "CSV files | *.csv";
 			saveFileDialog.RestoreDirectory = false;
