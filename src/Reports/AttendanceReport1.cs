@@ -199,7 +199,7 @@ namespace Reports
           }
           tp.Add(datecol,0,"Allow", styleSmall);
           tp.GetItem(datecol,0).CellStyle.outerBorderWidth_ = 0.01f;
-          ((Item)tp).CellStyle.outerBorderWidth_ = 0.01f;
+          tp.CellStyle.outerBorderWidth_ = 0.01f;
           tp.Add(datecol+1,0,"Total", styleSmall);
           tp.GetItem(datecol+1,0).CellStyle.outerBorderWidth_ = 0.01f;
           tp.SetColumnWidth( Table.Column.SizePolicy.Auto );

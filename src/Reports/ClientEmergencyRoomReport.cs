@@ -52,7 +52,7 @@ namespace Reports
             // Only the date parts are kept, so both ends of the range are compared as whole days.
             from = Filter.DateFrom.Date;
             to = Filter.DateTo.Date;
-            List<Client> all = (List<Client>)Client.AllClients();
+            List<Client> all = Client.AllClients();
             // Only clients with a RemoteId are sent to the bulk load; clients without one are
             // still looped over below.
             List<int> ids = all.Where(x => x.RemoteId != null).Select(x => x.RemoteId.Value).ToList();
@@ -63,9 +63,9 @@ namespace Reports
 
             foreach (Client client in all)
             {
-                var tmp = ClientEmergencyRoomFacade.GetList(client, ClientApplicationService.Current.Company.Facility); 
+                var visits = ClientEmergencyRoomFacade.GetList(client, ClientApplicationService.Current.Company.Facility); 
                 // Both bounds are inclusive: a visit on the "to" day is listed.
-                List<ClientEmergencyRoom> ems = tmp.Where(x =>
+                List<ClientEmergencyRoom> ems = visits.Where(x =>
                     x.Date >= from && x.Date <= to
                 ).ToList();
                 if (ems.Any())

@@ -57,7 +57,7 @@ namespace Reports
             // Remote clients are preloaded in one batch before the per-client lookups below.
             LocalClientService.PreloadRemoteClients(clients.ToList<ILocalClient>());
 
-            foreach (Client c in(List<Client>) clients)
+            foreach (Client c in clients)
             {
                 var remote = RemoteClientFacade.GetById(c.RemoteId, true);
                 uint caseManagerId = (uint)(remote != null && remote.CaseManagerId.HasValue ? remote.CaseManagerId.Value : 0);
@@ -83,7 +83,7 @@ namespace Reports
                 {
                     string cmanagername = CaseManagerFacade.GetById((int)cmid)?.Name ?? "";
                     // Within each case manager the clients are listed in name order.
-                    foreach (Client c in Client.NameOrdered((cm4judicia[prog][cmid] as List<Client>).ToArray() as Client[]))
+                    foreach (Client c in Client.NameOrdered(cm4judicia[prog][cmid].ToArray()))
                     {
                         line = new List<string>();
                         line.Add(c.FullName);
