@@ -267,7 +267,7 @@ public class ListReportsTests
         Answer<EmployeeSearchFilterForm>(f => Controls<TextBox>(f).Single().Text = "emplist", DialogResult.OK);
         Assert.True(Preload(r));
         Assert.True(Pages(r) > 0);
-        Assert.Equal(new[] { "Emplist, Ann", "Emplist, Bob" }, Built<Employee.List_t>(r, "clients_").Where(e => e.Id >= 9871 && e.Id <= 9873).Select(e => e.FullName));
+        Assert.Equal(new[] { "Emplist, Ann", "Emplist, Bob" }, Built<Employee.List_t>(r, "employees_").Where(e => e.Id >= 9871 && e.Id <= 9873).Select(e => e.FullName));
     }
 
     [Fact]

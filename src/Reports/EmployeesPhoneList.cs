@@ -24,7 +24,7 @@ namespace Reports
         /// <summary>
         /// list of employees
         /// </summary>
-        Employee.List_t clients_ =  new Employee.List_t();
+        Employee.List_t employees_ =  new Employee.List_t();
         /// <summary>
         /// title font
         /// </summary>
@@ -61,7 +61,7 @@ namespace Reports
         /// </summary>
         float sepWidth = 0.3f;
 
-        int currentClient = 0;
+        int currentEmployee = 0;
         #endregion
         #region construction
         /// <summary>
@@ -73,7 +73,7 @@ namespace Reports
             dt_ = day;
             // The employee list is replaced when data is loaded, which reads the day from the
             // filter.
-            clients_ = Employee.ActiveEmployees(dt_);
+            employees_ = Employee.ActiveEmployees(dt_);
         }
         /// <summary>
         /// construction
@@ -97,9 +97,9 @@ namespace Reports
             dt_ = Filter.Day.Date;
 
 
-            Employee.List_t clients = new Employee.List_t();
-            clients_.Clear();
-            bool ret = Employee.LoadActiveEmployees(dt_, conn, clients);
+            Employee.List_t employees = new Employee.List_t();
+            employees_.Clear();
+            bool ret = Employee.LoadActiveEmployees(dt_, conn, employees);
             if (ret)
             {
                 Employee.SearchFilter filter = new Employee.SearchFilter();
@@ -109,11 +109,11 @@ namespace Reports
                 // employees that pass the filter are listed.
                 if (formf.ShowDialog() == DialogResult.OK)
                 {
-                    foreach (Employee c in clients)
+                    foreach (Employee c in employees)
                     {
                         if (filter.Check(c))
                         {
-                            clients_.Add(c);
+                            employees_.Add(c);
                         }
                     }
                 }
@@ -144,7 +144,7 @@ namespace Reports
 
             if (currentPage_ == 1)
             {
-                currentClient = 0;
+                currentEmployee = 0;
             }
             RepTable.Table outerTbl = new RepTable.Table();
             outerTbl.Location = new PointF(page.Left, page.Top);
@@ -155,29 +155,29 @@ namespace Reports
             // This report keeps the default orientation. The rows per page are 90% of the height /
             // 0.4. Example: 10 / 0.4 * 0.9 gives 22 employees.
             int eitemsInPage = (int)(page.Height * 9 / 10 / rowHeight);
-            int currentclient = currentClient;
+            int currentemployee = currentEmployee;
 
 
-            currentClient = currentclient;
+            currentEmployee = currentemployee;
 
-            while (currentClient < currentclient + eitemsInPage && currentClient < clients_.Count)
+            while (currentEmployee < currentemployee + eitemsInPage && currentEmployee < employees_.Count)
             {
-                Employee client = clients_[currentClient];
-                string p1 = client.getString("phone1");
-                string p2 = client.getString("phone2");
+                Employee employee = employees_[currentEmployee];
+                string p1 = employee.getString("phone1");
+                string p2 = employee.getString("phone2");
 
                 // The parts are joined as "street, APT: room, city state, zip". The APT part is
                 // left out when room is empty.
-                string strAddress = client.getString("address") + ", ";
-                if (client.getString("room").Length > 0)
+                string strAddress = employee.getString("address") + ", ";
+                if (employee.getString("room").Length > 0)
                 {
-                    strAddress = strAddress + "APT: " + client.getString("room") + ", ";
+                    strAddress = strAddress + "APT: " + employee.getString("room") + ", ";
                 }
-                strAddress = strAddress + client.getString("city") + " " + client.getString("state") + ", " + client.getString("zip");
+                strAddress = strAddress + employee.getString("city") + " " + employee.getString("state") + ", " + employee.getString("zip");
 
                 var txt = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
                         new object[] 
-                        {   client.FullName, style, 
+                        {   employee.FullName, style, 
                             (p1 + ", " + p2).Trim(new char[] {' ',','}), style,
                             strAddress, style
                         },
@@ -185,7 +185,7 @@ namespace Reports
                 txt.Rows[0].Height = rowHeight;
                 txt.outerBorderWidth = 0.01f;
                 txt.innerBorderWidth = 0.01f;
-                currentClient++;
+                currentEmployee++;
             }
 
 
@@ -197,7 +197,7 @@ namespace Reports
 
 
 
-            if (currentClient < clients_.Count)
+            if (currentEmployee < employees_.Count)
             {
                 e.HasMorePages = true;
             }
