@@ -238,25 +238,25 @@ namespace Reports
             float H = page.Height;
 
             RectangleF rect = new RectangleF();
-            Table t1 = tab.AddObjectRow(0, tab.Rows.Count, new object[]{ "Page " + currentPage_.ToString(), style + ";align:right" }, e.Graphics);
-            t1.AdjustRows(e.Graphics);
-            Table t2 = tab.AddObjectRow(0, tab.Rows.Count, new object[]{ Company.Name,
+            Table pageRow = tab.AddObjectRow(0, tab.Rows.Count, new object[]{ "Page " + currentPage_.ToString(), style + ";align:right" }, e.Graphics);
+            pageRow.AdjustRows(e.Graphics);
+            Table titleRow = tab.AddObjectRow(0, tab.Rows.Count, new object[]{ Company.Name,
                 "fontFamily:Arial;fontSize:14;fontStyle:bold", " ", "",
                 "PCS ATTENDANCE - " + programName,
                 "fontFamily:Arial;fontSize:14;fontStyle:bold", 
                 DTime.Months[month_ - 1] + ", " + year_.ToString(),
                 "fontFamily:Arial;fontSize:14;fontStyle:bold;align:right" }, e.Graphics);
-            t2.Columns[0].AdjustWidthByCell(0, e.Graphics);
-            t2.Columns[2].AdjustWidthByCell(0, e.Graphics);
-            t2.AdjustRows(e.Graphics);
+            titleRow.Columns[0].AdjustWidthByCell(0, e.Graphics);
+            titleRow.Columns[2].AdjustWidthByCell(0, e.Graphics);
+            titleRow.AdjustRows(e.Graphics);
 
-            H -= t1.Rows[0].Height;
-            H -= t2.Rows[0].Height;
+            H -= pageRow.Rows[0].Height;
+            H -= titleRow.Rows[0].Height;
             // colCount is the Allow column and colCount + 1 is the Total column. Columns
             // 1..weeks.Count are the weeks.
             int colCount = weeks.Count + 1;
-			Table t4 = tab.AddTable(0, tab.Rows.Count, 1, 1);
-			t4.Width = tab.Width;
+			Table grid = tab.AddTable(0, tab.Rows.Count, 1, 1);
+			grid.Width = tab.Width;
             for (int i = 0; i < weeks.Count; ++i)
             {
                 string str = DTime.ToMMddyyyy(weeks[i][0], "/");
@@ -270,19 +270,19 @@ namespace Reports
                     str += " - " + DTime.ToMMddyyyy(weeks[i][1], "/");
                     if(i == weeks.Count - 1) str += ", " + DTime.WeekDayNames3[(int)weeks[i][1].DayOfWeek];
                 }
-                t4.Add(i + 1, 0, str, styleSmaller);
-                t4.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
-                t4.Rows[0].Height = rowHeight;
+                grid.Add(i + 1, 0, str, styleSmaller);
+                grid.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
+                grid.Rows[0].Height = rowHeight;
             }
             H -= rowHeight;
-            t4.Add(colCount, 0, "Allow", styleSmall);
-            t4.GetCell(colCount, 0).outerBorderWidth = 0.01f;
-            t4.Columns[colCount].AdjustWidthByCell(0, e.Graphics);
-            t4.outerBorderWidth = 0.01f;
+            grid.Add(colCount, 0, "Allow", styleSmall);
+            grid.GetCell(colCount, 0).outerBorderWidth = 0.01f;
+            grid.Columns[colCount].AdjustWidthByCell(0, e.Graphics);
+            grid.outerBorderWidth = 0.01f;
 
-            t4.Add(colCount + 1, 0, "Total", styleSmall);
-            t4.GetCell(colCount + 1, 0).outerBorderWidth = 0.01f;
-            t4.Columns[colCount + 1].AdjustWidthByCell(0, e.Graphics);
+            grid.Add(colCount + 1, 0, "Total", styleSmall);
+            grid.GetCell(colCount + 1, 0).outerBorderWidth = 0.01f;
+            grid.Columns[colCount + 1].AdjustWidthByCell(0, e.Graphics);
             // H is the height still free on this page. Each client block is measured after it is
             // built and removed again if it does not fit. The null that ends a program is taken
             // even when a block taller than the page has used it all.
@@ -300,10 +300,10 @@ namespace Reports
                 // A header row only renames the page title and takes no height.
                 if(c.Id == 0)
                 {
-                    Text txt = t2.GetCell(2, 0).Element as Text;
+                    Text txt = titleRow.GetCell(2, 0).Element as Text;
                     if(txt != null) txt.Value = "PCS ATTENDANCE - " + c.LastName;
                     programName = c.LastName;
-                    t2.Columns[2].AdjustWidthByCell(0, e.Graphics);
+                    titleRow.Columns[2].AdjustWidthByCell(0, e.Graphics);
                     ++currentClient;
                     continue;
                 }
@@ -312,19 +312,19 @@ namespace Reports
                 // drawn and which schedule items count.
                 DTime dt = c.EnrollDate(lastDay, true);
 
-				int r1 = t4.Rows.Count;
-				t4.Add(0, r1, c.FullName, style + ";align:center");
-                t4.GetCell(0, r1).outerBorderWidth = 0.01f;
-                t4.Columns[0].AdjustWidthByCell(r1, e.Graphics);
+				int r1 = grid.Rows.Count;
+				grid.Add(0, r1, c.FullName, style + ";align:center");
+                grid.GetCell(0, r1).outerBorderWidth = 0.01f;
+                grid.Columns[0].AdjustWidthByCell(r1, e.Graphics);
 
                 BaseObject<Common.DataItem>.List_t clientdata = Client.Schedule.ItemsOnDate(day, lastDay, c.Profile);
                 // A client not enrolled within this month gets a single blank cell across all
                 // week, Allow and Total columns.
                 if(dt == null || !DTime.IsBetween(dt.Date, day, lastDay))
                 {
-                    t4.Add(1, r1, " ", "");
-                    t4.GetCell(1, r1).ColSpan = weeks.Count + 2;
-                    t4.GetCell(1, r1).outerBorderWidth = 0.01f;
+                    grid.Add(1, r1, " ", "");
+                    grid.GetCell(1, r1).ColSpan = weeks.Count + 2;
+                    grid.GetCell(1, r1).outerBorderWidth = 0.01f;
                 }
                 else
                 {
@@ -351,28 +351,28 @@ namespace Reports
                             if(dt1 != null) enrollInfo +=
                                 "\nBegin Services:" + DTime.ToMMddyyyy(dt1, "/");
 
-                            t4.Add(i + 1, r1, enrollInfo,
+                            grid.Add(i + 1, r1, enrollInfo,
                                 styleSmall + ";cellBackColor:pink");
-                            t4.Rows[r1].AdjustHeightByCell(i + 1, e.Graphics);
-                            t4.GetCell(i + 1, r1).outerBorderWidth = 0.01f;
+                            grid.Rows[r1].AdjustHeightByCell(i + 1, e.Graphics);
+                            grid.GetCell(i + 1, r1).outerBorderWidth = 0.01f;
 
 
                             if(i > 0)
                             {
-                                t4.Add(1, r1, " ", "");
-                                t4.GetCell(1, r1).ColSpan = i;
-                                t4.GetCell(1, r1).outerBorderWidth = 0.01f;
+                                grid.Add(1, r1, " ", "");
+                                grid.GetCell(1, r1).ColSpan = i;
+                                grid.GetCell(1, r1).outerBorderWidth = 0.01f;
                             }
                             if(i >= weeks.Count - 1) break;
-                            t4.Add(i + 2, r1, " ", "");
-                            t4.GetCell(i + 2, r1).ColSpan = weeks.Count - i - 1;
-                            t4.GetCell(i + 2, r1).outerBorderWidth = 0.01f;
+                            grid.Add(i + 2, r1, " ", "");
+                            grid.GetCell(i + 2, r1).ColSpan = weeks.Count - i - 1;
+                            grid.GetCell(i + 2, r1).outerBorderWidth = 0.01f;
                             break;
                         }
                     }
                 }
 
-                t4.Rows[r1].AdjustHeightByCell(0, e.Graphics);
+                grid.Rows[r1].AdjustHeightByCell(0, e.Graphics);
 
                 uint total = 0, actual = 0, actual4allow = 0;
 
@@ -383,7 +383,7 @@ namespace Reports
                     if(dt == null || item.Date.Date < dt.Date) continue;
                     uint w_total = 0;
                     uint w_actual = 0;
-                    int r2 = t4.Rows.Count;
+                    int r2 = grid.Rows.Count;
                     List<string> hrs = new List<string>();
 
                     hrs.Add(DTime.ToMMddyyyy(item.Date, "/"));
@@ -411,10 +411,10 @@ namespace Reports
                     // Items with no scheduled SELRABEX units get no row.
                     if(wkdayCount.Any(x => x.Value != 0))
                     {
-                        t4.Add(0, r2, string.Join("\n", hrs.ToArray()), styleSmall);
-                        t4.Columns[0].AdjustWidthByCell(r2, e.Graphics);
-                        t4.Rows[r2].AdjustHeightByCell(0, e.Graphics);
-                        t4.GetCell(0, r2).outerBorderWidth = 0.01f;
+                        grid.Add(0, r2, string.Join("\n", hrs.ToArray()), styleSmall);
+                        grid.Columns[0].AdjustWidthByCell(r2, e.Graphics);
+                        grid.Rows[r2].AdjustHeightByCell(0, e.Graphics);
+                        grid.GetCell(0, r2).outerBorderWidth = 0.01f;
 
                         List<ReportNote> itemNotes = new List<ReportNote>();
                         for (int i = 0; i < weeks.Count; ++i)
@@ -486,22 +486,22 @@ namespace Reports
                             foreach (UInt32 key in cancels.Keys)
                                 vs.Add(cancels[key] + "  - " + (key == 0 ? "?" : CancelReason.Find(key).Code));
 
-                            t4.Add(1 + i, r2, string.Join("\n", vs.ToArray()), styleSmall);
-                            t4.Rows[r2].AdjustHeightByCell(1 + i, e.Graphics);
+                            grid.Add(1 + i, r2, string.Join("\n", vs.ToArray()), styleSmall);
+                            grid.Rows[r2].AdjustHeightByCell(1 + i, e.Graphics);
                             // The cell may not exist after Add with an empty list, so a blank one
                             // is put in to carry the border.
-                            if(t4.GetCell(1 + i, r2) == null)
+                            if(grid.GetCell(1 + i, r2) == null)
                             {
-                                t4.Add(1 + i, r2, " ", "");
+                                grid.Add(1 + i, r2, " ", "");
                             }
-                            t4.GetCell(1 + i, r2).outerBorderWidth = 0.01f;
+                            grid.GetCell(1 + i, r2).outerBorderWidth = 0.01f;
                         }
-                        t4.Add(colCount, r2, w_actual.ToString(), styleSmall);
-                        t4.Add(colCount + 1, r2, w_total.ToString(), styleSmall);
-                        t4.GetCell(colCount, r2).outerBorderWidth = 0.01f;
-                        t4.GetCell(colCount + 1, r2).outerBorderWidth = 0.01f;
-                        t4.Columns[colCount].AdjustWidthByCell(r2, e.Graphics);
-                        t4.Columns[colCount + 1].AdjustWidthByCell(r2, e.Graphics);
+                        grid.Add(colCount, r2, w_actual.ToString(), styleSmall);
+                        grid.Add(colCount + 1, r2, w_total.ToString(), styleSmall);
+                        grid.GetCell(colCount, r2).outerBorderWidth = 0.01f;
+                        grid.GetCell(colCount + 1, r2).outerBorderWidth = 0.01f;
+                        grid.Columns[colCount].AdjustWidthByCell(r2, e.Graphics);
+                        grid.Columns[colCount + 1].AdjustWidthByCell(r2, e.Graphics);
 
                         if (itemNotes.Count > 0)
                         {
@@ -513,60 +513,60 @@ namespace Reports
 
                             // Notes from the visits in this item go on a row below it that spans
                             // the week columns. The name, Allow and Total cells span both rows.
-                            t4.Add(1, r2 + 1, string.Join("\n", noteText.ToArray()), "fontFamily:Arial;fontSize:7");
-                            t4.GetCell(1, r2 + 1).ColSpan = weeks.Count;
-                            t4.GetCell(1, r2 + 1).outerBorderWidth = 0.01f;
-                            t4.GetCell(0, r2).RowSpan = 2;
-                            t4.GetCell(colCount, r2).RowSpan = 2;
-                            t4.GetCell(colCount + 1, r2).RowSpan = 2;
-                            t4.Rows[r2 + 1].AdjustHeightByCell(1, e.Graphics);
+                            grid.Add(1, r2 + 1, string.Join("\n", noteText.ToArray()), "fontFamily:Arial;fontSize:7");
+                            grid.GetCell(1, r2 + 1).ColSpan = weeks.Count;
+                            grid.GetCell(1, r2 + 1).outerBorderWidth = 0.01f;
+                            grid.GetCell(0, r2).RowSpan = 2;
+                            grid.GetCell(colCount, r2).RowSpan = 2;
+                            grid.GetCell(colCount + 1, r2).RowSpan = 2;
+                            grid.Rows[r2 + 1].AdjustHeightByCell(1, e.Graphics);
                         }
                     }
                 }
-                int r3 = t4.Rows.Count;
-				t4.Add(colCount, r3, total.ToString(), styleSmall);
-				t4.GetCell(colCount, r3).outerBorderWidth = 0.01f;
-				t4.Add(colCount + 1, r3, actual.ToString(), styleSmall);
-				t4.GetCell(colCount + 1, r3).outerBorderWidth = 0.01f;
-                t4.Rows[r3].AdjustHeightByCell(colCount, e.Graphics);
+                int r3 = grid.Rows.Count;
+				grid.Add(colCount, r3, total.ToString(), styleSmall);
+				grid.GetCell(colCount, r3).outerBorderWidth = 0.01f;
+				grid.Add(colCount + 1, r3, actual.ToString(), styleSmall);
+				grid.GetCell(colCount + 1, r3).outerBorderWidth = 0.01f;
+                grid.Rows[r3].AdjustHeightByCell(colCount, e.Graphics);
 
                 // The second line compares delivered plus cancelled units with scheduled units,
                 // capped at 100%. For example, 15 of 20 scheduled gives 75%, and 24 of 20 gives
                 // 100%. It is skipped when nothing was scheduled, which avoids dividing by zero.
                 if(total > 0)
 				{
-                    r3 = t4.Rows.Count;
-                    t4.Add(colCount, r3, "100%", styleSmall);
-                    t4.GetCell(colCount, r3).outerBorderWidth = 0.01f;
-                    t4.Add(colCount + 1, r3, actual4allow > total ? "100%" :
+                    r3 = grid.Rows.Count;
+                    grid.Add(colCount, r3, "100%", styleSmall);
+                    grid.GetCell(colCount, r3).outerBorderWidth = 0.01f;
+                    grid.Add(colCount + 1, r3, actual4allow > total ? "100%" :
                         Math.Round(((float)actual4allow / total) * 100).ToString() + "%", styleSmall);
-                    t4.GetCell(colCount + 1, r3).outerBorderWidth = 0.01f;
-                    t4.Rows[r3].AdjustHeightByCell(colCount, e.Graphics);
-				    t4.Columns[colCount].AdjustWidthByCell(r3, e.Graphics);
-                    t4.Columns[colCount + 1].AdjustWidthByCell(r3, e.Graphics);
+                    grid.GetCell(colCount + 1, r3).outerBorderWidth = 0.01f;
+                    grid.Rows[r3].AdjustHeightByCell(colCount, e.Graphics);
+				    grid.Columns[colCount].AdjustWidthByCell(r3, e.Graphics);
+                    grid.Columns[colCount + 1].AdjustWidthByCell(r3, e.Graphics);
                 }
 
-                t4.AddRowSpace(rowHeight);
+                grid.AddRowSpace(rowHeight);
 
                 float h = 0;
                 // The week columns share evenly whatever width the name, Allow and Total columns
                 // leave.
-                float w = t4.Width - t4.Columns[0].Width
-                    - t4.Columns[colCount].Width - t4.Columns[colCount + 1].Width;
+                float w = grid.Width - grid.Columns[0].Width
+                    - grid.Columns[colCount].Width - grid.Columns[colCount + 1].Width;
                 for(int i = 0; i < weeks.Count; ++i)
                 {
-                    t4.Columns[i + 1].Width = w/weeks.Count;
+                    grid.Columns[i + 1].Width = w/weeks.Count;
                 }
-                for(int i = r1; i < t4.Rows.Count; ++i)
+                for(int i = r1; i < grid.Rows.Count; ++i)
                 {
-                    h += t4.Rows[i].Height;
+                    h += grid.Rows[i].Height;
                 }
                 // If the block does not fit, its rows are removed and currentClient is left
                 // unchanged, so the same client is printed first on the next page; a block taller
                 // than a whole page is printed as far as it fits, as the first block of its page.
                 if(r1 > 1 && H - h <= 0)
                 {
-                    while(t4.Rows.Count > r1) t4.RemoveRow(t4.Rows.Count - 1);
+                    while(grid.Rows.Count > r1) grid.RemoveRow(grid.Rows.Count - 1);
                     e.HasMorePages = true;
                     break;
                 }
