@@ -59,12 +59,12 @@ namespace Reports
 				 "fontFamily:Arial;fontSize:14;fontStyle:bold;align:center");
 
 
-			Table t3 = tab.AddTable(0, tab.Rows.Count, 8, 1);
-			t3.Width = tab.Width;
+			Table grid = tab.AddTable(0, tab.Rows.Count, 8, 1);
+			grid.Width = tab.Width;
 			// The grid body is 4.5 units tall. hr is both the height of one row in times and the
 			// height used per hour of visit. For example, 15 one-hour rows give 0.3 per hour.
 			float hoursRelDayCount = 4.5f;
-			t3.Columns[0].Width = .5f;
+			grid.Columns[0].Width = .5f;
             List<TimeSpan[]> times = week_.Times;
             // With no times, one-hour entries from 8:00 to 23:00 are used so the grid still has a range.
             if(times.Count == 0)
@@ -82,16 +82,16 @@ namespace Reports
 			for (DateTime dtDate = week_.DateFrom; dtDate <= week_.DateTo; dtDate = dtDate.AddDays(1))
 			{
 				wdLength.Add(new TimeSpan(0, 0, 0));
-                t3.Columns[1 + (int)dtDate.DayOfWeek].Width =
-                    (t3.Width - t3.Columns[0].Width) / 7;
-				t3.Add(1 + (int)dtDate.DayOfWeek, 0, 
+                grid.Columns[1 + (int)dtDate.DayOfWeek].Width =
+                    (grid.Width - grid.Columns[0].Width) / 7;
+				grid.Add(1 + (int)dtDate.DayOfWeek, 0, 
 					DTime.WeekDayNames3[(int)dtDate.DayOfWeek] + ", " + DTime.ToMMddyyyy(dtDate, "/"),
 					 styleBold + ";align:center");
-				t3.GetCell(1 + (int)dtDate.DayOfWeek, 0).outerBorderWidth = 0.01f;
+				grid.GetCell(1 + (int)dtDate.DayOfWeek, 0).outerBorderWidth = 0.01f;
 
-				Table t4 = t3.AddTable(1 + (int)dtDate.DayOfWeek, 1, 1, 1);
-				t4.Width = t3.Columns[1 + (int)dtDate.DayOfWeek].Width;
-                t4.outerBorderWidth = 0.01f;
+				Table dayColumn = grid.AddTable(1 + (int)dtDate.DayOfWeek, 1, 1, 1);
+				dayColumn.Width = grid.Columns[1 + (int)dtDate.DayOfWeek].Width;
+                dayColumn.outerBorderWidth = 0.01f;
 
                 Dictionary<TimeSpan, object> intervals = new Dictionary<TimeSpan, object>();
                 Dictionary<TimeSpan, TimeSpan> endTimes = new Dictionary<TimeSpan,TimeSpan>();
@@ -132,8 +132,8 @@ namespace Reports
                     float dx = (float)(times1[i] - ts1).TotalHours * hr - de;
                     if (dx > 0)
                     {
-                        t4.Add(0, ri, "", "");
-                        t4.Rows[ri].Height = dx;
+                        dayColumn.Add(0, ri, "", "");
+                        dayColumn.Rows[ri].Height = dx;
                         ++ri;
                     }
                     de += dx;
@@ -155,54 +155,54 @@ namespace Reports
                     {
                         text = "Office" + "\n" + (o as EmpVisit).Shift.IntervalInfo;
                     }
-                    t4.Add(0, ri, text, styleSmall + ";align:center");
-                    t4.Rows[ri].Height = dy;
-                    t4.GetCell(0, ri).leftBorderWidth = 0.03f;
-                    t4.GetCell(0, ri).topBorderWidth = 0.03f;
+                    dayColumn.Add(0, ri, text, styleSmall + ";align:center");
+                    dayColumn.Rows[ri].Height = dy;
+                    dayColumn.GetCell(0, ri).leftBorderWidth = 0.03f;
+                    dayColumn.GetCell(0, ri).topBorderWidth = 0.03f;
                     ++ri;
 				}
-                t4.Add(0, ri, "", "");
+                dayColumn.Add(0, ri, "", "");
                 // The last blank row fills from the final visit to the end of the grid so every
                 // day column has the same height.
-                t4.Rows[ri].Height = (float)(ts2 - ts1).TotalHours * hr - de;
+                dayColumn.Rows[ri].Height = (float)(ts2 - ts1).TotalHours * hr - de;
                 ++ri;
 			}
 
             foreach (TimeSpan[] sp in times)
             {
-                t3.Add(0, rowHours,
+                grid.Add(0, rowHours,
                     DTime.ToPM_AM_Time(sp[0]), style);
-                t3.GetCell(0, rowHours).outerBorderWidth = 0.01f;
-                t3.Columns[0].AdjustWidthByCell(rowHours, e.Graphics);
-                t3.Rows[rowHours].Height = hr;
+                grid.GetCell(0, rowHours).outerBorderWidth = 0.01f;
+                grid.Columns[0].AdjustWidthByCell(rowHours, e.Graphics);
+                grid.Rows[rowHours].Height = hr;
                 ++rowHours;
             }
 
-            int rowTotal = t3.Rows.Count;
+            int rowTotal = grid.Rows.Count;
             TimeSpan totalWeek = new TimeSpan(0, 0, 0);
             for (DateTime d = week_.DateFrom; d <= week_.DateTo; d = d.AddDays(1))
             {
                 // Each day's nested table spans all time rows of the grid.
-                t3.GetCell(1 + (int)d.DayOfWeek, 1).RowSpan = times.Count;
-                t3.Add(1 + (int)d.DayOfWeek, rowTotal,
+                grid.GetCell(1 + (int)d.DayOfWeek, 1).RowSpan = times.Count;
+                grid.Add(1 + (int)d.DayOfWeek, rowTotal,
                     DTime.ToTime(wdLength[(int)d.DayOfWeek]), style + ";align:center");
-                t3.GetCell(1 + (int)d.DayOfWeek, rowTotal).outerBorderWidth = 0.01f;
+                grid.GetCell(1 + (int)d.DayOfWeek, rowTotal).outerBorderWidth = 0.01f;
 
                 totalWeek += wdLength[(int)d.DayOfWeek];
             }
             // The first column of the totals row holds the week total.
-            t3.Add(0, rowTotal, DTime.ToTime(totalWeek), styleData);
+            grid.Add(0, rowTotal, DTime.ToTime(totalWeek), styleData);
 
             // An empty row, 1 unit tall, below the totals.
-            int r2 = t3.Rows.Count;
+            int r2 = grid.Rows.Count;
             for (DateTime d = week_.DateFrom; d <= week_.DateTo; d = d.AddDays(1))
             {
-                t3.GetCell(1 + (int)d.DayOfWeek, 1).RowSpan = times.Count;
-                t3.Add(1 + (int)d.DayOfWeek, r2, " ", style + ";align:center");
-                t3.GetCell(1 + (int)d.DayOfWeek, r2).outerBorderWidth = 0.01f;
+                grid.GetCell(1 + (int)d.DayOfWeek, 1).RowSpan = times.Count;
+                grid.Add(1 + (int)d.DayOfWeek, r2, " ", style + ";align:center");
+                grid.GetCell(1 + (int)d.DayOfWeek, r2).outerBorderWidth = 0.01f;
             }
-            t3.Rows[r2].Height = 1;
-            t3.outerBorderWidth = 0.01f;
+            grid.Rows[r2].Height = 1;
+            grid.outerBorderWidth = 0.01f;
 
             tab.Add(0, " ", "");
             string note = week_.Note;
@@ -211,22 +211,22 @@ namespace Reports
             // unit wide and the text takes the rest of the width.
             if (note.Length > 0)
             {
-                Table t3c = tab.AddObjectRow(0, tab.Rows.Count, new object[]{
+                Table noteRow = tab.AddObjectRow(0, tab.Rows.Count, new object[]{
                 "Note:", styleBold, note, style }, e.Graphics);
-                t3c.GetCell(1, 0).outerBorderWidth = 0.02f;
-                t3c.Columns[0].Width = 1;
-                t3c.Columns[1].Width = tab.Width - t3c.Columns[0].Width;
-                t3c.Rows[0].AdjustHeightByCell(1, e.Graphics);
+                noteRow.GetCell(1, 0).outerBorderWidth = 0.02f;
+                noteRow.Columns[0].Width = 1;
+                noteRow.Columns[1].Width = tab.Width - noteRow.Columns[0].Width;
+                noteRow.Rows[0].AdjustHeightByCell(1, e.Graphics);
             }
             tab.Add(0, " ", "");
             if (pnote.Length > 0)
             {
-                Table t3c = tab.AddObjectRow(0, tab.Rows.Count, new object[]{
+                Table noteRow = tab.AddObjectRow(0, tab.Rows.Count, new object[]{
                 "Personal Note:", styleBold, pnote, style }, e.Graphics);
-                t3c.GetCell(1, 0).outerBorderWidth = 0.02f;
-                t3c.Columns[0].Width = 1;
-                t3c.Columns[1].Width = tab.Width - t3c.Columns[0].Width;
-                t3c.Rows[0].AdjustHeightByCell(1, e.Graphics);
+                noteRow.GetCell(1, 0).outerBorderWidth = 0.02f;
+                noteRow.Columns[0].Width = 1;
+                noteRow.Columns[1].Width = tab.Width - noteRow.Columns[0].Width;
+                noteRow.Rows[0].AdjustHeightByCell(1, e.Graphics);
             }
 
             tab.Add(0, " ", "");
