@@ -53,12 +53,12 @@ namespace Reports
           pclients_[cp].Add( c );
         }
       }
-      BaseObject<SELRABEXVisit>.List_t v1 = new BaseObject<SELRABEXVisit>.List_t();
+      BaseObject<SELRABEXVisit>.List_t pssvisits = new BaseObject<SELRABEXVisit>.List_t();
       BaseObject<RNVisit>.List_t rv = new BaseObject<RNVisit>.List_t();
       bool success  = SELRABEXVisit.LoadList( DBUtils.OpenConnection, 
         new DTime(dt),
         new DTime( (dt.AddMonths(1)).AddDays(-1) ),
-        v1 );
+        pssvisits );
       success = success ? RNVisit.LoadList( DBUtils.OpenConnection, 
         new DTime(dt),
         new DTime( (dt.AddMonths(1)).AddDays(-1) ),
@@ -66,7 +66,7 @@ namespace Reports
       // Visits are copied only when both loads succeed. Create still runs either way, so the pages
       // are built even if loading fails.
       if( success ) {
-        foreach( SELRABEXVisit v in v1 ) {
+        foreach( SELRABEXVisit v in pssvisits ) {
           pssvisits_.Add( v );
         }
         foreach( RNVisit rnv in rv ) {

@@ -113,10 +113,10 @@ namespace Reports
 
                 // A client with no matching record prints "unknown". Both unknown and "no" are
                 // bold and not centred, so they stand out from "yes".
-                GHP.Eligibility e1 = eligibilities_.ContainsKey(client.Medicaid) ? eligibilities_[client.Medicaid] : null;
-                t.Add(4, ii + 1, e1 == null ? " unknown " : e1.IsEligible ? "yes" : "no", e1 == null || !e1.IsEligible ? styleBold : style + ";align:center");
-                t.Add(5, ii + 1, e1 == null ? " " : DTime.ToMMddyyyy(e1.getDate("date"), "/"), style + ";align:center");
-                t.Add(6, ii + 1, e1 == null ? "" : e1.getString("provider_name"), style);
+                GHP.Eligibility eligibility = eligibilities_.ContainsKey(client.Medicaid) ? eligibilities_[client.Medicaid] : null;
+                t.Add(4, ii + 1, eligibility == null ? " unknown " : eligibility.IsEligible ? "yes" : "no", eligibility == null || !eligibility.IsEligible ? styleBold : style + ";align:center");
+                t.Add(5, ii + 1, eligibility == null ? " " : DTime.ToMMddyyyy(eligibility.getDate("date"), "/"), style + ";align:center");
+                t.Add(6, ii + 1, eligibility == null ? "" : eligibility.getString("provider_name"), style);
 
                 t.Rows[ii + 1].Height = cellH;
                 for(int i = 0; i < t.Columns.Count; i++)
