@@ -219,7 +219,7 @@ namespace Reports
                 {
                     // A week opens on the 1st or on any Sunday, and closes on a Saturday or the
                     // last day of the month.
-                    if (d == day || d.DayOfWeek == 0)
+                    if (d == day || d.DayOfWeek == DayOfWeek.Sunday)
                     {
                         weeks.Add(new DateTime[]{d, d});
                     }
