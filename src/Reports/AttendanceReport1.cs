@@ -170,9 +170,9 @@ namespace Reports
         }
       }
       foreach( uint pid in pclients_.Keys ) {
-        bool createnewpage = false;
+        bool programDone = false;
         int clientIndex = 0;
-        while( !createnewpage ) {
+        while( !programDone ) {
           int rowct = 0;
           Common.Report.Tool3.Page p = pdoc_.AddPage();
           p.DefaultBounds.Y = 0.2f;
@@ -269,11 +269,11 @@ namespace Reports
             }
             clientIndex++;
             rowct += rowval + addrows;
-            // createnewpage actually means the program is finished. Setting it ends the page loop
-            // for this program, and the next program starts on a fresh page.
-            if( clientIndex == pclients_[pid].Count ) { createnewpage = true; break; }
+            // Setting programDone ends the page loop for this program, and the next program starts
+            // on a fresh page.
+            if( clientIndex == pclients_[pid].Count ) { programDone = true; break; }
           }
-          if( clientIndex == pclients_[pid].Count ) createnewpage = true;
+          if( clientIndex == pclients_[pid].Count ) programDone = true;
         }
       }
     }
