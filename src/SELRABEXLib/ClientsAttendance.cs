@@ -41,22 +41,22 @@ public class ClientsAttendance
 		psslist_.Clear();
 		rnlist_.Clear();
 		emplist_.Clear();
-		SELRABEXVisit.List_t l1 = new SELRABEXVisit.List_t();
-		RNVisit.List_t l2 = new RNVisit.List_t();
-		EmpVisit.List_t l3 = new EmpVisit.List_t();
+		SELRABEXVisit.List_t selrabexVisits = new SELRABEXVisit.List_t();
+		RNVisit.List_t rnVisits = new RNVisit.List_t();
+		EmpVisit.List_t empVisits = new EmpVisit.List_t();
 
-		var ok = SELRABEXVisit.LoadList(conn, new DTime(from_), new DTime(to_), l1);
+		var ok = SELRABEXVisit.LoadList(conn, new DTime(from_), new DTime(to_), selrabexVisits);
 		// Each later query runs only if the earlier ones succeeded, so one failure skips the rest.
-		ok = ok ? RNVisit.LoadList(conn, new DTime(from_), new DTime(to_), l2, null) : ok;
-		ok = ok ? EmpVisit.LoadList(conn, new DTime(from_), new DTime(to_), l3) : ok;
+		ok = ok ? RNVisit.LoadList(conn, new DTime(from_), new DTime(to_), rnVisits, null) : ok;
+		ok = ok ? EmpVisit.LoadList(conn, new DTime(from_), new DTime(to_), empVisits) : ok;
 		// Dictionaries are filled only once all three lists have loaded.
 		if (ok)
 			{
-			foreach (SELRABEXVisit pv in l1)
+			foreach (SELRABEXVisit pv in selrabexVisits)
 				psslist_.Add(pv);
-			foreach (RNVisit n in l2)
+			foreach (RNVisit n in rnVisits)
 				rnlist_.Add(n);
-			foreach (EmpVisit n in l3)
+			foreach (EmpVisit n in empVisits)
 				emplist_.Add(n);
 			}
 			return ok;
