@@ -94,22 +94,22 @@ namespace SELRABEX.Reports
             // Vital names are matched by position to fields "vital1" to "vital7", so order and
             // count must stay in step with the loop bound of 7.
             string[] vital = { "T", "BP", "HR", "RR", "BG", "PsOx", "Weight" };
-            List<object> obj = new List<object>();
-            obj.AddRange(new object[] { "Vital signs:  ", style });
+            List<object> cells = new List<object>();
+            cells.AddRange(new object[] { "Vital signs:  ", style });
             for (int i = 1; i <= 7; i++)
             {
-                obj.Add(vital[i - 1] + ":");
-                obj.Add(style + ";align:right");
-                obj.Add(svisit_.getString("vital" + i)); 
-                obj.Add(styleData);
+                cells.Add(vital[i - 1] + ":");
+                cells.Add(style + ";align:right");
+                cells.Add(svisit_.getString("vital" + i)); 
+                cells.Add(styleData);
             }
-            obj.Add("Last Visit:");
-            obj.Add(style + ";align:right");
-            obj.Add(svisit_.getDate("dateSV").ToMMddyyyy("/"));
-            obj.Add(styleData);
+            cells.Add("Last Visit:");
+            cells.Add(style + ";align:right");
+            cells.Add(svisit_.getDate("dateSV").ToMMddyyyy("/"));
+            cells.Add(styleData);
             // Every column of the vitals row is shrunk to its content so the eight label/value
             // pairs fit on one line.
-            foreach (RepTable.Table.Column column in table.AddObjectRow(0, 3, obj.ToArray(), e.Graphics).Columns)
+            foreach (RepTable.Table.Column column in table.AddObjectRow(0, 3, cells.ToArray(), e.Graphics).Columns)
             {
                 column.AdjustWidthByCell(0, e.Graphics);
             }
@@ -282,59 +282,59 @@ namespace SELRABEX.Reports
 
             table.AddObjectRow(0, 6, new object[] { "Allergies:", style, AllergyService.Get((ILocalClient)client_), styleData }, e.Graphics).Columns[0].AdjustWidthByCell(0, e.Graphics);
 
-            obj.Clear();
-            obj.AddRange(new object[] { "10. DIET:        ", styleBold });
+            cells.Clear();
+            cells.AddRange(new object[] { "10. DIET:        ", styleBold });
             // Each diet key gives a check box that is ticked when its field equals 1, followed by
             // the label from SVVisit.Diets.
             foreach (string key in SVVisit.Diets.Keys)
             {
-                obj.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
-                obj.Add(styleBold + ";align:right");
-                obj.Add(" " + SVVisit.Diets[key]);
-                obj.Add(style);
+                cells.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
+                cells.Add(styleBold + ";align:right");
+                cells.Add(" " + SVVisit.Diets[key]);
+                cells.Add(style);
             }
-            table.AddObjectRow(0, 7, obj.ToArray(), e.Graphics, true);
+            table.AddObjectRow(0, 7, cells.ToArray(), e.Graphics, true);
 
-            obj.Clear();
-            obj.AddRange(new object[] { "11. HYGIENE:        ", styleBold });
+            cells.Clear();
+            cells.AddRange(new object[] { "11. HYGIENE:        ", styleBold });
             foreach (string key in SVVisit.Hygienes.Keys)
             {
-                obj.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
-                obj.Add(styleBold + ";align:right");
-                obj.Add(" " + SVVisit.Hygienes[key]);
-                obj.Add(style);
+                cells.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
+                cells.Add(styleBold + ";align:right");
+                cells.Add(" " + SVVisit.Hygienes[key]);
+                cells.Add(style);
             }
-            table.AddObjectRow(0, 8, obj.ToArray(), e.Graphics, true);
+            table.AddObjectRow(0, 8, cells.ToArray(), e.Graphics, true);
 
-            obj.Clear();
-            obj.AddRange(new object[] { "12. ACTIVITY LEVEL: ", styleBold });
+            cells.Clear();
+            cells.AddRange(new object[] { "12. ACTIVITY LEVEL: ", styleBold });
             uint activityLevel = svisit_.getUInt("activityLevel");
             uint assistanceNeeded = svisit_.getUInt("assistanceNeeded");
-            obj.AddRange(new object[] { activityLevel == 1, styleCheck, "Independent", style, activityLevel == 2, styleCheck, "Assistance Needed", style });
+            cells.AddRange(new object[] { activityLevel == 1, styleCheck, "Independent", style, activityLevel == 2, styleCheck, "Assistance Needed", style });
             // Assistance levels show only under "Assistance Needed"; otherwise twelve empty values
             // keep the same cell count as the three check-box pairs.
             if (activityLevel == 2)
             {
-                obj.AddRange(new object[] { assistanceNeeded == 1, styleCheck, "Total", style });
-                obj.AddRange(new object[] { assistanceNeeded == 2, styleCheck, "Moderate", style });
-                obj.AddRange(new object[] { assistanceNeeded == 3, styleCheck, "Minimum", style });
+                cells.AddRange(new object[] { assistanceNeeded == 1, styleCheck, "Total", style });
+                cells.AddRange(new object[] { assistanceNeeded == 2, styleCheck, "Moderate", style });
+                cells.AddRange(new object[] { assistanceNeeded == 3, styleCheck, "Minimum", style });
             }
             else
             {
-                obj.AddRange(new object[] { "", "", "", "", "", "", "", "", "", "", "", "" });
+                cells.AddRange(new object[] { "", "", "", "", "", "", "", "", "", "", "", "" });
             }
-            table.AddObjectRow(0, 9, obj.ToArray(), e.Graphics, true);
+            table.AddObjectRow(0, 9, cells.ToArray(), e.Graphics, true);
 
-            obj.Clear();
-            obj.AddRange(new object[] { "13. MENTAL STATUS:  ", styleBold });
+            cells.Clear();
+            cells.AddRange(new object[] { "13. MENTAL STATUS:  ", styleBold });
             foreach (string key in SVVisit.MentalStatus.Keys)
             {
-                obj.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
-                obj.Add(styleBold + ";align:right");
-                obj.Add(" " + SVVisit.MentalStatus[key]);
-                obj.Add(style);
+                cells.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
+                cells.Add(styleBold + ";align:right");
+                cells.Add(" " + SVVisit.MentalStatus[key]);
+                cells.Add(style);
             }
-            table.AddObjectRow(0, 10, obj.ToArray(), e.Graphics, true);
+            table.AddObjectRow(0, 10, cells.ToArray(), e.Graphics, true);
 
             table.AddObjectRow(0, 11, new object[] { "14. HEALTH MONITORING (check if any changes from previous SV):", styleBold }, e.Graphics, true);
 
