@@ -243,7 +243,7 @@ namespace SELRABEX.Reports
 					else if (title.Key.StartsWith("d"))
 					{
 						string key = title.Key;
-						uint value = (uint)(svisit_.DFields.ContainsKey(key) ? svisit_.DFields[key].Value : 0);
+						uint value = svisit_.DFields.ContainsKey(key) ? svisit_.DFields[key].Value : 0;
 						string val = "";
 
 						// Codes 1 to 3 match the legend printed above the grid: new, continuous
@@ -280,7 +280,7 @@ namespace SELRABEX.Reports
 				}
             }
 
-            table.AddObjectRow(0, 6, new object[] { "Allergies:", style, AllergyService.Get((ILocalClient)client_), styleData }, e.Graphics).Columns[0].AdjustWidthByCell(0, e.Graphics);
+            table.AddObjectRow(0, 6, new object[] { "Allergies:", style, AllergyService.Get(client_), styleData }, e.Graphics).Columns[0].AdjustWidthByCell(0, e.Graphics);
 
             cells.Clear();
             cells.AddRange(new object[] { "10. DIET:        ", styleBold });
