@@ -266,7 +266,6 @@ styleBold}, e.Graphics);
                     // cell, one column per piece.
                     if (title.Items.Count > 1)
                     {
-                        tt = new Table();
                         tt = t.AddTable(iCol, nCol, title.Items.Count, 1);
                         tt.Width = t.Columns[iCol].Width;
                     }

@@ -159,7 +159,6 @@ namespace SELRABEX.Reports
 				// fields can share one grid cell.
 				if (title.Items.Count > 1)
 				{
-					ct = new RepTable.Table();
                     ct = tl.AddTable(colIndex, rNumber, title.Items.Count, 1);
                     ct.Width = tl.Columns[colIndex].Width;
 				}
