@@ -241,23 +241,23 @@ styleBold}, e.Graphics);
                 t.innerBorderWidth = 0.01f;
                 // Marker columns are sized to a bold "+" so that "*", "+" and "±" all fit.
                 SizeF size = GetSize(e, "+", styleData);
-                float labelX = size.Width;
+                float checkWidth = size.Width;
                 for (int i = 0; i < 4; i++)
                 {
-                    t.Columns[i * 2 + 1].Width = labelX;
+                    t.Columns[i * 2 + 1].Width = checkWidth;
                     // The remaining width is shared evenly among the four label columns.
-                    t.Columns[i * 2].Width = (t.Width - 4 * labelX) / 4;
+                    t.Columns[i * 2].Width = (t.Width - 4 * checkWidth) / 4;
                 }
                 // Every grid row is one line of bold 8-point text high, which fixes the 22-row
                 // grid height.
                 size = Text.OneLineSize(e.Graphics, "C", styleData);
-                float rowY = size.Height;
+                float rowHeight = size.Height;
                 foreach (Table.Row R in t.Rows)
                 {
-                    R.Height = rowY;
+                    R.Height = rowHeight;
                 }
 
-                int nCol = 0;
+                int iRow = 0;
                 int iCol = 0;
                 foreach (Title title in Titles)
                 {
@@ -266,7 +266,7 @@ styleBold}, e.Graphics);
                     // cell, one column per piece.
                     if (title.Items.Count > 1)
                     {
-                        tt = t.AddTable(iCol, nCol, title.Items.Count, 1);
+                        tt = t.AddTable(iCol, iRow, title.Items.Count, 1);
                         tt.Width = t.Columns[iCol].Width;
                     }
                     for (int i = 0; i < title.Items.Count; i++)
@@ -282,7 +282,7 @@ styleBold}, e.Graphics);
                             // Strips the square brackets, leaving the key such as "b113a".
                             item = item.Substring(1, item.Length - 2);
                             if (tt == null)
-                                t.Add(iCol, nCol, " ", styleData + ";align:center");
+                                t.Add(iCol, iRow, " ", styleData + ";align:center");
                             else
                                 tt.Add(i, 0, " ", styleBold);
                         }
@@ -299,7 +299,7 @@ styleBold}, e.Graphics);
                                     value = value.Substring(0, 6) + value.Substring(8, 2);
                             }
                             if (tt == null)
-                                t.Add(iCol, nCol, value, styleData);
+                                t.Add(iCol, iRow, value, styleData);
                             else
                             {
                                 tt.Add(i, 0, value, styleData);
@@ -311,7 +311,7 @@ styleBold}, e.Graphics);
                         else
                         {
                             if (tt == null)
-                                t.Add(iCol, nCol, item, item.Contains(". ") ? styleBold : style);
+                                t.Add(iCol, iRow, item, item.Contains(". ") ? styleBold : style);
                             else
                             {
                                 tt.Add(i, 0, item, item.Contains(". ") ? styleBold : style);
@@ -323,7 +323,7 @@ styleBold}, e.Graphics);
                     {
                         if (title.Key.StartsWith("b"))
                         {
-                            t.Add(iCol + 1, nCol, " ", styleData + ";align:center");
+                            t.Add(iCol + 1, iRow, " ", styleData + ";align:center");
                         }
                         else if (title.Key.StartsWith("d"))
                         {
@@ -346,18 +346,18 @@ styleBold}, e.Graphics);
                                     txt = "";
                                     break;
                             }
-                            t.Add(iCol + 1, nCol, txt, styleData);
+                            t.Add(iCol + 1, iRow, txt, styleData);
                         }
                     }
                     else
                     {
-                        t.Add(iCol + 1, nCol, "", "cellBackColor:lightgray");
+                        t.Add(iCol + 1, iRow, "", "cellBackColor:lightgray");
                     }
-                    nCol++;
+                    iRow++;
                     // After row 22 the fill wraps to the top of the next label/marker column pair.
-                    if (nCol >= t.Rows.Count)
+                    if (iRow >= t.Rows.Count)
                     {
-                        nCol = 0;
+                        iRow = 0;
                         iCol = iCol + 2;
                     }
                 }
@@ -390,23 +390,23 @@ styleBold}, e.Graphics);
 
                 list.Clear();
                 list.AddRange(new object[] { "12. ACTIVITY LEVEL: ", styleBold });
-                int ask3 = 0;
-                int énum = 0;
+                int activityLevel = 0;
+                int assistanceNeeded = 0;
                 list.AddRange(new object[] {
-                    ask3 == 1, styleCheck, "Independent", style,
-                    ask3 == 2, styleCheck, "Assistance Needed", style});
+                    activityLevel == 1, styleCheck, "Independent", style,
+                    activityLevel == 2, styleCheck, "Assistance Needed", style});
                     
                 // When "Assistance Needed" is not chosen, the three sub-options are replaced by
                 // twelve empty entries, which are the three omitted groups of four objects. This
                 // keeps the row's cell count and column layout the same either way.
-                if (ask3 == 2)
+                if (activityLevel == 2)
                 {
                     list.AddRange(new object[] {
-                        énum == 1, styleCheck, "Total", style});
+                        assistanceNeeded == 1, styleCheck, "Total", style});
                     list.AddRange(new object[] {
-                        énum == 2, styleCheck, "Moderate", style});
+                        assistanceNeeded == 2, styleCheck, "Moderate", style});
                     list.AddRange(new object[] {
-                        énum == 3, styleCheck, "Minimum", style});
+                        assistanceNeeded == 3, styleCheck, "Minimum", style});
                 }
                 else
                 {
@@ -496,9 +496,9 @@ styleBold}, e.Graphics);
                 // All Yes/No rows take their first-column width from the hospitalization question,
                 // which has the longest label, so their boxes line up. This needs at least two
                 // entries in tables.
-                foreach (var t5 in tables)
+                foreach (var questionRow in tables)
                 {
-                    t5.Columns[0].Width = tables[1].Columns[0].Width;
+                    questionRow.Columns[0].Width = tables[1].Columns[0].Width;
                 }
                 // Nine line breaks give the comments area a tall blank box for handwriting.
                 string txt_ = "\n\n\n\n\n\n\n\n\n";
