@@ -201,15 +201,15 @@ namespace SELRABEX
     // loads the date of the client's last visit on or before d where the d-field had the given value, or null
     public static DTime LoadLastFieldDDate(DateTime d, string code, int value, uint client)
     {
-      object obj = SqlMacros.QueryCommand(string.Format("select max(sv.date) as date " +
+      object lastDate = SqlMacros.QueryCommand(string.Format("select max(sv.date) as date " +
         " from sv_visits sv inner join sv_visits_d d on d.visit = sv.id where d.value = {0} and d.member={1} and sv.client={2} and sv.date <= {3}",
         value, SqlMacros.SqlValue(code), client, SqlMacros.SqlValue(d)),
         DBUtils.OpenConnection).ExecuteScalar();
 
       // max() returns DBNull when no row matches. That case becomes null here, so the cast to
       // DateTime does not throw.
-      obj = (obj == System.DBNull.Value) ? null : new DTime((DateTime)obj);      
-      return (obj as DTime);
+      lastDate = (lastDate == System.DBNull.Value) ? null : new DTime((DateTime)lastDate);      
+      return (lastDate as DTime);
     }
 
     public static SVVisit Find(UInt32 clientId, DateTime date)
