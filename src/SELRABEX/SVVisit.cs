@@ -597,7 +597,7 @@ namespace SELRABEX
       bool b = Load(conn, items, client.Id);
       if (b)
       {
-        ((Dictionary<Type, Profile.ItemStorage>)client.Storage).Remove(typeof(SVVisit));
+        client.Storage.Remove(typeof(SVVisit));
         foreach (Client.IClientItem item in items)
         {
           client.Storage.AddItem(item);
@@ -716,7 +716,7 @@ namespace SELRABEX
           // Resetting Id makes DBCreate insert a fresh row. Setting visit ties each row to this
           // visit's Id, which can be new only after DBCreate.
           f.Id = 0;
-          ((Record)f).set("visit", Id);
+          f.set("visit", Id);
           b = f.DBCreate(conn, tran, ref err);
           if (!b)
             break;
@@ -728,7 +728,7 @@ namespace SELRABEX
         foreach (DField f in DFields.Values)
         {
           f.Id = 0;
-          ((Record)f).set("visit", Id);
+          f.set("visit", Id);
           b = f.DBCreate(conn, tran, ref err);
           if (!b)
             break;
