@@ -35,9 +35,8 @@ namespace SELRABEX
 
     public static bool IsSField(string member)
     {
-      // Unlike the other two tests, this is an exact match on the whole key despite the list's
-      // name.
-      return SFieldPrefixes.Contains(member);  
+      // Unlike the other two tests, this is an exact match on the whole key.
+      return SFieldKeys.Contains(member);  
     }
 
     public static List<string> DCheckPrefixes = new List<string>() {
@@ -59,7 +58,7 @@ namespace SELRABEX
       "c13_lmob",
     };
 
-    public static List<string> SFieldPrefixes = new List<string>() {
+    public static List<string> SFieldKeys = new List<string>() {
       "c13_c_mental",
       "c13_c_func",
       "c13_c_med",
