@@ -530,10 +530,10 @@ namespace SELRABEX
 
 								// For unit type U1, step 3 is turned into step 4 with double
 								// units, e.g. 6 units become 12.
-								if (unitType == KDC.DomainModel.Cloud.Common.PCSUnitType.U1 && vv.Step == 3)
+								if (unitType == KDC.DomainModel.Cloud.Common.PCSUnitType.U1 && vv.Step == (uint)StepType.Type.MEDIACID_UNIT)
 								{
 									vv.Units = vv.Units * 2;
-									vv.Step = 4;
+									vv.Step = (uint)StepType.Type.MEDICAID15;
 								}
 
 								rslt.Add(vv);
