@@ -295,9 +295,9 @@ namespace SELRABEX
 						if (!c.Active(dt) || !template.Contains(c.Id, true))
 							continue;
 
-						var uvMedicaidPrograms = Billing.MedicaidProvider.FindByDBId(c.Program(dt));
+						var provider = Billing.MedicaidProvider.FindByDBId(c.Program(dt));
 
-						var unitType = global::KDC.Persistence.Facade.Cloud.Common.ClientBillingInfoFacade.GetUnitType(c.Medicaid, dt, uvMedicaidPrograms?.ProviderType ?? default(global::TELBELIA.DomainModel.Billing.MedicaidProviderType));
+						var unitType = global::KDC.Persistence.Facade.Cloud.Common.ClientBillingInfoFacade.GetUnitType(c.Medicaid, dt, provider?.ProviderType ?? default(global::TELBELIA.DomainModel.Billing.MedicaidProviderType));
 
 						foreach (SELRABEXVisit vin in template.Generate(dt, c.Id, unitType))
 						{
