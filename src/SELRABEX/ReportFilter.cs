@@ -138,9 +138,9 @@ namespace SELRABEX
 			}
 		}
 
-		public void SetDoctorDepend(ComboBox loc)
+		public void SetDoctorDepend(ComboBox doctors)
 		{
-			doctors_ = loc;
+			doctors_ = doctors;
 		}
 
 		public bool DoctorDepend
