@@ -22,11 +22,11 @@ namespace SELRABEX.UI
 		/// Id of the employee shown; every data callback reads the employee through it, so it has
 		/// to be set before the first Fill.
 		/// </summary>
-		private uint emp;
+		private uint employeeId;
 
 		private Employee employee
 		{
-			get { return Employee.Get ( emp); }
+			get { return Employee.Get ( employeeId); }
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace SELRABEX.UI
 		{
 			if ( ok)
 			{
-				emp = id;
+				employeeId = id;
 				return Fill ();
 			}
 			return false;
