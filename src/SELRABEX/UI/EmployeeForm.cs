@@ -273,7 +273,7 @@ namespace SELRABEX.UI
 					if ( mm.Length == 3)
 					{
 						uint exv_id = System.Convert.ToUInt32 ( mm [ 1]);
-						Employee.ExpiredValue ev = employee.ExpiredValues.getItem ( exv_id) as Employee.ExpiredValue; ;
+						Employee.ExpiredValue ev = employee.ExpiredValues.getItem ( exv_id) as Employee.ExpiredValue;
 						if ( ev == null)
 							ev = new Employee.ExpiredValue ( exv_id, employee.Id);
 						object prev = ev [ mm [ 2]];
@@ -336,7 +336,7 @@ namespace SELRABEX.UI
 					if ( mm.Length == 3)
 					{
 						uint exv_id = System.Convert.ToUInt32 ( mm [ 1]);
-						Employee.ExpiredValue ev = employee.ExpiredValues.getItem ( exv_id) as Employee.ExpiredValue; ;
+						Employee.ExpiredValue ev = employee.ExpiredValues.getItem ( exv_id) as Employee.ExpiredValue;
 						if ( ev == null)
 							ev = new Employee.ExpiredValue ( exv_id, employee.Id);
 						// Clearing the date removes the whole credential record rather than saving
