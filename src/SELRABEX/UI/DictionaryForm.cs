@@ -193,10 +193,10 @@ namespace SELRABEX.UI
                 cmd.CommandText = query;
                 cmd.CommandType = CommandType.Text;
                 cmd.Transaction = trans;
-                long tmp_id = Convert.ToInt64(cmd.ExecuteScalar());
-                if (tmp_id > 0)
+                long newId = Convert.ToInt64(cmd.ExecuteScalar());
+                if (newId > 0)
                 {
-                    string history = HistoryQuery(row, (uint)tmp_id, null, null);
+                    string history = HistoryQuery(row, (uint)newId, null, null);
 
                     bool res = true;
                     if (history.Length > 0)
@@ -206,7 +206,7 @@ namespace SELRABEX.UI
                     if (res)
                     {
                         trans.Commit();
-                        id = tmp_id;
+                        id = newId;
                         return true;
                     }
                 }
@@ -324,13 +324,13 @@ namespace SELRABEX.UI
             {
                 string query = InsertCellQuery(row);
                 string err = "";
-                long tmp_id = 0;
-                if (!Insert(query, row, ref tmp_id, ref err))
+                long newId = 0;
+                if (!Insert(query, row, ref newId, ref err))
                 {
                     MessageBox.Show(err);
                     return;
                 }
-                gvTable.Rows[row].HeaderCell.Value = string.Format("{0}", tmp_id);
+                gvTable.Rows[row].HeaderCell.Value = string.Format("{0}", newId);
             }
         }
 
