@@ -35,9 +35,8 @@ namespace SELRABEX
 
     public static bool IsSField(string member)
     {
-      // Unlike the other two tests, this is an exact match on the whole key despite the list's
-      // name.
-      return SFieldPrefixes.Contains(member);  
+      // Unlike the other two tests, this is an exact match on the whole key.
+      return SFieldKeys.Contains(member);  
     }
 
     public static List<string> DCheckPrefixes = new List<string>() {
@@ -59,7 +58,7 @@ namespace SELRABEX
       "c13_lmob",
     };
 
-    public static List<string> SFieldPrefixes = new List<string>() {
+    public static List<string> SFieldKeys = new List<string>() {
       "c13_c_mental",
       "c13_c_func",
       "c13_c_med",
@@ -201,15 +200,15 @@ namespace SELRABEX
     // loads the date of the client's last visit on or before d where the d-field had the given value, or null
     public static DTime LoadLastFieldDDate(DateTime d, string code, int value, uint client)
     {
-      object obj = SqlMacros.QueryCommand(string.Format("select max(sv.date) as date " +
+      object lastDate = SqlMacros.QueryCommand(string.Format("select max(sv.date) as date " +
         " from sv_visits sv inner join sv_visits_d d on d.visit = sv.id where d.value = {0} and d.member={1} and sv.client={2} and sv.date <= {3}",
         value, SqlMacros.SqlValue(code), client, SqlMacros.SqlValue(d)),
         DBUtils.OpenConnection).ExecuteScalar();
 
       // max() returns DBNull when no row matches. That case becomes null here, so the cast to
       // DateTime does not throw.
-      obj = (obj == System.DBNull.Value) ? null : new DTime((DateTime)obj);      
-      return (obj as DTime);
+      lastDate = (lastDate == System.DBNull.Value) ? null : new DTime((DateTime)lastDate);      
+      return (lastDate as DTime);
     }
 
     public static SVVisit Find(UInt32 clientId, DateTime date)
@@ -597,7 +596,7 @@ namespace SELRABEX
       bool b = Load(conn, items, client.Id);
       if (b)
       {
-        ((Dictionary<Type, Profile.ItemStorage>)client.Storage).Remove(typeof(SVVisit));
+        client.Storage.Remove(typeof(SVVisit));
         foreach (Client.IClientItem item in items)
         {
           client.Storage.AddItem(item);
@@ -716,7 +715,7 @@ namespace SELRABEX
           // Resetting Id makes DBCreate insert a fresh row. Setting visit ties each row to this
           // visit's Id, which can be new only after DBCreate.
           f.Id = 0;
-          ((Record)f).set("visit", Id);
+          f.set("visit", Id);
           b = f.DBCreate(conn, tran, ref err);
           if (!b)
             break;
@@ -728,7 +727,7 @@ namespace SELRABEX
         foreach (DField f in DFields.Values)
         {
           f.Id = 0;
-          ((Record)f).set("visit", Id);
+          f.set("visit", Id);
           b = f.DBCreate(conn, tran, ref err);
           if (!b)
             break;
