@@ -109,9 +109,8 @@ namespace Reports
                 // sorting by ZIP. Clients with the same key stay in load order within their group.
                 SortedList<string, List<List<string>>> recs = new SortedList<string, List<List<string>>>();
                 SortedList<string, List<int>> lns = new SortedList<string, List<int>>();
-                foreach (Record rec in al)
+                foreach (Record r in al)
                 {
-                    Record r = (Record)rec;
                     // Four lines are assumed per client: name, phones, street, and city/state/ZIP.
                     int n = 4;
                     DTime fd = r.getDate("futuredate");
