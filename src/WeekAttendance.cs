@@ -441,8 +441,7 @@ public class WeekAttendance
         {
             int days = (int)(DateFrom - found.Visit.Date).TotalDays;
             msg += "was " + days.ToString() + " days before (" + DTime.ToMMddyyyy(found.Visit.Date, "/") + ")";
-            DateTime dt = found.Visit.Date.AddDays(found.Interval);
-            for (DateTime d = dt; d <= found.Visit.Date.AddDays(found.Interval + 1); d = d.AddDays(1))
+            for (DateTime d = found.Visit.Date.AddDays(found.Interval); d <= found.Visit.Date.AddDays(found.Interval + 1); d = d.AddDays(1))
             {
                 if (DTime.IsBetween(d, DateFrom, DateTo))
                 {
