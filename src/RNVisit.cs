@@ -732,7 +732,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, TELBELIA.DomainModel.Cloud.PCS.IVi
     public DateTime Date
     {
         // Only the calendar date is kept; any time of day is dropped on both read and write.
-        get { DTime date = getDate("date"); return date.Date.Date; }
+        get { return getDate("date").Date.Date; }
         set { @set("date", new DTime(value.Date)); }
     }
 
