@@ -165,17 +165,17 @@ namespace Reports
                 {
                     cur.Add(x.Key);
                 }
-                int iii = tblEach.Rows.Count;
+                int row = tblEach.Rows.Count;
 
-                tblEach.Add(0, iii, client.FullName, style);
-                tblEach.Add(1, iii, string.Join("; ", cur.ToArray()), style);
+                tblEach.Add(0, row, client.FullName, style);
+                tblEach.Add(1, row, string.Join("; ", cur.ToArray()), style);
 
-                tblEach.GetCell(0, iii).outerBorderWidth = 0.01f;
-                tblEach.GetCell(1, iii).outerBorderWidth = 0.01f;
+                tblEach.GetCell(0, row).outerBorderWidth = 0.01f;
+                tblEach.GetCell(1, row).outerBorderWidth = 0.01f;
 
                 // Column 0 is fitted to the name lengths, and column 1 takes all the remaining
                 // width.
-                tblEach.Columns[0].AdjustWidthByCell(iii, e.Graphics);
+                tblEach.Columns[0].AdjustWidthByCell(row, e.Graphics);
 
                 currentClient++;
             }
