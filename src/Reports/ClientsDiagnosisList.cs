@@ -159,9 +159,9 @@ namespace Reports
             {
                 Client client = clients_[currentClient];
                 // Only the code keys are printed, joined with "; ".
-                var add = client.ICDCodes(dt_, true);
+                var icdCodes = client.ICDCodes(dt_, true);
                 List<string> cur = new List<string>();
-                foreach(var x in add)
+                foreach(var x in icdCodes)
                 {
                     cur.Add(x.Key);
                 }
