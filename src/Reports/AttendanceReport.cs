@@ -382,7 +382,7 @@ namespace Reports
                     // none are counted.
                     if(dt == null || item.Date.Date < dt.Date) continue;
                     uint w_total = 0;
-                    uint w_actual = 0;
+                    uint w_allow = 0;
                     int r2 = grid.Rows.Count;
                     List<string> hrs = new List<string>();
 
@@ -431,7 +431,7 @@ namespace Reports
                                 if (!c.Active(d)) continue;
                                 // Scheduled units for the day go to the Allow column. Delivered
                                 // visit units go to the Total column.
-                                w_actual += wkdayCount[(int)d.DayOfWeek];
+                                w_allow += wkdayCount[(int)d.DayOfWeek];
                                 total += wkdayCount[(int)d.DayOfWeek];
 
                                 foreach (SELRABEXVisit selrabex in
@@ -496,7 +496,7 @@ namespace Reports
                             }
                             grid.GetCell(1 + i, r2).outerBorderWidth = 0.01f;
                         }
-                        grid.Add(colCount, r2, w_actual.ToString(), styleSmall);
+                        grid.Add(colCount, r2, w_allow.ToString(), styleSmall);
                         grid.Add(colCount + 1, r2, w_total.ToString(), styleSmall);
                         grid.GetCell(colCount, r2).outerBorderWidth = 0.01f;
                         grid.GetCell(colCount + 1, r2).outerBorderWidth = 0.01f;
