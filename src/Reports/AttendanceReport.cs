@@ -338,18 +338,18 @@ namespace Reports
                         {
                             string enrollInfo = "Admitted: " +
                                 DTime.ToMMddyyyy(dt, "/");
-                            DTime dt1 = null;
+                            DTime beginServices = null;
                             foreach(Client.Schedule item in clientdata)
                             {
                                 DTime fd = item.FirstDay;
                                 // "Begin Services" is the earliest schedule first day on or after
                                 // the enrollment date.
                                 if(fd == null || fd.Date < dt.Date) continue;
-                                if(dt1 == null || (fd != null && fd.Date < dt1.Date))
-                                    dt1 = fd;
+                                if(beginServices == null || (fd != null && fd.Date < beginServices.Date))
+                                    beginServices = fd;
                             }
-                            if(dt1 != null) enrollInfo +=
-                                "\nBegin Services:" + DTime.ToMMddyyyy(dt1, "/");
+                            if(beginServices != null) enrollInfo +=
+                                "\nBegin Services:" + DTime.ToMMddyyyy(beginServices, "/");
 
                             grid.Add(i + 1, r1, enrollInfo,
                                 styleSmall + ";cellBackColor:pink");
