@@ -213,7 +213,7 @@ namespace Reports
             int row = tp.Rows.Count;
             tp.Add( 0, row, c.FullName, style+";align:center");
             tp.GetItem(0,row).CellStyle.outerBorderWidth_ = 0.01f;
-            Sql.BaseObject<Common.DataItem>.List_t x = Client.Schedule.ItemsOnDate(d1, d2, c.Profile);      
+            Sql.BaseObject<Common.DataItem>.List_t scheduleItems = Client.Schedule.ItemsOnDate(d1, d2, c.Profile);      
             // A client whose admission date falls outside this month gets one blank cell spanning
             // every week column plus the Allow and Total columns.
             if( admitdt == null || !DTime.IsBetween( admitdt.Date, d1, d2 ) ) {
@@ -229,7 +229,7 @@ namespace Reports
                 if( DTime.IsBetween(admitdt.Date, d, de) ) {
                   string s = "Admitted: " + DTime.ToMMddyyyy(admitdt, "/");
                   DTime firstsched = null;
-                  foreach( DataItem item in x ) {
+                  foreach( DataItem item in scheduleItems ) {
                     DTime dt = ((Client.Schedule)item).FirstDay;
                     // Picks the earliest FirstDay across the client's schedule items. The first
                     // value is taken even if it is null, and a later non-null date replaces it
