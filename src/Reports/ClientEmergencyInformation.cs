@@ -484,11 +484,11 @@ namespace Reports
                 table.Add(0, " ", "");
                 table.Add(0, " ", "");
                 table.Add(0, " ", "");
-                var t2 = table.AddObjectRow(0, table.Rows.Count, new object[] {
+                var reviewTitle = table.AddObjectRow(0, table.Rows.Count, new object[] {
 					"INFORMATION UPDATES/REVIEWS:",styleData+";align:center",
 				}, e.Graphics);
 
-                var t3 = table.AddObjectRow(0, table.Rows.Count, new object[] {
+                var reviewLines = table.AddObjectRow(0, table.Rows.Count, new object[] {
 					"_______________",styleData,
 					"_______________",styleData,
 					"_______________",styleData,
@@ -496,8 +496,8 @@ namespace Reports
 				}, e.Graphics);
 
                 // Page two sizes the review rows explicitly before printing.
-                t2.AdjustRows(e.Graphics);
-                t3.AdjustRows(e.Graphics);
+                reviewTitle.AdjustRows(e.Graphics);
+                reviewLines.AdjustRows(e.Graphics);
                 table.Print(e.Graphics, ref linesRec);
             }
         }
