@@ -36,7 +36,7 @@ namespace Reports
         System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Brushes.Black, 0.01f);
         float rowHeight = 0.2f;
         float sepWidth = 0.3f;
-        int currentClient = 0;
+        int currentRecord = 0;
         public ClientEmergencyRoomReport() :
             base("Emergency Room Report")
         {
@@ -108,7 +108,7 @@ namespace Reports
             // does not continue from where the last run stopped.
             if(currentPage_ == 1)
             {
-                currentClient = 0;
+                currentRecord = 0;
             }
 
             float rowHeight = 0.2f;
@@ -117,9 +117,9 @@ namespace Reports
             // (7.3 - 0.2) / 0.2 / 2 = 17 rows.
             int eitemsInPage = (int)((freeHeight -rowHeight) / rowHeight/2);
             // On the last page, only the records that remain are printed.
-            if (eitemsInPage > (records.Count-currentClient))
+            if (eitemsInPage > (records.Count-currentRecord))
             {
-                eitemsInPage = (records.Count - currentClient);
+                eitemsInPage = (records.Count - currentRecord);
             }
 
             RepTable.Table tblEach = outerTbl.AddTable(0, 2, eitemsInPage );
@@ -141,11 +141,11 @@ namespace Reports
             }
             for (int i = 0; i < eitemsInPage; i++)
             {
-                List<string> record = records[currentClient + i];
+                List<string> record = records[currentRecord + i];
                 
 
                 // The row number counts across all pages, not from one on each page.
-                tblEach.Add(0, i + 1, (currentClient + i + 1).ToString(), style + ";align:center");
+                tblEach.Add(0, i + 1, (currentRecord + i + 1).ToString(), style + ";align:center");
                 tblEach.Add(1, i + 1, record[0], styleTitle + ";align:center");
                 tblEach.Add(2, i + 1, record[1], styleTitle + ";align:center");
                 tblEach.Add(3, i + 1, record[2], styleTitle + ";align:center");
@@ -165,9 +165,9 @@ namespace Reports
 
             // The cursor moves forward only when records are left, and only then is another page
             // requested.
-            if(records.Count - currentClient > eitemsInPage)
+            if(records.Count - currentRecord > eitemsInPage)
             {
-                currentClient = currentClient + eitemsInPage;
+                currentRecord = currentRecord + eitemsInPage;
                 e.HasMorePages = true;
             }
             return;
