@@ -213,7 +213,7 @@ namespace Reports
                     // The enrollment date is taken as of today, not the report day.
                     fullname = fullname + "\nEnrolled: " + DTime.ToMMddyyyy(client.EnrollDate(System.DateTime.Now.Date,true), "/");
                 }
-                var txt = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
+                var row = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
                         new object[] 
                         {   fullname, style, 
                             ClientAddressService.GetPhonesString(client), style,
@@ -222,9 +222,9 @@ namespace Reports
                         },
                         e.Graphics);
                 // Each row is fixed at rowHeight tall.
-                txt.Rows[0].Height = rowHeight;
-                txt.outerBorderWidth = 0.01f;
-                txt.innerBorderWidth = 0.01f;
+                row.Rows[0].Height = rowHeight;
+                row.outerBorderWidth = 0.01f;
+                row.innerBorderWidth = 0.01f;
                 currentClient++;
             }
 

@@ -175,16 +175,16 @@ namespace Reports
                 }
                 strAddress = strAddress + employee.getString("city") + " " + employee.getString("state") + ", " + employee.getString("zip");
 
-                var txt = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
+                var row = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
                         new object[] 
                         {   employee.FullName, style, 
                             (p1 + ", " + p2).Trim(new char[] {' ',','}), style,
                             strAddress, style
                         },
                         e.Graphics);
-                txt.Rows[0].Height = rowHeight;
-                txt.outerBorderWidth = 0.01f;
-                txt.innerBorderWidth = 0.01f;
+                row.Rows[0].Height = rowHeight;
+                row.outerBorderWidth = 0.01f;
+                row.innerBorderWidth = 0.01f;
                 currentEmployee++;
             }
 

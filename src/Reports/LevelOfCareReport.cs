@@ -176,15 +176,15 @@ namespace Reports
                     s = s + ";cellBackColor:pink";
                 }
 
-                var txt = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
+                var row = outerTbl.AddObjectRow(0, outerTbl.Rows.Count,
                         new object[] 
                         {   client.FullName, style, 
                             DTime.ToMMddyyyy(md,"/"), s
                         },
                         e.Graphics);
-                txt.Rows[0].Height = rowHeight;
-                txt.outerBorderWidth = 0.01f;
-                txt.innerBorderWidth = 0.01f;
+                row.Rows[0].Height = rowHeight;
+                row.outerBorderWidth = 0.01f;
+                row.innerBorderWidth = 0.01f;
                 currentClient++;
             }
 
