@@ -158,14 +158,14 @@ namespace Reports
           line.Add(txt);
           foreach (SELRABEXVisit pssvisit in pssvisits_.Get(cl.Id, dt, true))
           {
-            List<string> linel1 = new List<string>();
-            linel1.Add("PCS:" + pssvisit.Shift.IntervalInfo);
+            List<string> visitLine = new List<string>();
+            visitLine.Add("PCS:" + pssvisit.Shift.IntervalInfo);
             // A billable care visit is shown as "Visited". Any other status prints its enum name,
             // and a cancelled visit also shows the cancel reason name.
             string stat = pssvisit.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : pssvisit.Status.ToString();
             if (pssvisit.Status == SELRABEXVisit.Statuses.Cancelled)
               stat = stat + " [" + CancelReason.Find(pssvisit.Reason).Name + "]";
-            linel1.Add(stat);
+            visitLine.Add(stat);
             if (pssvisit.EmployeeId > 0)
             {
               // Both phone fields are joined with ", ", then trimmed. If phone2 is empty, no
@@ -173,29 +173,29 @@ namespace Reports
               string phn = Employee.Get(pssvisit.EmployeeId).getString("phone1") + ", " +
                 Employee.Get(pssvisit.EmployeeId).getString("phone2");
               phn = phn.Trim(new char[] { ' ', ',' });
-              linel1.Add(Employee.Get(pssvisit.EmployeeId).FullName);
-              linel1.Add(phn);
+              visitLine.Add(Employee.Get(pssvisit.EmployeeId).FullName);
+              visitLine.Add(phn);
             }
-            line.Add(string.Join(" ", linel1.ToArray()));
+            line.Add(string.Join(" ", visitLine.ToArray()));
           }
           foreach (RNVisit rnvisit in rnvisits_.Get(cl.Id, dt, true))
           {
-            List<string> linel1 = new List<string>();
-            linel1.Add(rnvisit.SubTypeTitle + ":" + rnvisit.Shift.IntervalInfo);
+            List<string> visitLine = new List<string>();
+            visitLine.Add(rnvisit.SubTypeTitle + ":" + rnvisit.Shift.IntervalInfo);
 
             string stat = rnvisit.Status.ToString();
             if (rnvisit.Status == RNVisit.Statuses.Cancelled)
               stat = stat + " [" + CancelReason.Find(rnvisit.Reason).Name + "]";
-            linel1.Add(stat);
+            visitLine.Add(stat);
             if (rnvisit.EmployeeId > 0)
             {
               string phn = Employee.Get(rnvisit.EmployeeId).getString("phone1") + ", " +
                 Employee.Get(rnvisit.EmployeeId).getString("phone2");
               phn = phn.Trim(new char[] { ' ', ',' });
-              linel1.Add(Employee.Get(rnvisit.EmployeeId).FullName);
-              linel1.Add(phn);
+              visitLine.Add(Employee.Get(rnvisit.EmployeeId).FullName);
+              visitLine.Add(phn);
             }
-            line.Add(string.Join(" ", linel1.ToArray()));
+            line.Add(string.Join(" ", visitLine.ToArray()));
           }
           // In the text file, a client's notes for the day are concatenated with no separator
           // between them.
