@@ -136,7 +136,7 @@ namespace Reports
 
             // Remaining vertical space on this page. The page number, title and weekday header
             // rows are taken off it before any client is placed.
-            float top = page.Height;
+            float freeHeight = page.Height;
             RectangleF clip = new RectangleF();
 
             RepTable.Table pg = mt.AddObjectRow(0, mt.Rows.Count,
@@ -157,8 +157,8 @@ namespace Reports
             tt.Columns[0].AdjustWidthByCell(0, e.Graphics);
             tt.AdjustRows(e.Graphics);
 
-            top -= pg.Rows[0].Height;
-            top -= tt.Rows[0].Height;
+            freeHeight -= pg.Rows[0].Height;
+            freeHeight -= tt.Rows[0].Height;
 
             RepTable.Table t = mt.AddTable(0, mt.Rows.Count, 8, 1);
             t.Width = mt.Width;
@@ -173,12 +173,12 @@ namespace Reports
                 t.GetCell(1 + (int)dt.DayOfWeek, 0).outerBorderWidth = 0.01f;
             }
             t.Rows[0].Height = 2 *  rowHeight;
-            top -= 2 * rowHeight;
+            freeHeight -= 2 * rowHeight;
             t.outerBorderWidth = 0.01f;
 
             // go on as they fit (the separator is taken even when a client taller than the page
             // has used it all)
-            while (currentClient < clients_.Count && (top > 0 || clients_[currentClient] == null))
+            while (currentClient < clients_.Count && (freeHeight > 0 || clients_[currentClient] == null))
             {
                 // try to add clients' lines
                 Client c = clients_[currentClient];
@@ -342,7 +342,7 @@ namespace Reports
                 // removed and currentClient is not advanced, so the client is printed whole on the
                 // next page; a client taller than a whole page is printed as far as it fits, as
                 // the first client of its page.
-                if (row > 1 && top - delta <= 0.2f)
+                if (row > 1 && freeHeight - delta <= 0.2f)
                 {
                     // can't add full client, truncate and journal it later
                     while (t.Rows.Count > row)
@@ -352,11 +352,11 @@ namespace Reports
                     e.HasMorePages = true;
                     break;
                 }
-                top -= delta;
+                freeHeight -= delta;
                 currentClient++;
             }
             mt.Print(g, ref clip);
-            // Set whenever clients remain, including when the loop stopped because top ran out.
+            // Set whenever clients remain, including when the loop stopped because freeHeight ran out.
             if (currentClient < clients_.Count)
             {
                 e.HasMorePages = true;

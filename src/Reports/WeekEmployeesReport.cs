@@ -118,7 +118,7 @@ namespace Reports
 
             // Remaining vertical space on this page, reduced by the header rows before any
             // employee is placed.
-            float top = page.Height;
+            float freeHeight = page.Height;
             RectangleF clip = new RectangleF();
 
             RepTable.Table pg = mt.AddObjectRow(0, mt.Rows.Count,
@@ -139,8 +139,8 @@ namespace Reports
             tt.Columns[0].AdjustWidthByCell(0, e.Graphics);
             tt.AdjustRows(e.Graphics);
 
-            top -= pg.Rows[0].Height;
-            top -= tt.Rows[0].Height;
+            freeHeight -= pg.Rows[0].Height;
+            freeHeight -= tt.Rows[0].Height;
 
             RepTable.Table t = mt.AddTable(0, mt.Rows.Count, 8, 1);
             t.Width = mt.Width;
@@ -153,11 +153,11 @@ namespace Reports
                 t.GetCell(1 + (int)dt.DayOfWeek, 0).outerBorderWidth = 0.01f;
             }
             t.Rows[0].Height = 2 * rowHeight;
-            top -= 2 * rowHeight;
+            freeHeight -= 2 * rowHeight;
             t.outerBorderWidth = 0.01f;
 
             // go on as they fit
-            while (top > 0 && currentEmployee < employees_.Count)
+            while (freeHeight > 0 && currentEmployee < employees_.Count)
             {
                 // try to add employees' lines
                 Employee c = employees_[currentEmployee];
@@ -305,7 +305,7 @@ namespace Reports
                 // An employee who would leave 0.2 or less is removed and retried whole on the next
                 // page, since currentEmployee is not advanced; an employee taller than a whole page
                 // is printed as far as it fits, as the first employee of its page.
-                if (row > 1 && top - delta <= 0.2f)
+                if (row > 1 && freeHeight - delta <= 0.2f)
                 {
                     // can't add full Employee, truncate and journal it later
                     while (t.Rows.Count > row)
@@ -315,7 +315,7 @@ namespace Reports
                     e.HasMorePages = true;
                     break;
                 }
-                top -= delta;
+                freeHeight -= delta;
                 currentEmployee++;
             }
             mt.Print(g, ref clip);
