@@ -63,7 +63,7 @@ namespace Reports
 			grid.Width = tab.Width;
 			// The grid body is 4.5 units tall. hr is both the height of one row in times and the
 			// height used per hour of visit. For example, 15 one-hour rows give 0.3 per hour.
-			float hoursRelDayCount = 4.5f;
+			float gridHeight = 4.5f;
 			grid.Columns[0].Width = .5f;
             List<TimeSpan[]> times = week_.Times;
             // With no times, one-hour entries from 8:00 to 23:00 are used so the grid still has a range.
@@ -73,7 +73,7 @@ namespace Reports
             }
             // times must not be empty here, or the division would be by zero. The check above
             // guarantees this.
-            float hr = hoursRelDayCount / times.Count;
+            float hr = gridHeight / times.Count;
 
 			int rowHours = 1;
 
