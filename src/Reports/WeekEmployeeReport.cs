@@ -116,8 +116,8 @@ namespace Reports
                     wdLength[(int)dtDate.DayOfWeek] += item.Shift.EndTime - item.Shift.StartTime;
                 }
                 // Sorting the start times makes the day's rows run top to bottom in time order.
-                List<TimeSpan> times1 = intervals.Keys.ToList();
-                times1.Sort();
+                List<TimeSpan> visitStarts = intervals.Keys.ToList();
+                visitStarts.Sort();
 
                 // The grid runs from the first row's start to the last row's end.
                 TimeSpan ts1 = times[0][0];
@@ -127,9 +127,9 @@ namespace Reports
                 float de = 0;
                 // de is the height already used in this day's column. dx is the empty gap before
                 // the next visit, filled by a blank row only when positive.
-                for(int i = 0; i < times1.Count; ++i)
+                for(int i = 0; i < visitStarts.Count; ++i)
                 {
-                    float dx = (float)(times1[i] - ts1).TotalHours * hr - de;
+                    float dx = (float)(visitStarts[i] - ts1).TotalHours * hr - de;
                     if (dx > 0)
                     {
                         dayColumn.Add(0, ri, "", "");
@@ -137,9 +137,9 @@ namespace Reports
                         ++ri;
                     }
                     de += dx;
-                    float dy = (float)(endTimes[times1[i]] - times1[i]).TotalHours * hr;
+                    float dy = (float)(endTimes[visitStarts[i]] - visitStarts[i]).TotalHours * hr;
                     de += dy;
-                    object o = intervals[times1[i]];
+                    object o = intervals[visitStarts[i]];
                     string text = "";
                     if (o is SELRABEXVisit)
                     {
