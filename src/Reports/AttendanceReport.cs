@@ -338,18 +338,18 @@ namespace Reports
                         {
                             string enrollInfo = "Admitted: " +
                                 DTime.ToMMddyyyy(dt, "/");
-                            DTime dt1 = null;
+                            DTime beginServices = null;
                             foreach(Client.Schedule item in clientdata)
                             {
                                 DTime fd = item.FirstDay;
                                 // "Begin Services" is the earliest schedule first day on or after
                                 // the enrollment date.
                                 if(fd == null || fd.Date < dt.Date) continue;
-                                if(dt1 == null || (fd != null && fd.Date < dt1.Date))
-                                    dt1 = fd;
+                                if(beginServices == null || (fd != null && fd.Date < beginServices.Date))
+                                    beginServices = fd;
                             }
-                            if(dt1 != null) enrollInfo +=
-                                "\nBegin Services:" + DTime.ToMMddyyyy(dt1, "/");
+                            if(beginServices != null) enrollInfo +=
+                                "\nBegin Services:" + DTime.ToMMddyyyy(beginServices, "/");
 
                             grid.Add(i + 1, r1, enrollInfo,
                                 styleSmall + ";cellBackColor:pink");
@@ -382,7 +382,7 @@ namespace Reports
                     // none are counted.
                     if(dt == null || item.Date.Date < dt.Date) continue;
                     uint w_total = 0;
-                    uint w_actual = 0;
+                    uint w_allow = 0;
                     int r2 = grid.Rows.Count;
                     List<string> hrs = new List<string>();
 
@@ -431,7 +431,7 @@ namespace Reports
                                 if (!c.Active(d)) continue;
                                 // Scheduled units for the day go to the Allow column. Delivered
                                 // visit units go to the Total column.
-                                w_actual += wkdayCount[(int)d.DayOfWeek];
+                                w_allow += wkdayCount[(int)d.DayOfWeek];
                                 total += wkdayCount[(int)d.DayOfWeek];
 
                                 foreach (SELRABEXVisit selrabex in
@@ -496,7 +496,7 @@ namespace Reports
                             }
                             grid.GetCell(1 + i, r2).outerBorderWidth = 0.01f;
                         }
-                        grid.Add(colCount, r2, w_actual.ToString(), styleSmall);
+                        grid.Add(colCount, r2, w_allow.ToString(), styleSmall);
                         grid.Add(colCount + 1, r2, w_total.ToString(), styleSmall);
                         grid.GetCell(colCount, r2).outerBorderWidth = 0.01f;
                         grid.GetCell(colCount + 1, r2).outerBorderWidth = 0.01f;
