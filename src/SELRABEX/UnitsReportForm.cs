@@ -58,8 +58,7 @@ namespace SELRABEX
         {
             // Time parts are dropped before querying. The sort is by department, then newest
             // MonthId first.
-            List<UnitsStatisticRecord> r = UnitsStatisticRecordFacade.GetRecords(CMN.Adapt.Open, dtpUnitsFrom.Value.Date, dtpUnitsTo.Value.Date).OrderBy(p => p.Department).ThenByDescending(p => p.MonthId).ToList();
-            gvUnits.DataSource = r;
+            gvUnits.DataSource = UnitsStatisticRecordFacade.GetRecords(CMN.Adapt.Open, dtpUnitsFrom.Value.Date, dtpUnitsTo.Value.Date).OrderBy(p => p.Department).ThenByDescending(p => p.MonthId).ToList();
         }
 
         protected override void Dispose(bool disposing)
